@@ -1,0 +1,40 @@
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+        /// <summary>
+        /// Returns a dynamic layer object from the host, not the descriptor built here.
+        /// </summary>
+        public static dynamic DuplicateByName(string inName, string outName, int version)
+        {
+            //In some cases we may need to access the information stored in the CS5 ActionDescriptor, so we store it for later use
+            dynamic result = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic appRef = EvvezoPSWrapper.GetActionReference();
+
+            // The source layer is looked up by name, so inName must match an existing layer in the
+            // active document.
+            appRef.PutName((int)App.StringIDToTypeID("layer"), inName);
+
+            //Dupe!
+            result.PutReference((int)App.StringIDToTypeID("null"), appRef);
+
+            result.PutString((int)App.StringIDToTypeID("name"), outName);
+
+            result.PutInteger((int)App.StringIDToTypeID("version"), version);
+
+            //Need to end up with the active layer being the new duped one
+            try
+            {
+                // A COMException from the duplicate is swallowed, so a failed duplicate still
+                // falls through and returns whatever layer is active, which may be the original
+                // layer rather than a copy.
+                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), result, 3);
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+            }
+
+            return App.ActiveDocument.ActiveLayer;
+        }
+    }
+}

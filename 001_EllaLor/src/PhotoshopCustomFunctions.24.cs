@@ -1,0 +1,76 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+        /// <summary>
+        /// Builds one "set" action on the selected layer and runs it. It returns false only when
+        /// the editor throws a COMException; any other exception reaches the caller.
+        /// </summary>
+        public static Boolean BlendIf(String channel, Int32 srcBlackMin, Int32 srcBlackMax, Int32 srcWhiteMin, Int32 srcWhiteMax, Int32 destBlackMin, Int32 destBlackMax, Int32 destWhiteMin, Int32 desaturate, Double scale)
+        {
+            dynamic actionDesc2 = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic actionRef2 = EvvezoPSWrapper.GetActionReference();
+            
+            // The ordinal targetEnum reference points at the layer that is currently selected, not
+            // at a fixed layer.
+            actionRef2.PutEnumerated((int)App.StringIDToTypeID("layer"),
+                                    (int)App.StringIDToTypeID("ordinal"),
+                                    (int)App.StringIDToTypeID("targetEnum"));
+            
+            // The "null" key carries the action's target, so the "set" applies to that layer.
+            actionDesc2.PutReference((int)App.StringIDToTypeID("null"), actionRef2);
+
+            dynamic effectsDesc = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic rangeList = EvvezoPSWrapper.GetActionList();
+            dynamic rangeDesc = EvvezoPSWrapper.GetActionDescriptor();
+            
+            dynamic channelRef = EvvezoPSWrapper.GetActionReference();
+            // The channel name goes through StringIDToTypeID, so it has to be a string ID the
+            // editor recognises.
+            channelRef.PutEnumerated((int)App.StringIDToTypeID("channel"),
+                                    (int)App.StringIDToTypeID("channel"),
+                                    (int)App.StringIDToTypeID(channel));
+            
+            rangeDesc.PutReference((int)App.StringIDToTypeID("channel"), channelRef);
+            
+            rangeDesc.PutInteger((int)App.StringIDToTypeID("srcBlackMin"), srcBlackMin);
+            rangeDesc.PutInteger((int)App.StringIDToTypeID("srcBlackMax"), srcBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("SrcW"), srcBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Srcm"), srcBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstB"), srcBlackMin);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstl"), srcBlackMin);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstW"), srcBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstt"), srcBlackMax);
+            
+            rangeList.PutObject((int)App.StringIDToTypeID("blendRange"), rangeDesc);
+            
+            effectsDesc.PutList((int)App.StringIDToTypeID("blendRange"), rangeList);
+            
+            dynamic actionDesc = EvvezoPSWrapper.GetActionDescriptor();
+            
+            // The scale is in percent. For example, 100 keeps the effects at their current size
+            // and 50 halves them.
+            actionDesc.PutUnitDouble((int)App.StringIDToTypeID("scale"), (int)App.StringIDToTypeID("percentUnit"), scale);
+            
+            effectsDesc.PutObject((int)App.StringIDToTypeID("layerEffects"), (int)App.StringIDToTypeID("layerEffects"), actionDesc);
+            
+            actionDesc2.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), effectsDesc);
+            
+            try
+            {
+                // Dialog mode 3 runs the action without showing any dialogs, so failures come back
+                // as exceptions rather than prompts.
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), actionDesc2, 3);
+            }
+            catch (COMException)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}

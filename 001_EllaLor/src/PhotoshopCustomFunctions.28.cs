@@ -1,0 +1,43 @@
+namespace EllaLor
+{
+	public partial class PhotoshopCustomFunctions
+	{
+        static dynamic App
+        {
+            get { return EvvezoPSWrapper.Application; }
+        }
+
+		//THIS MUST BE CALLED FIRST BEFORE ASKING FOR FOCUS
+		public static bool SetZoom(double zoom)
+		{
+            // Kept so the resolution can be put back after the view switch.
+            dynamic resolution = App.ActiveDocument.Resolution;
+
+            // Print size shows the image at its ppi against the screen ppi, so setting ppi to
+            // screen/(zoom/100) gives that zoom; e.g. 96 screen at 200 gives 48. No resampling
+            // keeps pixels unchanged.
+            App.ActiveDocument.ResizeImage(
+                null,
+                null,
+                GetScreenResolution() / (zoom / 100.0),
+                EPsResampleMethod.psNoResampling);
+
+            dynamic res = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic dest = EvvezoPSWrapper.GetActionReference();
+
+            dest.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID("PrnS"));
+            res.PutReference((int)App.CharIDToTypeID("null"), dest);
+            try
+            {
+                // Print-size view must run while the temporary resolution is set.
+                App.ExecuteAction((int)App.CharIDToTypeID("slct"), res, 3);
+                App.ActiveDocument.ResizeImage(null, null, resolution, EPsResampleMethod.psNoResampling);
+				return true;
+            }
+			catch (System.Runtime.InteropServices.COMException)
+			{
+				return false;
+			}
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using EHBridge;
+
+namespace EllaLor
+{
+	using EHBridge;
+	
+	
+	public class PhotoshopCustomFunctions
+	{
+		/// <summary>
+		/// Fetched again on every access.
+		/// </summary>
+		static dynamic App
+		{
+			get
+			{
+				dynamic app = EvvezoPSWrapper.GetPSApp();
+				return app;
+			}
+		}
+
+		public static object DuplicateToNewDocument(string _document,string _name,bool _merged)
+		{
+			try
+			{
+				dynamic desc = EvvezoPSWrapper.GetActionDescriptor();
+				dynamic @ref = EvvezoPSWrapper.GetActionReference();
+
+				// _document is an ordinal enum name passed to StringIDToTypeID, so it selects a
+				// document by position, not by title.
+				@ref.PutEnumerated((int)App.StringIDToTypeID("document"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID(_document));
+				desc.PutReference((int)App.StringIDToTypeID("null"), @ref);
+
+				desc.PutString((int)App.StringIDToTypeID("name"), _name);
+				desc.PutBoolean((int)App.StringIDToTypeID("merged"), _merged);
+				App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc, 3);//3 = dialog no;
+			}
+			catch(System.Runtime.InteropServices.COMException)
+			{
+			}
+			// Runs even when the duplicate fails, since COM errors are swallowed above; callers
+			// then get whatever document was already active, not necessarily a new one.
+			return App.ActiveDocument;
+		}
+	}
+}

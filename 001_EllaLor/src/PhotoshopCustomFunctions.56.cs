@@ -1,0 +1,28 @@
+using System;
+using ehmodulebridge;
+using System.Windows;
+using System.Windows.Forms;
+using CPProgress;
+using MySql.Data.MySqlClient;
+using System.Xml.Serialization;
+using Microsoft.Win32;
+using System.Diagnostics.Contracts;
+
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+        // START GetItemIndexByLayerID
+        // Retrieves the Item Index of a Photoshop Layer
+        public static int GetItemIndexByLayerID(int _ID)
+        {
+            // Builds an action reference aimed at one property of one layer, so the get below
+            // returns only the item index rather than the whole layer descriptor.
+            dynamic ref1 = EvvezoPSWrapper.GetActionReference();
+            ref1.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("ItmI"));
+            ref1.putIdentifier((int)App.CharIDToTypeID("Lyr "), _ID);
+            // The key read back must match the property requested above.
+            return App.ExecuteActionGet(ref1).GetInteger((int)App.CharIDToTypeID("ItmI"));
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows.Forms;
+using System.Xml.XPath;
+using MySql.Data.MySqlClient;
+using Microsoft.CSharp.RuntimeBinder;
+
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+        public static int GetLayerIDByItemIndex(int _index)
+        {
+            dynamic r = EvvezoPSWrapper.GetActionReference();
+            // Requests only the layer-ID property, so the descriptor returned by ExecuteActionGet
+            // carries just that key.
+            r.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("LyrI"));
+            // The layer is addressed by its position, not by its ID.
+            r.putIdentifier((int)App.CharIDToTypeID("Lyr "), _index);
+            dynamic d = App.ExecuteActionGet(r);
+            return d.GetInteger((int)App.CharIDToTypeID("LyrI"));
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Interop;
+using System.Xml.Serialization;
+using System.Dynamic;
+using System.Runtime.CompilerServices;
+
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+        public static void MakeActiveByIndex(int _index, bool _visible)
+        {
+            dynamic ActionDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic ActionReference = EvvezoPSWrapper.GetActionReference();
+
+            ActionReference.PutIndex((int)App.CharIDToTypeID("Lyr "), _index);
+
+            ActionDescriptor.PutReference((int)App.CharIDToTypeID("null"), ActionReference);
+            // The MkVs flag carries _visible, so the selected layer can also be made visible in
+            // the same step.
+            ActionDescriptor.PutBoolean((int)App.CharIDToTypeID("MkVs"), _visible);
+
+            // The select action runs with the descriptor built above and dialog mode 3.
+            App.ExecuteAction((int)App.CharIDToTypeID("slct"), ActionDescriptor, 3);
+        }
+
+        public static List<int> GetLayersIndex(bool _searchEntireDocument, bool _includeLayers)
+        {
+            int LayerCount = (_searchEntireDocument ? PhotoshopCustomFunctions.GetDocumentLayerCount() : App.ActiveDocument.ActiveLayer.Layers.Count);
+            List<int> LayersIndex = new List<int>();
+            int StartIndex = PhotoshopCustomFunctions.DocumentHasBackground() ? 0 : 1;
+            int LayerSection = (int)App.StringIDToTypeID("layerSection");
+
+            // Only indices from StartIndex up to LayerCount - 1 are checked. With no background
+            // layer the scan starts at 1, so it begins from the first index that can address a
+            // layer. When the active layer has no child layers, LayerCount is 0 and an empty list
+            // is returned.
+            for (int i = StartIndex; i < LayerCount; i++)
+            {
+                string LayerType = PhotoshopCustomFunctions.GetLayerType(i, LayerSection);
+                if (LayerType == "layerSectionStart")
+                {
+                    // Group starts are always listed. Layers inside groups are listed only when
+                    // _includeLayers is set.
+                    LayersIndex.Add(i);
+                }
+                else if (_includeLayers && LayerType == "layerSectionContent")
+                {
+                    LayersIndex.Add(i);
+                }
+            }
+
+            return LayersIndex;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace EllaLor
+{
+    public partial class PhotoshopCustomFunctions
+    {
+    }
+}

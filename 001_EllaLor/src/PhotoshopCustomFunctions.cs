@@ -1,0 +1,38 @@
+using System;
+
+namespace EllaLor
+{
+    public class PhotoshopCustomFunctions
+    {
+        private static dynamic m_App;
+
+        private static dynamic App
+        {
+            get
+            {
+                // Lazily starts or attaches to the editor once and reuses the same instance for
+                // every later call.
+                if (m_App == null)
+                {
+                    Type Obj;
+                    Obj = Type.GetTypeFromProgID("Photoshop.Application.80");
+                    m_App = Activator.CreateInstance(Obj);
+                }
+                return m_App;
+            }
+        }
+
+        /// <summary>
+        /// Returns the current Screen Resolution relative to 72 ppi
+        /// </summary>
+        public static double GetScreenResolution()
+        {
+            var ut = EvvezoPSWrapper.GetActionReference();
+            // Targets the application object itself, not a document, so it works with none open.
+            ut.PutEnumerated((int)App.CharIDToTypeID("capp"), (int)App.CharIDToTypeID("Ordn"), (int)App.CharIDToTypeID("Trgt"));
+            // Divides by 72 so a 72 ppi screen preset gives 1.0; 144 ppi gives 2.0.
+            double res = App.ExecuteActionGet(ut).GetObjectValue((int)App.StringIDToTypeID("unitsPrefs")).GetUnitDoubleValue((int)App.StringIDToTypeID("newDocPresetScreenResolution")) / 72;
+            return res;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace EllaLor.Rendering
+{
+    /// <summary>
+    /// Takes no arguments and returns nothing.
+    /// </summary>
+    public delegate void CustomRendering();
+}

@@ -1,0 +1,274 @@
+using System.IO.Packaging;
+using System.Windows;
+using Microsoft.CSharp.RuntimeBinder;
+using System.Runtime.InteropServices;
+using NT = nDo.Normal.CNormalCommon;
+
+namespace nDo
+{
+    internal partial class CWindowFunctions
+    {
+        /// <summary>
+        /// This rebuilds the panel from the active document. It maps the active layer to a root
+        /// type, hides all views, then shows the view and previewer map for that type.
+        /// </summary>
+        public static void ReloadUI()
+        {
+            Window window = mainWindow;
+            // A minimized window skips the whole reload, so views keep their old state until the
+            // next call.
+            if (window.WindowState != WindowState.Minimized)
+            {
+                try
+                {
+                    // With zero open documents, only the create-document view is shown.
+                    if (App.Documents.Count > 0)
+                    {
+                        EllaLor.ERootType returnRootType = GetAbstractRootType(App.ActiveDocument);
+                        // rootType keeps the root type before any remapping. When the document
+                        // root is eIMAGE it becomes the active layer's own root type, and the
+                        // uncontained case reads it to choose photograph or no-bevel options after
+                        // returnRootType has been changed to eUNCONTAINED_NORMAL_LAYER.
+                        EllaLor.ERootType rootType = returnRootType;
+                        // A COMException here is caught and dropped. If it is thrown after
+                        // HideAllViews, every view stays hidden until the next reload.
+                        try
+                        {
+                            Layer layer = null;
+                            if (returnRootType == EllaLor.ERootType.eIMAGE)
+                            {
+                                layer = new Layer(true);
+                                EllaLor.ERootType abstractRootType = layer.RootType;
+                                rootType = abstractRootType;
+                                // Layer names are matched exactly and before the root type. A
+                                // layer named "DIFFUSE", "SPECULAR" or "DISPLACEMENT" is routed by
+                                // its name, whatever set type it has.
+                                if (layer.Name == "DISPLACEMENT")
+                                {
+                                    returnRootType = EllaLor.ERootType.eHEIGHT_MAP_LAYER;
+                                    // The window is bound to a new height-map-set Layer rather
+                                    // than to the active layer.
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eHEIGHT_MAP_LAYER_SET, "Displacement");
+                                }
+                                else if (layer.Name == "DIFFUSE")
+                                {
+                                    returnRootType = EllaLor.ERootType.eDIFFUSE_MAP_LAYER;
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET, "Diffuse");
+                                }
+                                else if (layer.Name == "SPECULAR")
+                                {
+                                    returnRootType = EllaLor.ERootType.eSPECULAR_MAP_LAYER;
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET, "Specular");
+                                }
+                                else if (abstractRootType == EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET || abstractRootType == EllaLor.ERootType.eSPECULAR_MAP_LAYER_SET)
+                                {
+                                    returnRootType = abstractRootType;
+                                }
+                                else
+                                {
+                                    // Outside a normal group the layer is shown as uncontained,
+                                    // even when IsNormal is true.
+                                    if (NT.IsContainedWithinNormalGroup() == false)
+                                    {
+                                        returnRootType = EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER;
+                                    }
+                                    else
+                                    {
+                                        if (layer.IsNormal)
+                                        {
+                                            returnRootType = EllaLor.ERootType.eNORMAL_LAYER;
+                                        }
+                                        else
+                                        {
+                                            returnRootType = abstractRootType;
+                                        }
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                layer = new Layer(returnRootType, true);
+                                // The same containment rule applies to non-image roots and
+                                // overrides the document root type.
+                                if (NT.IsContainedWithinNormalGroup() == false)
+                                {
+                                    returnRootType = EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER;
+                                }
+                            }
+
+                            // Every visibility flag is cleared before the switch, and each case
+                            // then sets only the flags it needs. This leaves exactly one set of
+                            // views showing.
+                            HideAllViews();
+
+                            // No default case exists. A root type not listed here leaves all views
+                            // hidden and the previewer view unchanged.
+                            switch (returnRootType)
+                            {
+                                case EllaLor.ERootType.eHEIGHT_MAP_LAYER_SET:
+                                case EllaLor.ERootType.eHEIGHT_MAP_LAYER:
+                                    Properties.Settings.Default.DisplacementViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eTexture;
+                                    break;
+                                case EllaLor.ERootType.eDIFFUSE_MAP_LAYER:
+                                    Properties.Settings.Default.DiffuseViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eDiffuseTexture;
+                                    break;
+                                case EllaLor.ERootType.eSPECULAR_MAP_LAYER:
+                                    Properties.Settings.Default.DiffuseViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eSpecularTexture;
+                                    break;
+                                case EllaLor.ERootType.eNORMAL_LAYER_SET:
+                                case EllaLor.ERootType.eHIGH_LAYER_SET:
+                                case EllaLor.ERootType.eMID_LAYER_SET:
+                                case EllaLor.ERootType.eLOW_LAYER_SET:
+                                case EllaLor.ERootType.eHIGH_DETAIL_LAYER_SET:
+                                case EllaLor.ERootType.eMID_DETAIL_LAYER_SET:
+                                case EllaLor.ERootType.eLOW_DETAIL_LAYER_SET:
+                                case EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET:
+                                case EllaLor.ERootType.eNORMAL_LAYER:
+                                case EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET:
+                                case EllaLor.ERootType.ePARALLEL_NORMAL_LAYER_SET:
+                                    NormalObject normalObject = new NormalObject(returnRootType);
+                                    // A null LayerSet sends the user to manual normal creation
+                                    // instead of the normal editor.
+                                    if (normalObject.LayerSet != null)
+                                    {
+                                        NormalView NormalView = window.FindName("NormalView") as NormalView;
+                                        NormalView.DataContext = normalObject;
+                                        Properties.Settings.Default.NormalViewVisibility = true;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    }
+                                    else
+                                    {
+                                        Properties.Settings.Default.ManualNormalCreationViewVisibility = true;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    }
+
+                                    // This reads back the flag set just above. It is false only
+                                    // when LayerSet was null, so photograph and no-bevel options
+                                    // appear only together with the manual creation view.
+                                    if (Properties.Settings.Default.NormalViewVisibility == false)
+                                    {
+                                        if (returnRootType == EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET)
+                                        {
+                                            Properties.Settings.Default.PhotographOptionsViewVisibility = true;
+                                        }
+                                        else if (returnRootType == EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET ||
+                                                returnRootType == EllaLor.ERootType.ePARALLEL_NORMAL_LAYER_SET)
+                                        {
+                                            Properties.Settings.Default.NoBevelOptionsViewVisibility = true;
+                                        }
+                                    }
+                                    break;
+                                case EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET:
+                                    Properties.Settings.Default.LayerSetViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    break;
+                                case EllaLor.ERootType.eMATTE_LAYER_SET:
+                                    Properties.Settings.Default.LayerSetViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    break;
+                                case EllaLor.ERootType.eCLAY_LAYER_SET:
+                                    Properties.Settings.Default.LayerSetViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                    break;
+                                case EllaLor.ERootType.eROUGH_LAYER_SET:
+                                    Properties.Settings.Default.LayerSetViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    break;
+                                case EllaLor.ERootType.eMETAL_LAYER_SET:
+                                    Properties.Settings.Default.LayerSetViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                    break;
+                                // Only the previewer changes here. No view flag is set, so every
+                                // tool view stays hidden after HideAllViews.
+                                case EllaLor.ERootType.ePIGMENT_COLOR_SWATCH_LAYER_SET:
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    break;
+                                case EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER:
+                                    Properties.Settings.Default.UncontainedViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    // Photograph options appear for photograph sets, and no-bevel
+                                    // options only for perpendicular sets. In the non-image branch
+                                    // rootType is still the document root type.
+                                    if (rootType == EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET)
+                                    {
+                                        Properties.Settings.Default.PhotographOptionsViewVisibility = true;
+                                    }
+                                    else if (rootType == EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET)
+                                    {
+                                        Properties.Settings.Default.NoBevelOptionsViewVisibility = true;
+                                    }
+                                    break;
+                                case EllaLor.ERootType.eHIGH_MAIN_NORMAL_LAYER:
+                                    // The main high normal layer is edited through a NormalObject
+                                    // built for eNORMAL_LAYER. Unlike the group case, LayerSet is
+                                    // not checked for null here.
+                                    NormalView highNormalView = window.FindName("NormalView") as NormalView;
+                                    highNormalView.DataContext = new NormalObject(EllaLor.ERootType.eNORMAL_LAYER);
+                                    Properties.Settings.Default.NormalViewVisibility = true;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    break;
+                                case EllaLor.ERootType.eOCCLUSION_LAYER_SET:
+                                    {
+                                        AmbientOcclusionView AMOView = window.FindName("AmbientOcclusionView") as AmbientOcclusionView;
+                                        AMOView.DataContext = new AmbientOcclusion.AmbientOcclusionObject(App.ActiveDocument.ActiveLayer);
+                                        Properties.Settings.Default.AmbientOcclusionViewVisibility = true;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                    }
+                                    break;
+                                // A specular set or a plain image shows no tool view, only the
+                                // image in the previewer.
+                                case EllaLor.ERootType.eSPECULAR_MAP_LAYER_SET:
+                                case EllaLor.ERootType.eIMAGE:
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    break;
+                            }
+                        }
+                        catch (COMException ex) { }
+                    }
+                    else
+                    {
+                        HideAllViews();
+
+                        Properties.Settings.Default.CreateDocumentViewVisibility = true;
+                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eCreateDocument;
+                    }
+                }
+                catch (COMException ex) { }
+            }
+        }
+
+        /// <summary>
+        /// This clears every view flag that ReloadUI sets. A new view flag has to be cleared here
+        /// too, or it stays visible across reloads.
+        /// </summary>
+        public static void HideAllViews()
+        {
+            Properties.Settings.Default.NormalViewVisibility = false;
+            Properties.Settings.Default.AmbientOcclusionViewVisibility = false;
+            Properties.Settings.Default.ManualNormalCreationViewVisibility = false;
+            Properties.Settings.Default.UncontainedViewVisibility = false;
+            Properties.Settings.Default.LayerSetViewVisibility = false;
+            Properties.Settings.Default.CreateDocumentViewVisibility = false;
+            Properties.Settings.Default.PhotographOptionsViewVisibility = false;
+            Properties.Settings.Default.NoBevelOptionsViewVisibility = false;
+            Properties.Settings.Default.DisplacementViewVisibility = false;
+            Properties.Settings.Default.DiffuseViewVisibility = false;
+        }
+
+        /// <summary>
+        /// This moves the selection one level up in the layer tree. A COMException from the host is
+        /// caught and not passed to the caller.
+        /// </summary>
+        public static void SelectLayerParent()
+        {
+            try
+            {
+                App.ActiveDocument.ActiveLayer = App.ActiveDocument.ActiveLayer.Parent;
+            }
+            catch (COMException ex) { }
+        }
+    }
+}

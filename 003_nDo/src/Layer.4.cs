@@ -1,0 +1,112 @@
+using System;
+using System.Linq;
+
+namespace nDo
+{
+    /// <summary>
+    /// Layer class.
+    /// </summary>
+    public partial class Layer
+    {
+        /// <summary>
+        /// Gets the type of the root.
+        /// </summary>
+        public void GetRootType()
+        {
+            dynamic m_App = EllaLor.EvvezoPSWrapper.App;
+                
+            // The set name wins over the layer name. The layer name is read only when the set name
+            // is null, and section content only when both are null. Every path sets both
+            // m_RootType and m_RootTypeImagePath.
+            if (m_LastLayerOfLastLayerSetName != null)
+            {
+                if (m_LastLayerOfLastLayerSetName.Contains("rootType=["))
+                {
+                    // Any rootType marker on the set's last layer maps to this fixed type,
+                    // whatever its value.
+                    m_RootType = EllaLor.ERootType.eRT_Detail_Color_16bit;
+                    // The path is prefix, enum member name (e.g. "eRT_NA"), then extension.
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;          
+                }
+                else if (m_LastLayerOfLastLayerSetName.StartsWith("ao0"))
+                {
+                    m_RootType = EllaLor.ERootType.eRT_MoldMeshAO;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+                else if (m_Length > 0)
+                {
+                    // Zero or negative length falls through to eRT_NA_Ignore.
+                    m_RootType = EllaLor.ERootType.eRT_NA;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+                else
+                {
+                    m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+            }
+            else if (m_LastLayerName != null)
+            {
+                if (m_LastLayerName.Contains("rootType=["))
+                {
+                    // Enum.Parse is case-sensitive and throws if the rootType value is not an
+                    // ERootType member name. This icon comes from normalConversionPath, not
+                    // rootTypesPath.
+                    m_RootType = (EllaLor.ERootType) System.Enum.Parse(typeof(EllaLor.ERootType), nDo.Normal.CNormalRoot.GetRootProperty(m_LastLayerName, "rootType"));
+                    m_RootTypeImagePath = normalConversionPath + m_RootType.ToString() + fileExtension;                
+                }
+                else if (m_LastLayerName.StartsWith("ao0"))
+                {
+                    m_RootType = EllaLor.ERootType.eRT_Mold_AO;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+                else if (m_Length > 0)
+                {
+                    m_RootType = EllaLor.ERootType.eRT_NA;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+                else
+                {
+                    m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                    m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+                }
+            }
+            else if (m_LayerType == "layerSectionContent")
+            {
+
+                // Kept when the descriptor has neither key.
+                m_RootType = EllaLor.ERootType.eRT_Folder_NoBlend;
+                
+                // Row order sets priority. When both keys exist, adjustment wins because the loop
+                // stops at the first match.
+                object[][] tmpArray = new object[][]
+                {
+                    new object[] { "adjustment", EllaLor.ERootType.eRT_Adjustment },
+                    new object[] { "textKey", EllaLor.ERootType.eRT_Text }
+                };
+                for(int i = 0; i < tmpArray.Length; i++)
+                {
+                    if (m_LayerDescriptor.HasKey((int)m_App.StringIDToTypeID(tmpArray[i][0].ToString())))
+                    {
+                        m_RootType = (EllaLor.ERootType)tmpArray[i][1];
+                        break;
+                    }
+                }            
+                
+                m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;   
+                
+            }
+            else if (m_Length > 0)
+            {
+                m_RootType = EllaLor.ERootType.eRT_NA;
+                m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+            }
+            else
+            {
+                m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
+            }
+        }
+
+    }
+}
