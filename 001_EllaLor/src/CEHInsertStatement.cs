@@ -86,8 +86,6 @@ namespace EllaLor
             // add the rows of data to the query
             foreach ( CEHSQLInsertRow currentRow in m_InsertRow )
             {
-                // Rows are joined with no separator between them, so more than one row gives
-                // "(1)(2)".
                 szInsert += "(";
 
                 foreach ( CEHSQLInsertData currentData in currentRow.m_RowData )
@@ -108,9 +106,10 @@ namespace EllaLor
 
                 // TrimEnd removes every trailing comma, not just one.
                 szInsert = szInsert.TrimEnd(",".ToCharArray());
-                szInsert += ")";
+                szInsert += "),";
             }
 
+            szInsert = szInsert.TrimEnd(",".ToCharArray());
             szInsert += ";";
             return szInsert;
         }

@@ -1,4 +1,3 @@
-using EHModuleBridge_CS;
 
 namespace EllaLor
 {
@@ -44,6 +43,34 @@ namespace EllaLor
         New,
 
         EdgeBrush,
-        EdgeSelection
+        EdgeSelection,
+
+        eDIFFUSE_MAP_LAYER,
+        eSPECULAR_MAP_LAYER,
+        eHIGH_LAYER_SET,
+        eMID_LAYER_SET,
+        eLOW_LAYER_SET,
+        eHIGH_DETAIL_LAYER_SET,
+        eMID_DETAIL_LAYER_SET,
+        eLOW_DETAIL_LAYER_SET,
+        eHIGH_MAIN_NORMAL_LAYER,
+        eMATTE_LAYER_SET,
+        eCLAY_LAYER_SET,
+        eROUGH_LAYER_SET,
+        eMETAL_LAYER_SET,
+        ePIGMENT_COLOR_SWATCH_LAYER_SET,
+
+        normal,
+        renderNormalDirectX,
+        renderNormalOpenGL,
+
+        CLOSED_BYPASS,
+        CLOSED_INHERIT,
+        CLOSED_SOLID_BYPASS,
+        CLOSED_SOLID_INHERIT,
+        OPEN_BYPASS,
+        OPEN_INHERIT,
+        COLOR_SET_BYPASS,
+        SELECT_SET_BYPASS
     };
 }

@@ -121,17 +121,17 @@ namespace EllaLor
 
         public static dynamic GetActionDescriptor()
         {
-            var ActionDescriptor = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Photoshop.ActionDescriptor" + m_Version, true));
+            var ActionDescriptor = CreateObject("Photoshop.ActionDescriptor" + m_Version);
             return ActionDescriptor;
         }
         public static dynamic GetActionReference()
         {
-            var ActionReference = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Photoshop.ActionReference" + m_Version, true));
+            var ActionReference = CreateObject("Photoshop.ActionReference" + m_Version);
             return ActionReference;
         }
         public static dynamic GetActionList()
         {
-            var ActionList = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Photoshop.ActionList" + m_Version, true));
+            var ActionList = CreateObject("Photoshop.ActionList" + m_Version);
             return ActionList;
         }
         public static dynamic App
@@ -159,23 +159,28 @@ namespace EllaLor
 
         public static dynamic GetPhotoshopSaveOptions()
         {
-            var TiffSaveOptions = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Photoshop.PhotoshopSaveOptions" + m_Version, true));
+            var TiffSaveOptions = CreateObject("Photoshop.PhotoshopSaveOptions" + m_Version);
             return TiffSaveOptions;
         }
 
         private static dynamic GetTargaSaveOptions()
         {
-            System.Type TargaSaveOptions = null;
+            dynamic TargaSaveOptions = null;
             try
             {
-                TargaSaveOptions = System.Type.GetTypeFromProgID("Photoshop.TargaSaveOptions" + m_Version, true);
+                TargaSaveOptions = CreateObject("Photoshop.TargaSaveOptions" + m_Version);
             }
             catch (COMException EvvezoEHException)
             {
                 CEHWindowUtils.m_CallbackLogger.EHError(EvvezoEHException.ToString() + System.Environment.NewLine + "Version: " + m_Version);
                 return null;
             }
-            return System.Activator.CreateInstance(TargaSaveOptions);
+            return TargaSaveOptions;
+        }
+
+        private static dynamic CreateObject(string ProgId)
+        {
+            return Microsoft.VisualBasic.Interaction.CreateObject(ProgId);
         }
 
 
@@ -183,7 +188,7 @@ namespace EllaLor
 
         private static dynamic GetTiffSaveOptions()
         {
-            dynamic TiffSaveOptions = System.Activator.CreateInstance(System.Type.GetTypeFromProgID("Photoshop.TiffSaveOptions" + m_Version, true));
+            dynamic TiffSaveOptions = CreateObject("Photoshop.TiffSaveOptions" + m_Version);
             TiffSaveOptions.AlphaChannels = false;
             TiffSaveOptions.Transparency = false;
             TiffSaveOptions.Annotations = false;
@@ -252,8 +257,7 @@ namespace EllaLor
             try
             {
 
-                System.Type type = System.Type.GetTypeFromProgID("Photoshop.Application", true);
-                dynamic App = System.Activator.CreateInstance(type);
+                dynamic App = CreateObject("Photoshop.Application");
                 if (App != null)
                 {
                     {

@@ -2,13 +2,8 @@ using System.Windows;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        private static dynamic App
-        {
-            get { return Application.Current.Host.Object; }
-        }
-
         public static int FirstPathIndexOf(int pathKind) {
             dynamic paths = App.ActiveDocument.PathItems;
 

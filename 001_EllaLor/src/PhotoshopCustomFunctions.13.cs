@@ -1,4 +1,3 @@
-using EHModuleBridge;
 
 namespace EllaLor
 {

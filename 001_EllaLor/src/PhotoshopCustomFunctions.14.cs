@@ -1,5 +1,4 @@
 using System.Linq;
-using EHModuleBridge.Function;
 
 namespace EllaLor
 {

@@ -16,7 +16,7 @@ namespace EllaLor
             id371.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("vectorMask"));
             // The mask reference comes first, then the layer holding it; the reference is built
             // from the inner element outward.
-            id371.PutReference((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
+            id371.PutEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
             id370.PutReference((int)App.StringIDToTypeID("null"), id371);
 
             try

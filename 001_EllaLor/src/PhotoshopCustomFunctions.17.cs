@@ -1,4 +1,3 @@
-using PSMenuScripting;
 using System.Windows;
 using System.Windows.Controls; //for Button, TextBox etc
 using System.Windows.Media; //for global text color

@@ -3,13 +3,8 @@ using System.Runtime.InteropServices;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        static dynamic App
-        {
-            get { return EvvezoPSWrapper.App; }
-        }
-
         /// <summary>
         /// Duplicates the current layer via a scripted action; any COM error from the editor is
         /// swallowed, so the caller cannot tell success from failure and just gets whatever layer

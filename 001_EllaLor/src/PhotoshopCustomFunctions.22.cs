@@ -1,12 +1,10 @@
 using System.Runtime.InteropServices;
-using EvvezoPSWrapper;
 
 
 namespace EllaLor
 {
     public partial class PhotoshopCustomFunctions
     {
-        static dynamic App { get { return EvvezoImportHandler.ps___app(); } }
         public static bool UngroupLayers()
         {
             dynamic ungroupDescriptor = EvvezoPSWrapper.GetActionDescriptor();

@@ -2,11 +2,6 @@ namespace EllaLor
 {
 	public partial class PhotoshopCustomFunctions
 	{
-        static dynamic App
-        {
-            get { return EvvezoPSWrapper.Application; }
-        }
-
 		//THIS MUST BE CALLED FIRST BEFORE ASKING FOR FOCUS
 		public static bool SetZoom(double zoom)
 		{

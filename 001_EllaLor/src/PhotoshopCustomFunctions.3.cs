@@ -3,17 +3,8 @@ using System.Runtime.InteropServices;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-		//https://forums.adobe.com/thread/1612640
-		private static dynamic App
-		{
-			get
-			{
-				return EvvezoPSWrapper.ApplicationObject;
-			}
-		}
-
 		/// <summary>
 		/// Will fail if there is nothing to delete.
 		/// </summary>

@@ -4,14 +4,6 @@ namespace EllaLor
 {
     public partial class PhotoshopCustomFunctions
     {
-        // We use this a lot
-        private static dynamic App
-        {
-            // Resolved through the wrapper on every access, so each use of App makes a fresh
-            // Invoke call.
-            get { return EvvezoPSWrapper.Invoke("App"); }
-        }
-
         // Selects the tool with the given string ID in Photoshop
         public static bool SelectTool(string name)
         {

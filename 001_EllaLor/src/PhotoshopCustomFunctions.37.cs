@@ -11,15 +11,15 @@ namespace EllaLor
         /// </summary>
         public static bool SetOpacityOfLayer(double opacity, string layer)
         {
-            var playObjRefLayer = QuixelPSWrapper.GetActionDescriptor();
-            var idOrdn = QuixelPSWrapper.GetActionReference();
+            var playObjRefLayer = EvvezoPSWrapper.GetActionDescriptor();
+            var idOrdn = EvvezoPSWrapper.GetActionReference();
 
             // The layer is targeted by name, so the reference resolves to whichever layer
             // Photoshop finds under that name.
             idOrdn.PutName((int)App.StringIDToTypeID("layer"), layer);
             playObjRefLayer.PutReference((int)App.StringIDToTypeID("null"), idOrdn);
 
-            var playObjTemplatei = QuixelPSWrapper.GetActionDescriptor();
+            var playObjTemplatei = EvvezoPSWrapper.GetActionDescriptor();
             var idOpct = (int)App.StringIDToTypeID("opacity");
             var idPrc = (int)App.StringIDToTypeID("percentUnit");
             // Opacity is sent in percent units, so 50 means half opaque.

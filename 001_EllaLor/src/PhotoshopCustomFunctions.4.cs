@@ -11,7 +11,7 @@ namespace EllaLor
             // filling the canvas.
             try
             {
-                Array boundsPreview = App.ActiveLayer.Bounds as System.Array;
+                Array boundsPreview = App.ActiveDocument.ActiveLayer.Bounds as System.Array;
                 var docWidth = (double)App.ActiveDocument.Width;
                 var docHeight = (double)App.ActiveDocument.Height;
                 // Bounds are compared as strings, so each must format exactly like the document
@@ -87,7 +87,7 @@ namespace EllaLor
             bool[] isBoundsType = new bool[4];
             try
             {
-                Array bound = App.ActiveLayer.Bounds as System.Array;
+                Array bound = App.ActiveDocument.ActiveLayer.Bounds as System.Array;
                 double docWidth = App.ActiveDocument.Width;
                 double docHeight = App.ActiveDocument.Height;
                 var l = (double)bound.GetValue(0);

@@ -1,24 +1,10 @@
-using EHBridge;
 
 namespace EllaLor
 {
-	using EHBridge;
 	
 	
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
-		/// <summary>
-		/// Fetched again on every access.
-		/// </summary>
-		static dynamic App
-		{
-			get
-			{
-				dynamic app = EvvezoPSWrapper.GetPSApp();
-				return app;
-			}
-		}
-
 		public static object DuplicateToNewDocument(string _document,string _name,bool _merged)
 		{
 			try

@@ -10,13 +10,8 @@ namespace EllaLor
     /// Builds editor actions from string IDs converted to type IDs at call time through the
     /// wrapper's application object.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        static dynamic App
-        {
-            get { return EvvezoPSWrapper.Application; }
-        }
-
         public static bool DuplicateLayerToNewDocument(string _layerName, string _documentName)
         {
             try

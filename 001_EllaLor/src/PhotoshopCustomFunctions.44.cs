@@ -1,4 +1,3 @@
-using ehmodulebridge_cs;
 using System.Windows;
 using System.Windows.Controls;
 

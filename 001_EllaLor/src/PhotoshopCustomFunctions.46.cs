@@ -1,4 +1,3 @@
-using EHModuleBridge;
 using System.Runtime.InteropServices;
 
 

@@ -1,11 +1,7 @@
 namespace EllaLor
 {
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
-		static dynamic App
-		{
-			get;
-		}
 		/// <summary>
 		/// Renames the layer found by its current name; returns false only for a COMException, so
 		/// any other exception reaches the caller.

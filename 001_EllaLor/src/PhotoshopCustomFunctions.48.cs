@@ -1,17 +1,11 @@
 using System.Linq;
 using System.Runtime.InteropServices;
 using Photoshop;
-using adobe.nav.ehlib;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-
-        private static dynamic App
-        {
-            get { return EvvezoPSWrapper.App; }
-        }
 
         /// <summary>
 		/// Creates a mask from the current selection that is inverted, and attaches it to

@@ -1,17 +1,10 @@
+using Photoshop;
 using System.Runtime.InteropServices;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        private static dynamic App
-        { 
-            get
-            {
-                    return EvvezoPSWrapper.App;
-            }
-        }
-
         /// <summary>
         /// SelectLayerMask
         /// Used to select the source / target layer mask

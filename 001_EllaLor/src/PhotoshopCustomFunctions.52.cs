@@ -1,6 +1,4 @@
 using System.Dynamic;
-using PSUseful;
-using EHModuleBridge;
 using System.Windows;
 using System.Linq.Expressions;
 

@@ -1,15 +1,12 @@
 using System.Windows;
 using System.Windows.Interop;
-using EvvezoSuite;
 
 
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {   
-        static private dynamic App { get { return EvvezoPSWrapper.instance.GetPhotoshopApplication(); } }
-        
         public static int GetLayerSetLayerCount()
         {   
             dynamic e = EvvezoPSWrapper.GetActionReference();

@@ -4,19 +4,8 @@ using System.Drawing.Imaging;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-
-        // Get the Application so we know which version of Photoshop were targeting
-        static dynamic App
-        {
-            get
-            {
-                // Every call reads this property again, so each action runs against whatever
-                // application object the wrapper holds at that moment.
-                return EvvezoPSWrapper.PSApp;
-            }
-        }
 
         public static int GetItemIndexOfActiveLayer()
         {

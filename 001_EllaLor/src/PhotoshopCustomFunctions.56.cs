@@ -2,7 +2,6 @@ using System;
 using ehmodulebridge;
 using System.Windows;
 using System.Windows.Forms;
-using CPProgress;
 using MySql.Data.MySqlClient;
 using System.Xml.Serialization;
 using Microsoft.Win32;

@@ -14,7 +14,7 @@ namespace EllaLor
             // carries just that key.
             r.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("LyrI"));
             // The layer is addressed by its position, not by its ID.
-            r.putIdentifier((int)App.CharIDToTypeID("Lyr "), _index);
+            r.putIndex((int)App.CharIDToTypeID("Lyr "), _index);
             dynamic d = App.ExecuteActionGet(r);
             return d.GetInteger((int)App.CharIDToTypeID("LyrI"));
         }

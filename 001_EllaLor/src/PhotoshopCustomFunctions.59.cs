@@ -1,5 +1,4 @@
 using System.Text;
-using EHModuleBridge;
 using Microsoft.CSharp.RuntimeBinder;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
 

@@ -1,5 +1,4 @@
 using System.Windows;
-using EvvezoPS;
 using System.Net.NetworkInformation;
 using System.Security.Policy;
 namespace EllaLor

@@ -35,11 +35,9 @@ namespace EllaLor
             int StartIndex = PhotoshopCustomFunctions.DocumentHasBackground() ? 0 : 1;
             int LayerSection = (int)App.StringIDToTypeID("layerSection");
 
-            // Only indices from StartIndex up to LayerCount - 1 are checked. With no background
-            // layer the scan starts at 1, so it begins from the first index that can address a
-            // layer. When the active layer has no child layers, LayerCount is 0 and an empty list
-            // is returned.
-            for (int i = StartIndex; i < LayerCount; i++)
+            // Index 0 is the background when there is one; the count leaves the background out, so
+            // the top layer has index LayerCount either way.
+            for (int i = StartIndex; i <= LayerCount; i++)
             {
                 string LayerType = PhotoshopCustomFunctions.GetLayerType(i, LayerSection);
                 if (LayerType == "layerSectionStart")

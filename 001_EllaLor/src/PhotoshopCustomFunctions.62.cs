@@ -13,13 +13,12 @@ namespace EllaLor
             int count = _searchEntireDocument == false ? App.ActiveDocument.ActiveLayer.Layers.Count : GetDocumentLayerCount();
             List<String> returnLayerNames = new List<String>();
 
-            // Scanning starts at index 0 only when the document has a background layer, otherwise
-            // at 1. The upper bound stays count, so the index base changes while the limit does
-            // not.
+            // Index 0 is the background when there is one; the count leaves the background out, so
+            // the top layer has index count either way.
             int i = ( DocumentHasBackground() == true ) ? 0 : 1;
             // The type ID is looked up once, outside the loop, and reused for every item.
             int layerSection = (int)App.StringIDToTypeID("layerSection");
-            for (; i < count; i++)
+            for (; i <= count; i++)
             {
                 String s = GetLayerType(i, layerSection);
                 // Group starts are always listed. Plain layers are listed only when _includeLayers
@@ -159,7 +158,7 @@ namespace EllaLor
 			// Versions whose string starts with "9" get the raw script without the history wrapper
 			// or the document-count guard; the script's own main() still returns when no document
 			// is open.
-			App.DoJavaScript(QuixelPSWrapper.Version.ToString().StartsWith("9") ? jsCode : scriptToDo, null, null);
+			App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : scriptToDo, null, null);
 		}
 
         public static void OverlayNormal()
@@ -207,7 +206,7 @@ namespace EllaLor
             // keep single quotes and avoid line comments.
             String scriptToDo = "if(documents.length != 0) " + "activeDocument.suspendHistory(\"Overlay Normal\",\"" + System.Text.RegularExpressions.Regex.Replace(jsCode, "[\n\r\t]", " ") + "\");";
 
-			App.DoJavaScript(QuixelPSWrapper.Version.ToString().StartsWith("9") ? jsCode : scriptToDo, null, null);
+			App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : scriptToDo, null, null);
 		}
     }
 }

@@ -1,5 +1,3 @@
-using QUIXELWRAPPERLib;
-using PS;
 
 namespace EllaLor
 {
@@ -8,8 +6,8 @@ namespace EllaLor
 
         public static bool SelectAllLayers()
         {
-            dynamic desc14 = QuixelPSWrapper.GetActionDescriptor();
-            dynamic ref15 = QuixelPSWrapper.GetActionReference();
+            dynamic desc14 = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic ref15 = EvvezoPSWrapper.GetActionReference();
 
             // The reference targets the current layer; the editor's own selectAllLayers action
             // expands that to every layer.

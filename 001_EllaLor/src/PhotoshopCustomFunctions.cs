@@ -2,25 +2,9 @@ using System;
 
 namespace EllaLor
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         private static dynamic m_App;
-
-        private static dynamic App
-        {
-            get
-            {
-                // Lazily starts or attaches to the editor once and reuses the same instance for
-                // every later call.
-                if (m_App == null)
-                {
-                    Type Obj;
-                    Obj = Type.GetTypeFromProgID("Photoshop.Application.80");
-                    m_App = Activator.CreateInstance(Obj);
-                }
-                return m_App;
-            }
-        }
 
         /// <summary>
         /// Returns the current Screen Resolution relative to 72 ppi

@@ -24,7 +24,7 @@ namespace nDo
                 // Becomes the text "true" or "false" and is pasted into the script as a bare
                 // JavaScript boolean, so it must stay lowercase. It is true only when the wrapper
                 // version reads exactly "60".
-                string SKIP_ICON = EllaLor.QuixelPSWrapper.Version.ToString().Equals("60").ToString().ToLower();
+                string SKIP_ICON = EllaLor.EvvezoPSWrapper.Version.ToString().Equals("60").ToString().ToLower();
 
             // The copy is renamed by index from the original group, so both must hold the same
             // layers in the same order. String replace changes only the first match of the old
@@ -173,7 +173,7 @@ namespace nDo
 
                 // Versions starting with "9" run the script as is, without suspendHistory, so each
                 // step there is its own undo entry.
-                App.DoJavaScript((EllaLor.QuixelPSWrapper.Version.ToString().StartsWith("9") ? script : scriptMain), null, null);
+                App.DoJavaScript((EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? script : scriptMain), null, null);
 
                 // Runs after the script so the panel picks up the new layers.
                 ReloadUI();

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
-using nDoDAL;
 
 namespace nDo
 {
@@ -44,7 +43,7 @@ namespace nDo
                 // The scaler is shown again only after the copy's group is closed.
                 nDo.Normal.CNormalScaler.Show();
 
-                no = new nDoDAL.NormalObject(true);
+                no = new NormalObject(true);
                 ReloadUI();
 
             }

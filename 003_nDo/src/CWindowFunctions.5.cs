@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 
-using ManagedHelperDll;
 using System.Diagnostics;
 using nDo.Properties;
-using nDoBridge_CS;
 using EllaLor;
 
 namespace nDo
@@ -195,7 +193,7 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
             bool sculptMode = Settings.Default.CreateInSculptMode;
             Settings.Default.AutoCreateNormal = true;
             Settings.Default.CreateInSculptMode = true;
-            NormalObject NO = new NormalObject(ERootType.Sculpt);
+            NormalObject NO = new NormalObject(ERootType.Brush);
             // Requires the active layer to have an entry at index 1 in its Layers collection.
             App.ActiveDocument.ActiveLayer = App.ActiveDocument.ActiveLayer.Layers[1];
             Settings.Default.AutoCreateNormal = autoNormal;

@@ -18,7 +18,7 @@ namespace nDo
             // A layer reporting IsNormal is always saved through the single-layer branch, whatever
             // its RootType is.
             ERootType objType = _layer.RootType;
-            if ( _layer.IsNormal ) objType = ERootType.EInfinitePlaneLayer;
+            if ( _layer.IsNormal ) objType = ERootType.Normal;
 
             NormalObject currentNormal = new NormalObject( objType );
 
@@ -28,7 +28,7 @@ namespace nDo
             switch ( objType )
             {
                 // Save Normal group preset
-                case ERootType.ELayerSet:
+                case ERootType.NormalContainer:
                     {
                         // The save dialog can change the process working directory, so it is
                         // captured here and restored straight after the dialog closes.
@@ -125,7 +125,7 @@ namespace nDo
                     break;
 
                 // Save Normal (single) preset
-                case ERootType.EInfinitePlaneLayer:
+                case ERootType.Normal:
                     {
                         // The working directory is restored here for the same reason as in the
                         // group branch.

@@ -35,7 +35,7 @@ namespace nDo
                         try
                         {
                             Layer layer = null;
-                            if (returnRootType == EllaLor.ERootType.eIMAGE)
+                            if (returnRootType == EllaLor.ERootType.ArtLayer)
                             {
                                 layer = new Layer(true);
                                 EllaLor.ERootType abstractRootType = layer.RootType;
@@ -45,22 +45,22 @@ namespace nDo
                                 // its name, whatever set type it has.
                                 if (layer.Name == "DISPLACEMENT")
                                 {
-                                    returnRootType = EllaLor.ERootType.eHEIGHT_MAP_LAYER;
+                                    returnRootType = EllaLor.ERootType.Heightmap;
                                     // The window is bound to a new height-map-set Layer rather
                                     // than to the active layer.
-                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eHEIGHT_MAP_LAYER_SET, "Displacement");
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.HeightmapMainGroup, "Displacement");
                                 }
                                 else if (layer.Name == "DIFFUSE")
                                 {
                                     returnRootType = EllaLor.ERootType.eDIFFUSE_MAP_LAYER;
-                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET, "Diffuse");
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.DiffuseMainGroup, "Diffuse");
                                 }
                                 else if (layer.Name == "SPECULAR")
                                 {
                                     returnRootType = EllaLor.ERootType.eSPECULAR_MAP_LAYER;
-                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET, "Specular");
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.DiffuseMainGroup, "Specular");
                                 }
-                                else if (abstractRootType == EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET || abstractRootType == EllaLor.ERootType.eSPECULAR_MAP_LAYER_SET)
+                                else if (abstractRootType == EllaLor.ERootType.DiffuseMainGroup || abstractRootType == EllaLor.ERootType.SpecularMainGroup)
                                 {
                                     returnRootType = abstractRootType;
                                 }
@@ -70,13 +70,13 @@ namespace nDo
                                     // even when IsNormal is true.
                                     if (NT.IsContainedWithinNormalGroup() == false)
                                     {
-                                        returnRootType = EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER;
+                                        returnRootType = EllaLor.ERootType.Uncontained;
                                     }
                                     else
                                     {
                                         if (layer.IsNormal)
                                         {
-                                            returnRootType = EllaLor.ERootType.eNORMAL_LAYER;
+                                            returnRootType = EllaLor.ERootType.Normal;
                                         }
                                         else
                                         {
@@ -92,7 +92,7 @@ namespace nDo
                                 // overrides the document root type.
                                 if (NT.IsContainedWithinNormalGroup() == false)
                                 {
-                                    returnRootType = EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER;
+                                    returnRootType = EllaLor.ERootType.Uncontained;
                                 }
                             }
 
@@ -105,30 +105,30 @@ namespace nDo
                             // hidden and the previewer view unchanged.
                             switch (returnRootType)
                             {
-                                case EllaLor.ERootType.eHEIGHT_MAP_LAYER_SET:
-                                case EllaLor.ERootType.eHEIGHT_MAP_LAYER:
+                                case EllaLor.ERootType.HeightmapMainGroup:
+                                case EllaLor.ERootType.Heightmap:
                                     Properties.Settings.Default.DisplacementViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_HEIGHT;
                                     break;
                                 case EllaLor.ERootType.eDIFFUSE_MAP_LAYER:
                                     Properties.Settings.Default.DiffuseViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eDiffuseTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_DIFFUSE;
                                     break;
                                 case EllaLor.ERootType.eSPECULAR_MAP_LAYER:
                                     Properties.Settings.Default.DiffuseViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eSpecularTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_SPECULAR;
                                     break;
-                                case EllaLor.ERootType.eNORMAL_LAYER_SET:
+                                case EllaLor.ERootType.NormalMainGroup:
                                 case EllaLor.ERootType.eHIGH_LAYER_SET:
                                 case EllaLor.ERootType.eMID_LAYER_SET:
                                 case EllaLor.ERootType.eLOW_LAYER_SET:
                                 case EllaLor.ERootType.eHIGH_DETAIL_LAYER_SET:
                                 case EllaLor.ERootType.eMID_DETAIL_LAYER_SET:
                                 case EllaLor.ERootType.eLOW_DETAIL_LAYER_SET:
-                                case EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET:
-                                case EllaLor.ERootType.eNORMAL_LAYER:
-                                case EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET:
-                                case EllaLor.ERootType.ePARALLEL_NORMAL_LAYER_SET:
+                                case EllaLor.ERootType.Photograph:
+                                case EllaLor.ERootType.Normal:
+                                case EllaLor.ERootType.EdgeBrush:
+                                case EllaLor.ERootType.EdgeSelection:
                                     NormalObject normalObject = new NormalObject(returnRootType);
                                     // A null LayerSet sends the user to manual normal creation
                                     // instead of the normal editor.
@@ -137,12 +137,12 @@ namespace nDo
                                         NormalView NormalView = window.FindName("NormalView") as NormalView;
                                         NormalView.DataContext = normalObject;
                                         Properties.Settings.Default.NormalViewVisibility = true;
-                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     }
                                     else
                                     {
                                         Properties.Settings.Default.ManualNormalCreationViewVisibility = true;
-                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     }
 
                                     // This reads back the flag set just above. It is false only
@@ -150,53 +150,53 @@ namespace nDo
                                     // appear only together with the manual creation view.
                                     if (Properties.Settings.Default.NormalViewVisibility == false)
                                     {
-                                        if (returnRootType == EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET)
+                                        if (returnRootType == EllaLor.ERootType.Photograph)
                                         {
                                             Properties.Settings.Default.PhotographOptionsViewVisibility = true;
                                         }
-                                        else if (returnRootType == EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET ||
-                                                returnRootType == EllaLor.ERootType.ePARALLEL_NORMAL_LAYER_SET)
+                                        else if (returnRootType == EllaLor.ERootType.EdgeBrush ||
+                                                returnRootType == EllaLor.ERootType.EdgeSelection)
                                         {
                                             Properties.Settings.Default.NoBevelOptionsViewVisibility = true;
                                         }
                                     }
                                     break;
-                                case EllaLor.ERootType.eDIFFUSE_MAP_LAYER_SET:
+                                case EllaLor.ERootType.DiffuseMainGroup:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
                                     break;
                                 case EllaLor.ERootType.eMATTE_LAYER_SET:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     break;
                                 case EllaLor.ERootType.eCLAY_LAYER_SET:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
                                     break;
                                 case EllaLor.ERootType.eROUGH_LAYER_SET:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     break;
                                 case EllaLor.ERootType.eMETAL_LAYER_SET:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
                                     break;
                                 // Only the previewer changes here. No view flag is set, so every
                                 // tool view stays hidden after HideAllViews.
                                 case EllaLor.ERootType.ePIGMENT_COLOR_SWATCH_LAYER_SET:
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
                                     break;
-                                case EllaLor.ERootType.eUNCONTAINED_NORMAL_LAYER:
+                                case EllaLor.ERootType.Uncontained:
                                     Properties.Settings.Default.UncontainedViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
                                     // Photograph options appear for photograph sets, and no-bevel
                                     // options only for perpendicular sets. In the non-image branch
                                     // rootType is still the document root type.
-                                    if (rootType == EllaLor.ERootType.ePHOTOGRAPH_NORMAL_LAYER_SET)
+                                    if (rootType == EllaLor.ERootType.Photograph)
                                     {
                                         Properties.Settings.Default.PhotographOptionsViewVisibility = true;
                                     }
-                                    else if (rootType == EllaLor.ERootType.ePERPENDICULAR_NORMAL_LAYER_SET)
+                                    else if (rootType == EllaLor.ERootType.EdgeBrush)
                                     {
                                         Properties.Settings.Default.NoBevelOptionsViewVisibility = true;
                                     }
@@ -206,23 +206,23 @@ namespace nDo
                                     // built for eNORMAL_LAYER. Unlike the group case, LayerSet is
                                     // not checked for null here.
                                     NormalView highNormalView = window.FindName("NormalView") as NormalView;
-                                    highNormalView.DataContext = new NormalObject(EllaLor.ERootType.eNORMAL_LAYER);
+                                    highNormalView.DataContext = new NormalObject(EllaLor.ERootType.Normal);
                                     Properties.Settings.Default.NormalViewVisibility = true;
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eNormalTexture;
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     break;
-                                case EllaLor.ERootType.eOCCLUSION_LAYER_SET:
+                                case EllaLor.ERootType.AmbientOcclusion:
                                     {
                                         AmbientOcclusionView AMOView = window.FindName("AmbientOcclusionView") as AmbientOcclusionView;
                                         AMOView.DataContext = new AmbientOcclusion.AmbientOcclusionObject(App.ActiveDocument.ActiveLayer);
                                         Properties.Settings.Default.AmbientOcclusionViewVisibility = true;
-                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eOcclusionMap;
+                                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
                                     }
                                     break;
                                 // A specular set or a plain image shows no tool view, only the
                                 // image in the previewer.
-                                case EllaLor.ERootType.eSPECULAR_MAP_LAYER_SET:
-                                case EllaLor.ERootType.eIMAGE:
-                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eImage;
+                                case EllaLor.ERootType.SpecularMainGroup:
+                                case EllaLor.ERootType.ArtLayer:
+                                    Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
                                     break;
                             }
                         }
@@ -233,7 +233,7 @@ namespace nDo
                         HideAllViews();
 
                         Properties.Settings.Default.CreateDocumentViewVisibility = true;
-                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eCreateDocument;
+                        Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NONE;
                     }
                 }
                 catch (COMException ex) { }

@@ -229,13 +229,13 @@ namespace nDo
             };
             switch (l.RootType)
             {
-                case ERootType.CLOSED:
+                case ERootType.PathClosed:
                 case ERootType.CLOSED_BYPASS:
                 case ERootType.CLOSED_INHERIT:
-                case ERootType.CLOSED_SOLID:
+                case ERootType.Shape:
                 case ERootType.CLOSED_SOLID_BYPASS:
                 case ERootType.CLOSED_SOLID_INHERIT:
-                case ERootType.OPEN:
+                case ERootType.PathOpen:
                 case ERootType.OPEN_BYPASS:
                 case ERootType.OPEN_INHERIT:
                     var normalObject = new NormalObject(Document.ActiveLayer);
@@ -246,17 +246,17 @@ namespace nDo
                     mI.Margin = new Thickness(0, 8, 8, 0);
                     s_i.Items.Add(mI);
                     break;
-                case ERootType.AMBIENT_OCCLUSION_SET:
+                case ERootType.AmbientOcclusion:
                     var nObj = new AmbientOcclusionObject(Document.ActiveLayer);
                     var plip = new AmbientOcclusionView(nObj);
                     mI.Header = plip;
                     s_i.Items.Add(mI);
                     break;
-                case ERootType.COLOR_SET:
+                case ERootType.NormalContainer:
                 case ERootType.COLOR_SET_BYPASS:
-                case ERootType.SELECT_SET:
+                case ERootType.Group:
                 case ERootType.SELECT_SET_BYPASS:
-                case ERootType.MODE_SET:
+                case ERootType.AmbientOcclusionContainer:
                     var lS = new LayerSetView();
                     lS.LayoutRoot.ItemsSource = new ObservableLayerSet();
                     var window = Window.GetWindow(s);

@@ -11,8 +11,8 @@ namespace nDo
         public Layer(Boolean _setDataContext)
         {
             //Get the current active layer
-            dynamic doc = EllaLor.QuixelPSWrapper.App;
-            dynamic reference = EllaLor.QuixelPSWrapper.GetActionReference();
+            dynamic doc = EllaLor.EvvezoPSWrapper.App;
+            dynamic reference = EllaLor.EvvezoPSWrapper.GetActionReference();
             // The ordinal target points at whichever layer is active, not one by name or index.
             reference.putEnumerated((int)doc.StringIDToTypeID("layer"), (int)doc.StringIDToTypeID("ordinal"), (int)doc.StringIDToTypeID("targetEnum"));
             m_LayerReference = reference;

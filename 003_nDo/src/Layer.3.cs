@@ -35,7 +35,7 @@ namespace nDo {
 					// A nested group start means this group holds groups. Scanning goes on to the
 					// first end marker after it.
 					if (subType == "layerSectionStart") {
-						this.m_RootType = ERootType.Multiuse;
+						this.m_RootType = ERootType.Group;
 						while (true) {
 							lTypeID--;
 							nextReference = EvvezoPSWrapper.GetActionReference();
@@ -49,8 +49,8 @@ namespace nDo {
 								// stackTypes[i-2] is the layer just before it. For [content, end],
 								// i is 2 and index 0 is read.
 								string name = stackTypes[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
-								if (name.Contains("rootType=[")) { this.m_RootType = ERootType.Normal; }
-								else if (name.StartsWith("ao0")) { this.m_RootType = ERootType.AO0Group; }
+								if (name.Contains("rootType=[")) { this.m_RootType = ERootType.NormalContainer; }
+								else if (name.StartsWith("ao0")) { this.m_RootType = ERootType.AmbientOcclusionContainer; }
 								break;
 							}
 						}
@@ -72,16 +72,16 @@ namespace nDo {
 								this.m_bIsNormal = true;
 							}
 							else if(this.m_LastLayerName.StartsWith("ao0")) {
-								this.m_RootType = ERootType.AO0;
+								this.m_RootType = ERootType.AmbientOcclusion;
 								this.m_RootTypeImagePath = rootTypesPath + this.m_RootType.ToString() + fileExtension;
 							}
 							else {
-								this.m_RootType = contentsCount > 0 ? ERootType.Multiuse : ERootType.Emptyuse;
+								this.m_RootType = contentsCount > 0 ? ERootType.Group : ERootType.EmptyGroup;
 								this.m_RootTypeImagePath = rootTypesPath + this.m_RootType.ToString() + fileExtension;
 							}
 						}
 						catch (Exception) {
-							this.m_RootType = ERootType.Emptyuse;
+							this.m_RootType = ERootType.EmptyGroup;
 							this.m_RootTypeImagePath = rootTypesPath + this.m_RootType.ToString() + fileExtension;
 						}
 						this.m_Length = contentsCount;
@@ -90,10 +90,10 @@ namespace nDo {
 				}
 				return;
 			}
-			this.m_RootType = ERootType.Layer;
+			this.m_RootType = ERootType.ArtLayer;
 			// The first key found wins, so order matters.
 			object[][] roots = {
-							   new object[]{ "adjustment", ERootType.Adjustment},
+							   new object[]{ "adjustment", ERootType.Unsupported},
 							   new object[]{ "textKey", ERootType.Text},
 							   };
 			for (int i = 0; i < roots.Length; i++) {
@@ -103,21 +103,21 @@ namespace nDo {
 				}
 			}
 
-			if (this.m_RootType == ERootType.Layer) {
+			if (this.m_RootType == ERootType.ArtLayer) {
 				var boundsID = PhotoshopCustomFunctions.GetBoundsStringID(psApp.ActiveDocument.ActiveLayer.Bounds as Array);
 				// Any other bounds value leaves the type as Layer.
 				switch(boundsID) {
 					case "exceeds":
 					case "matches":
-						this.m_RootType = ERootType.ExceedsDoc; break;
+						this.m_RootType = ERootType.EdgeBrush; break;
 					case "exceedsAll":
 					case "matchesAll":
-						this.m_RootType = ERootType.TransparentUse; break;
+						this.m_RootType = ERootType.Photograph; break;
 					case "within": 
-						this.m_RootType = ERootType.Position; break;
+						this.m_RootType = ERootType.Brush; break;
 				}
 			}
-			else if (this.m_RootType == ERootType.Adjustment) {
+			else if (this.m_RootType == ERootType.Unsupported) {
 				if ((int)psApp.ActiveDocument.ActiveLayer.Kind == 3) {
 					bool hasVectorMask;
 					// Only the document's last path is checked. A failed lookup counts as no
@@ -137,7 +137,7 @@ namespace nDo {
 						this.m_RootType = ERootType.Shape;
 					}
 					else {
-						this.m_RootType = ERootType.SolidFill;
+						this.m_RootType = ERootType.Solid;
 					}
 				}
 			}

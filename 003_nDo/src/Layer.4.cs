@@ -24,24 +24,24 @@ namespace nDo
                 {
                     // Any rootType marker on the set's last layer maps to this fixed type,
                     // whatever its value.
-                    m_RootType = EllaLor.ERootType.eRT_Detail_Color_16bit;
+                    m_RootType = EllaLor.ERootType.NormalContainer;
                     // The path is prefix, enum member name (e.g. "eRT_NA"), then extension.
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;          
                 }
                 else if (m_LastLayerOfLastLayerSetName.StartsWith("ao0"))
                 {
-                    m_RootType = EllaLor.ERootType.eRT_MoldMeshAO;
+                    m_RootType = EllaLor.ERootType.AmbientOcclusionContainer;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
                 else if (m_Length > 0)
                 {
                     // Zero or negative length falls through to eRT_NA_Ignore.
-                    m_RootType = EllaLor.ERootType.eRT_NA;
+                    m_RootType = EllaLor.ERootType.Group;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
                 else
                 {
-                    m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                    m_RootType = EllaLor.ERootType.EmptyGroup;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
             }
@@ -57,17 +57,17 @@ namespace nDo
                 }
                 else if (m_LastLayerName.StartsWith("ao0"))
                 {
-                    m_RootType = EllaLor.ERootType.eRT_Mold_AO;
+                    m_RootType = EllaLor.ERootType.AmbientOcclusion;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
                 else if (m_Length > 0)
                 {
-                    m_RootType = EllaLor.ERootType.eRT_NA;
+                    m_RootType = EllaLor.ERootType.Group;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
                 else
                 {
-                    m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                    m_RootType = EllaLor.ERootType.EmptyGroup;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }
             }
@@ -75,14 +75,14 @@ namespace nDo
             {
 
                 // Kept when the descriptor has neither key.
-                m_RootType = EllaLor.ERootType.eRT_Folder_NoBlend;
+                m_RootType = EllaLor.ERootType.ArtLayer;
                 
                 // Row order sets priority. When both keys exist, adjustment wins because the loop
                 // stops at the first match.
                 object[][] tmpArray = new object[][]
                 {
-                    new object[] { "adjustment", EllaLor.ERootType.eRT_Adjustment },
-                    new object[] { "textKey", EllaLor.ERootType.eRT_Text }
+                    new object[] { "adjustment", EllaLor.ERootType.Unsupported },
+                    new object[] { "textKey", EllaLor.ERootType.Text }
                 };
                 for(int i = 0; i < tmpArray.Length; i++)
                 {
@@ -98,12 +98,12 @@ namespace nDo
             }
             else if (m_Length > 0)
             {
-                m_RootType = EllaLor.ERootType.eRT_NA;
+                m_RootType = EllaLor.ERootType.Group;
                 m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
             }
             else
             {
-                m_RootType = EllaLor.ERootType.eRT_NA_Ignore;
+                m_RootType = EllaLor.ERootType.EmptyGroup;
                 m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
             }
         }

@@ -22,7 +22,7 @@ namespace nDo
             
         bool m_bIsAmbientOcclusion;
             
-        object m_LayerDescriptor;
+        dynamic m_LayerDescriptor;
         
         object m_LayerReference;
             

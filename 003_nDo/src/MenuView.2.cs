@@ -7,10 +7,8 @@ namespace nDo
     using System.Windows.Controls;
     using System.Windows.Markup;
     using CnDoSettings = nDo.Data.CnDoSettings;
-    using EEvent = nDo.Data.EEvent;
     using EllaLor;
     using EPreviewerViewTypes = nDo.Data.EPreviewerViewTypes;
-    using NormalObject = nDo.Normal.NormalObject;
     using nDo;
     using nDo.Data;
     using nDo.Normal;
@@ -55,7 +53,7 @@ namespace nDo
                     // The true value is needed only while the object is built, and the user's
                     // setting is restored right after.
                     Settings.Default.AutoCreateNormal = true;
-                    NormalObject no = new NormalObject(EllaLor.ERootType.ChannelMap);
+                    NormalObject no = new NormalObject(EllaLor.ERootType.Heightmap);
                     Settings.Default.AutoCreateNormal = createNormalValue;
                     no.Size = 16;
                     no.Curve = "Half Round";
@@ -78,7 +76,7 @@ namespace nDo
 
             }
 
-            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
             nDo.Data.PreviewerWindow.EnsurePreviewerContext();
 
 
@@ -92,12 +90,12 @@ namespace nDo
 
             // The starting document is shown as albedo, then the new document becomes active
             // again, and the view goes back to height.
-            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Albedo;
+            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_COLOR;
             nDo.Data.PreviewerWindow.PropageateToPrevewier();
 
             EllaLor.EvvezoPSWrapper.App.ActiveDocument = newDocument;
 
-            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+            nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
         }
 
         private void ApplyPresetToClipBoard(object sender, RoutedEventArgs e)
@@ -143,16 +141,15 @@ namespace nDo
                         CWindowFunctions.SetNormalChannels(false);
                     }
 
-                    nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+                    nDo.Data.PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
                     nDo.Data.PreviewerWindow.EnsurePreviewerContext();
                 }
 
                 Convert();
                 CWindowFunctions.ReloadUI();
-                TogglePopup(ConvertPopup, true);
             }
 
-
+            TogglePopup(ConvertPopup, true);
         }
 
         private bool PasteClipBoardToNewDocument(string documentName)

@@ -272,7 +272,7 @@ namespace nDo
 
                             // The previewer is set to the normal view before converting a
                             // normal-map source.
-                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Normal;
+                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_NORMAL;
                             PreviewerWindow.EnsurePreviewerContext();
                         }
 
@@ -281,8 +281,9 @@ namespace nDo
                 }
 
                 CWindowFunctions.ReloadUI();
-                TogglePopup(ConvertPopup, true);
             }
+
+            TogglePopup(ConvertPopup, true);
         }
 
         private void ApplyPresetToActiveDoc(object sender, RoutedEventArgs e)
@@ -309,7 +310,7 @@ namespace nDo
             if (ConvertFromNormalButton.IsChecked.Value)
             {
                 sourceType = "Normal";
-                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Normal;
+                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_NORMAL;
                 PreviewerWindow.EnsurePreviewerContext();
             }
             else if (ConvertFromCavityButton.IsChecked.Value)
@@ -388,7 +389,7 @@ namespace nDo
                             //**SOURCE IS BY TYPE "NORMAL"
                             //PREVIEWER VIEW WILL BE SET LATER
                             if(sourceType != "Normal")
-                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Normal;
+                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_NORMAL;
 
                             Properties.Settings.Default.ShowBWDialog = showLinearMessage;
                             PreviewerWindow.PropageateToPrevewier();
@@ -430,7 +431,7 @@ namespace nDo
 								new AmbientOcclusion.AmbientOcclusionObject( true );
                             }
 
-                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Ao;
+                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
                             PreviewerWindow.PropageateToPrevewier();
                             break;
                         }
@@ -459,7 +460,7 @@ namespace nDo
 
                             if (sourceType != "Height")
                             {
-                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
                                 // After a new height map is made from cavity or normal, the
                                 // displacement slider is reset to 0.
                                 DisplacementView _localDisplacementView = (DisplacementView)CWindowFunctions.mainWindow.FindName("DisplacementView");
@@ -475,7 +476,7 @@ namespace nDo
                             {
                                 CNormalCommon.SetDefaultContourFile();
                                 new Height.HeightObject(); // HHS IS A FIXED VERSION OF FUNCTIONS FOUND IN HEIGHT STRING
-                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
                             }
 
                             PreviewerWindow.PropageateToPrevewier();
@@ -515,7 +516,7 @@ namespace nDo
 							// also requested and intermediate maps are kept.
 							if ( sourceType != "Height" && selectedItems.Contains( "ConvertToHAR" ) && Properties.Settings.Default.KeepIntermediateMaps )
 							{
-                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
                                 PreviewerWindow.PropageateToPrevewier();
                             }
 
@@ -535,7 +536,7 @@ namespace nDo
 							// intermediate maps.
 							if ( !Properties.Settings.Default.KeepIntermediateMaps ) _heightDocument.Close( 2 );
 
-                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Diffuse;
+                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_DIFFUSE;
                             PreviewerWindow.PropageateToPrevewier();
                             break;
                         }
@@ -565,7 +566,7 @@ namespace nDo
 
 							if ( sourceType != "Height" && selectedItems.Contains( "ConvertToHAR" ) && Properties.Settings.Default.KeepIntermediateMaps )
 							{
-								PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Height;
+								PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_HEIGHT;
 								PreviewerWindow.PropageateToPrevewier( );
 							}
 
@@ -586,7 +587,7 @@ namespace nDo
 							//HAVE TO DO DIFFUSE TO SPEC CONVERSION ALL AT ONCE
 							if ( selectedItems.Contains( "ConvertToS" ) && selectedItems.Contains( "ConvertToD" ) && Properties.Settings.Default.KeepIntermediateMaps )
 							{
-								PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Diffuse;
+								PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_DIFFUSE;
 								PreviewerWindow.PropageateToPrevewier();
 							}
 
@@ -603,7 +604,7 @@ namespace nDo
 
 							if ( !Properties.Settings.Default.KeepIntermediateMaps ) _diffuseDoc.Close( 2 );
 
-                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Specular;
+                            PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_SPECULAR;
                             PreviewerWindow.PropageateToPrevewier();
                             break;
                         }
@@ -618,7 +619,7 @@ namespace nDo
                             else if (sourceType == "Normal")
                             {
                                 new Cavity.CavityObject();
-                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Diffuse;
+                                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_DIFFUSE;
                             }
 
                             PreviewerWindow.PropageateToPrevewier();

@@ -7,7 +7,6 @@ using System.Windows.Shapes;
 using System.IO;
 using nDo.Data;
 using EllaLor;
-using nDo.Data.Chunks;
 
 namespace nDo
 {
@@ -26,13 +25,13 @@ namespace nDo
             NormalObject normalObject;
             // Captured before the preset is applied, so the branch below uses the view that was
             // current on entry.
-            bool shouldSwitchViewType = PreviewerWindow.m_CurrentView == EPreviewerViewTypes.NormalView;
+            bool shouldSwitchViewType = PreviewerWindow.m_CurrentView == EPreviewerViewTypes.VIEW_CREATENORMAL;
 
             dynamic result = null;
 
             if (Properties.Settings.Default.NormalViewVisibility)
             {
-                normalObject = new NormalObject(ERootType.PRESET);
+                normalObject = new NormalObject(ERootType.Normal);
             }
             else
             {
@@ -46,7 +45,7 @@ namespace nDo
                 {
                     tempDoc.ChangeMode(2, null);
                 }
-                normalObject = new NormalObject(ERootType.NORMAL);
+                normalObject = new NormalObject(ERootType.Photograph);
             }
 
             normalObject.ApplyPreset(path);
@@ -71,16 +70,16 @@ namespace nDo
 
                 // Both previews refresh while the original document is active, Normal first and
                 // then Specular.
-                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Normal;
+                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_NORMAL;
                 PreviewerWindow.PropageateToPrevewier();
-                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.Specular;
+                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_SPECULAR;
                 PreviewerWindow.PropageateToPrevewier();
 
                 ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument = tempDoc;
 
                 // The copy becomes active again and the view is left at NormalView, so the next
                 // call takes the first path.
-                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.NormalView;
+                PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_CREATENORMAL;
             }
         }
         private void IsTileableCheckBox_Click(object sender, RoutedEventArgs e)

@@ -152,7 +152,7 @@ namespace nDo
             EllaLor.ERootType whichRoot = layer.RootType;
 
             if (layer.IsNormal)
-                whichRoot = EllaLor.ERootType.eNormalRoot;
+                whichRoot = EllaLor.ERootType.Normal;
 
             var nObj = new NormalObject(whichRoot);
 
@@ -174,7 +174,7 @@ namespace nDo
             // Only the constructor is needed here; the instance is not kept.
             new AmbientOcclusion.AmbientOcclusionObject(true);
             
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eAOMap;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
             Data.PreviewerWindow.PropageateToPrevewier();
             
             CWindowFunctions.ReloadUI();
@@ -190,7 +190,7 @@ namespace nDo
             Normal.CNormalCommon.SetDefaultContourFile();
             new Height.HeightObject();
 
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eHeightMap;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_HEIGHT;
             // The previewer is fed while the new height map is still active, so this must run
             // before the original document is restored.
             Data.PreviewerWindow.PropageateToPrevewier();
@@ -198,7 +198,7 @@ namespace nDo
             EllaLor.EvvezoPSWrapper.App.ActiveDocument = activeDocument;
             
             // The view goes back to regular only after the original document is active again.
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eRegular;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
         }
 
         private void MenuItem_Convert_NormalToOrganicHeight(object sender, RoutedEventArgs e)
@@ -209,7 +209,7 @@ namespace nDo
                                     true,
                                     Properties.Settings.Default.TweakingCurve);
 
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eHeightMap;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_HEIGHT;
             Data.PreviewerWindow.PropageateToPrevewier();
 
             DisplacementView displacementView = CWindowFunctions.mainWindow.FindName("DisplacementView") as DisplacementView;
@@ -230,12 +230,12 @@ namespace nDo
             // view are left as they were.
             if (EllaLor.EvvezoPSWrapper.App.ActiveDocument != activeDocument)
             {
-                Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eHeightMap;
+                Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_HEIGHT;
                 Data.PreviewerWindow.PropageateToPrevewier();
 
                 EllaLor.EvvezoPSWrapper.App.ActiveDocument = activeDocument;
                 
-                Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eRegular;
+                Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
             }
         }
 
@@ -247,12 +247,12 @@ namespace nDo
                         
             new Diffuse.DiffuseObject();
 
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eDiffuseMap;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_DIFFUSE;
             Data.PreviewerWindow.PropageateToPrevewier();
 
             EllaLor.EvvezoPSWrapper.App.ActiveDocument = activeDocument;
 
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eRegular;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
         }
         
         //settings
@@ -269,6 +269,11 @@ namespace nDo
             MenuItem settingsMenuItem = (MenuItem)sender;
             Boolean check = settingsMenuItem.IsChecked;
             EllaLor.FadeObject.m_AnimateTransparency = check;
+        }
+
+        private void MenuItem_CompactPanel(object sender, RoutedEventArgs e)
+        {
+            CWindowFunctions.ToggleUICompress();
         }
 
         //new document
@@ -352,7 +357,7 @@ namespace nDo
             EllaLor.PhotoshopCustomFunctions.NormalToNDO();
             CWindowFunctions.SetNormalChannels(false);    //ensure the new nDo normal has correct channel settings
 
-            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.eRegular;
+            Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
 
             Data.PreviewerWindow.EnsurePreviewerContext();
         }

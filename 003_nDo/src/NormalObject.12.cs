@@ -1,6 +1,5 @@
 using System;
 using EllaLor;
-using ndodata;
 using nDo;
 using nDo.Normal;
 using System.Windows;
@@ -101,7 +100,7 @@ namespace nDo
             this.m_EditMode = value;
          }
       }
-      public object LayerSet
+      public dynamic LayerSet
       {
          get
          {

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using EHIntPtr = System.IntPtr;
 
 using EllaLor;
-using ndo;
 
 namespace nDo
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using EllaLor;
 using nDo.Normal;
-using PhotoshopCS4Type;
 
 namespace nDo
 {

@@ -44,7 +44,7 @@ namespace nDo
             // Otherwise zip or sculpt mode is left now, in C#, before any preset script runs.
             if (m_Normal == null) //We need to start fresh
             {
-                m_RootType = ERootType.Photonormal;
+                m_RootType = ERootType.Photograph;
                 m_GUID = ShortGuid.NewGuid();
                 m_EditMode = EEditMode.Normal;
                 m_Name = "Photonormal";

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ndodata;
 using System.Windows;
 using Microsoft.Win32;
 
@@ -29,7 +28,7 @@ namespace nDo
         private Object crv;
         private dynamic m_Normal;
         private EllaLor.ERootType m_RootType;
-        private Object m_RootLayer;
+        private dynamic m_RootLayer;
         private ShortGuid m_GUID;
         private string m_Name;
         private EEditMode m_EditMode;

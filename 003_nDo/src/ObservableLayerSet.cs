@@ -69,7 +69,7 @@ namespace nDo
 
                             GetLayerProperties(actionDescriptor, out name, out opacity, out fillOpacity, out visible);
 
-                            set = new Layer(typeof(Layer), actionDescriptor, actionReference, layerSection, name, opacity, fillOpacity, visible, false);
+                            set = new Layer(actionDescriptor, actionReference, layerSection, name, opacity, fillOpacity, visible, false);
                         }
                         layerCountInSet++;
                         Set++;
@@ -89,7 +89,7 @@ namespace nDo
 
                                 GetLayerProperties(actionDescriptor, out opacity, out fillOpacity, out visible);
 
-                                Layer layer =  new Layer(typeof(Layer), actionDescriptor, actionReference, layerSection, name, opacity, fillOpacity, visible, false);
+                                Layer layer =  new Layer(actionDescriptor, actionReference, layerSection, name, opacity, fillOpacity, visible, false);
                                 layer.GetRootType();
                                 Add(layer);
                             }

@@ -5,12 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using nDo.Data;
 using nDo.Properties;
-using nDo.Classes;
 using EllaLor;
-using nDo.UserControls;
-using nDo.Disk;
 using System.Windows.Interop;
-using nDo.Presets;
 using System.Net.Sockets;
 
 namespace nDo

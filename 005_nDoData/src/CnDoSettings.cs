@@ -174,7 +174,8 @@ namespace nDo.Data
           m_LightContextData.m_Presets.Add(m_CurrentPreset);
         }
       }
-      else if ((ElementName == "Name"))
+      else if ((ElementName == "Name") &&
+        (Type == XmlNodeType.Element))
       {
         if (Reader.Read())
         {

@@ -25,7 +25,8 @@ namespace nDo.Data
     VIEW_DIFFUSE,
     VIEW_COLOR,
     VIEW_SPECULAR,
-    VIEW_GLOSS
+    VIEW_GLOSS,
+    VIEW_UNDEFINED
   }
   /// <summary>
   /// Members are not in the same order as EPreviewerViewTypes, so don't convert between the two by
@@ -44,11 +45,6 @@ namespace nDo.Data
   }
 
   #region Callbacks
-
-  public delegate void ContextCreate( CnDoContext Context );
-  public delegate void ContextLoad( String m_ContextFilename, CnDoContext Context );
-  public delegate void ContextUnload();
-  public delegate void ContextDestroy();
 
   /// <summary>
   /// Parameterless notifications. Each outcome has its own delegate type.

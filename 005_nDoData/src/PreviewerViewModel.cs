@@ -67,7 +67,7 @@ namespace nDo.Data
         /// </summary>
         public void UpdateBindings()
         {
-            ndobridge.CnDoContextData ContextData = ContextModel.ContextData;
+            CnDoContextData ContextData = ContextModel.ContextData;
 
             // Update bindings for material variables.
             MaterialGlossFactor = ContextData.m_MaterialData.m_Gloss;
@@ -406,7 +406,7 @@ namespace nDo.Data
 
             // Computed before the tag is checked. An empty tag maps to UNKNOWN, so both checks
             // below reject it.
-            ndobridge.ETextureMapType TextureType = GetTextureType(CacheTag);
+            ETextureMapType TextureType = GetTextureType(CacheTag);
 
             // Verify that the cache tag exists.
             if (CacheTag.Length <= 0)
@@ -416,7 +416,7 @@ namespace nDo.Data
             }
 
             // Verify that the texture type exists.
-            if (TextureType == ndobridge.ETextureMapType.UNKNOWN)
+            if (TextureType == ETextureMapType.UNKNOWN)
             {
                 CNdoLogger.Error("Failed to retrieve texture type from tag '" + CacheTag + "'. Unable to write to previewer cache.");
                 return false;
@@ -444,37 +444,37 @@ namespace nDo.Data
         {
             bool Changed = false;
 
-            if ((TextureType == ndobridge.ETextureMapType.AMBIENTOCCLUSION) &&
+            if ((TextureType == ETextureMapType.AMBIENTOCCLUSION) &&
                 (ContextModel.ContextData.m_AOFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_AOFile = CorrectFilename;
                 Changed = true;
             }
-            else if ((TextureType == ndobridge.ETextureMapType.DIFFUSE_NORMAL) &&
+            else if ((TextureType == ETextureMapType.DIFFUSE_NORMAL) &&
                 (ContextModel.ContextData.m_DiffuseNormalFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_DiffuseNormalFile = CorrectFilename;
                 Changed = true;
             }
-            else if ((TextureType == ndobridge.ETextureMapType.HEIGHT) &&
+            else if ((TextureType == ETextureMapType.HEIGHT) &&
                 (ContextModel.ContextData.m_HeightFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_HeightFile = CorrectFilename;
                 Changed = true;
             }
-            else if ((TextureType == ndobridge.ETextureMapType.DIFFUSE) &&
+            else if ((TextureType == ETextureMapType.DIFFUSE) &&
                 (ContextModel.ContextData.m_DiffuseFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_DiffuseFile = CorrectFilename;
                 Changed = true;
             }
-            else if ((TextureType == ndobridge.ETextureMapType.SPECULAR) &&
+            else if ((TextureType == ETextureMapType.SPECULAR) &&
                 (ContextModel.ContextData.m_SpecularFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_SpecularFile = CorrectFilename;
                 Changed = true;
             }
-            else if ((TextureType == ndobridge.ETextureMapType.GLOSS) &&
+            else if ((TextureType == ETextureMapType.GLOSS) &&
                 (ContextModel.ContextData.m_GlossFile != CorrectFilename))
             {
                 ContextModel.ContextData.m_GlossFile = CorrectFilename;
@@ -530,47 +530,47 @@ namespace nDo.Data
         /// Inverse of GetCacheTag, so "_N" gives DIFFUSE_NORMAL. Any unmatched tag, including "",
         /// gives UNKNOWN.
         /// </summary>
-        private ndobridge.ETextureMapType GetTextureType(String CacheTag)
+        private ETextureMapType GetTextureType(String CacheTag)
         {
             switch (CacheTag)
             {
                 case "_N":
                 {
-                    return ndobridge.ETextureMapType.DIFFUSE_NORMAL;
+                    return ETextureMapType.DIFFUSE_NORMAL;
                 }
 
                 case "_A":
                 {
-                    return ndobridge.ETextureMapType.AMBIENTOCCLUSION;
+                    return ETextureMapType.AMBIENTOCCLUSION;
 
                 }
 
                 case "_D":
                 {
-                    return ndobridge.ETextureMapType.DIFFUSE;
+                    return ETextureMapType.DIFFUSE;
 
                 }
 
                 case "_H":
                 {
-                    return ndobridge.ETextureMapType.HEIGHT;
+                    return ETextureMapType.HEIGHT;
 
                 }
 
                 case "_S":
                 {
-                    return ndobridge.ETextureMapType.SPECULAR;
+                    return ETextureMapType.SPECULAR;
 
                 }
 
                 case "_G":
                 {
-                    return ndobridge.ETextureMapType.GLOSS;
+                    return ETextureMapType.GLOSS;
 
                 }
             }
 
-            return ndobridge.ETextureMapType.UNKNOWN;
+            return ETextureMapType.UNKNOWN;
         }
 
         // Ensures that the correct context is loaded. 
@@ -730,7 +730,7 @@ namespace nDo.Data
                 }
 
                 EllaLor.EvvezoPSWrapper.SetContextFilename(ContextFilename);
-                ndobridge.CnDoContextData ContextData = new ndobridge.CnDoContextData();
+                CnDoContextData ContextData = new CnDoContextData();
                 // Saves default context data for the new file.
                 ContextData.SaveContextToFile(FullContextPath);
             }

@@ -119,7 +119,7 @@ namespace nDo.Data
         private static bool UnloadTextureMapFromCache(string TextureMap)
         {
             string DefaultMapPrefix = "default_";
-            string[] DefaultMapTypes = { "_n.tga", "_a.tga", "_d.tga" ,"_h.tga", "_s.tga" };
+            string[] DefaultMapTypes = { "_n.tga", "_a.tga", "_d.tga" ,"_h.tga", "_s.tga", "_g.tga" };
             string LocalCacheAppendix = "data\\pscache";
 
             // The filters work on a lowercased copy so that case does not matter. The delete below
@@ -135,7 +135,7 @@ namespace nDo.Data
             }
 
             // This is a substring test, so subfolders of the cache folder also qualify.
-            if (!TextureFolder.Contains(LocalCacheAppendix))
+            if (!TextureFolder.Replace(System.IO.Path.DirectorySeparatorChar, '\\').Contains(LocalCacheAppendix))
             {
                 //Filter out any maps that are not in the PSCache folder.
                 return true;

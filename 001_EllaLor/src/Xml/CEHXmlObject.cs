@@ -136,7 +136,8 @@ namespace EllaLor.Xml
             try
             {
                 xmlValidator = new XmlValidatingReader(m_XmlReader);
-                xmlValidator.XmlResolver = null;
+                // A resolver that may fetch nothing; Mono skips schema validation when it is null.
+                xmlValidator.XmlResolver = new XmlSecureResolver(new XmlUrlResolver(), new System.Security.PermissionSet(System.Security.Permissions.PermissionState.None));
 
                 xmlValidator.Schemas.Add(m_XmlSchemaCollection);
                 // Schema errors go to the caller's delegate, and Read only throws for them when no

@@ -268,6 +268,7 @@ namespace nDo.AmbientOcclusion
                     aoGroup = CloseGroup(aoGroup);
                     normalMap.remove();
                     channelMixer.remove();
+                    emptyLayer.remove();
                 }
                 ";
 

@@ -336,12 +336,12 @@ namespace nDo.Normal
                     // rasterized, because rasterizing the entire layer discards that mask.
                     dynamic pathItem = PhotoshopCustomFunctions.ConvertVectorToPath("Temporary Path");
                     pathItem.Deselect();
-                    layerSetDuplicate.Rasterize(EPsRasterizeType.EntireLayer);
+                    layerSetDuplicate.Rasterize(EPsRasterizeType.psEntireLayer);
                     // The copy's pixels are cleared so that only the brush stroke along the path
                     // remains. The temporary path is removed afterwards so it does not stay in the
                     // document.
                     PhotoshopCustomFunctions.ClearAll();
-                    pathItem.StrokePath(EPsToolType.BrushTool, false);
+                    pathItem.StrokePath(EPsToolType.psBrush, false);
                     pathItem.Delete();
                     break;
                 case ERootType.Selection:
@@ -353,7 +353,7 @@ namespace nDo.Normal
                     // is emptied. It stays as an empty placeholder, and the copy keeps the content
                     // and is made active again.
                     App.ActiveDocument.ActiveLayer = rootLayer;
-                    rootLayer.Rasterize(EPsRasterizeType.EntireLayer);
+                    rootLayer.Rasterize(EPsRasterizeType.psEntireLayer);
                     PhotoshopCustomFunctions.DeleteLayerMask(false);
                     PhotoshopCustomFunctions.ClearAll();
                     App.ActiveDocument.ActiveLayer = layerSetDuplicate;

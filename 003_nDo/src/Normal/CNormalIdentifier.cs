@@ -47,7 +47,7 @@ namespace nDo.Normal
 
                     return null;
                 }
-                else if (_rootType == ERootType.UV) //Fix parent object UV group if UV group is being saved elsewhere
+                else if (_rootType == ERootType.Normal) //Fix parent object UV group if UV group is being saved elsewhere
                 {
                     //The following script will change the UID if MAW has been save to a new location
                     String LayerInfo = _activeLayer.LastLayerName;

@@ -10,7 +10,7 @@ namespace nDo.Normal
             string funcs = PhotoshopCustomFunctions.CreateScalerJS() + 
                 @"
                 CreateScaler();" +
-                CWindowFunctions.SetNormalChannelsJS(enabled: false);
+                CWindowFunctions.SetNormalChannelsJS(reset: false);
             // suspendHistory makes all steps one undo step. Tabs and line breaks become spaces
             // because the script sits inside a JavaScript string literal.
             string normJS = "activeDocument.suspendHistory(\""
@@ -21,7 +21,7 @@ namespace nDo.Normal
 
             // Versions starting with "9" run the script unwrapped, so its steps are not merged
             // into one undo step.
-            if (EllaLor.QuixelPSWrapper.Version.ToString().StartsWith("9"))
+            if (EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9"))
             {
                 App.DoJavaScript(funcs, null, null);
             }
@@ -91,7 +91,7 @@ namespace nDo.Normal
         static dynamic App {
             get {
                 if (m_App == null) {   
-                    m_App = EllaLor.QuixelPSWrapper.App;
+                    m_App = EllaLor.EvvezoPSWrapper.App;
                 }
                 return m_App;
             }
