@@ -111,11 +111,11 @@ namespace Tests
         [Fact]
         public void CacheWatcherRemovesTheOldestContextButNeverTheDefault()
         {
-            using (var Folder = new TestFolder())
+            using (var Folder = new TestFolder(AppDomain.CurrentDomain.BaseDirectory))
             {
                 string Settings = Path.Combine(Folder.Sub(Path.Combine("Data", "Settings")), "nDoApplication.xml");
                 File.Copy(Path.ChangeExtension(PreviewerSettingsTests.SettingsFile, ".xsd"), Path.ChangeExtension(Settings, ".xsd"));
-                string DataFolder = Uri.UnescapeDataString(new Uri(AppDomain.CurrentDomain.BaseDirectory).MakeRelativeUri(new Uri(Path.Combine(Folder.Path, "Data"))).ToString());
+                string DataFolder = Path.GetFileName(Folder.Path) + "/Data";
                 File.WriteAllText(Settings, File.ReadAllText(PreviewerSettingsTests.SettingsFile).Replace("<DataFolder>Data</DataFolder>", "<DataFolder>" + DataFolder + "</DataFolder>"));
                 Assert.True(CnDoSettings.LoadSettings(Settings));
 

@@ -11,10 +11,11 @@ namespace Tests
     /// </summary>
     public sealed class TestFolder : IDisposable
     {
-        public readonly string Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ehtest-" + Guid.NewGuid().ToString("N"));
+        public readonly string Path;
 
-        public TestFolder()
+        public TestFolder(string Parent = null)
         {
+            Path = System.IO.Path.Combine(Parent ?? System.IO.Path.GetTempPath(), "ehtest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", System.IO.Path.Combine(Path, "appdata"));
         }
