@@ -229,6 +229,7 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
                     nO.Slant = ESlant.Up;
                 else
                     nO.Slant = ESlant.Down;
+                nO.Render();
                 nWindow.DataContext = nO;
 
                 Settings.Default.RedrawTweaks = redrawT;

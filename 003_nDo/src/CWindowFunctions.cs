@@ -60,7 +60,8 @@ namespace nDo
                                     returnRootType = EllaLor.ERootType.eSPECULAR_MAP_LAYER;
                                     mainWindow.DataContext = new Layer(EllaLor.ERootType.DiffuseMainGroup, "Specular");
                                 }
-                                else if (abstractRootType == EllaLor.ERootType.DiffuseMainGroup || abstractRootType == EllaLor.ERootType.SpecularMainGroup)
+                                else if (abstractRootType == EllaLor.ERootType.DiffuseMainGroup || abstractRootType == EllaLor.ERootType.SpecularMainGroup ||
+                                         abstractRootType == EllaLor.ERootType.AmbientOcclusion || abstractRootType == EllaLor.ERootType.AmbientOcclusionContainer)
                                 {
                                     returnRootType = abstractRootType;
                                 }
@@ -129,6 +130,9 @@ namespace nDo
                                 case EllaLor.ERootType.Normal:
                                 case EllaLor.ERootType.EdgeBrush:
                                 case EllaLor.ERootType.EdgeSelection:
+                                case EllaLor.ERootType.Selection:
+                                case EllaLor.ERootType.PathOpen:
+                                case EllaLor.ERootType.PathClosed:
                                     NormalObject normalObject = new NormalObject(returnRootType);
                                     // A null LayerSet sends the user to manual normal creation
                                     // instead of the normal editor.
@@ -166,10 +170,13 @@ namespace nDo
                                     Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
                                     break;
                                 case EllaLor.ERootType.eMATTE_LAYER_SET:
+                                case EllaLor.ERootType.NormalContainer:
+                                case EllaLor.ERootType.Group:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
                                     Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_NORMAL;
                                     break;
                                 case EllaLor.ERootType.eCLAY_LAYER_SET:
+                                case EllaLor.ERootType.AmbientOcclusionContainer:
                                     Properties.Settings.Default.LayerSetViewVisibility = true;
                                     Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_AMBIENTOCLUSSION;
                                     break;

@@ -100,6 +100,22 @@ namespace nDo
             this.m_EditMode = value;
          }
       }
+
+      public bool Zip
+      {
+         get
+         {
+            return this.m_EditMode == EEditMode.Zip;
+         }
+      }
+
+      public bool Sculpt
+      {
+         get
+         {
+            return this.m_EditMode == EEditMode.Sculpt;
+         }
+      }
       public dynamic LayerSet
       {
          get

@@ -24,13 +24,13 @@ namespace nDo
 
             //Set dilation
             int backupDilation = Settings.Default.Dilation;
-            // The largest Size among the child elements becomes the dilation for the whole preset,
-            // e.g. sizes 3, 8 and 5 give 8. With no child elements it stays 0. Each Size must be
-            // integer text here, or Int32.Parse throws, even though the same value is read as a
+            // The largest Size among the normals becomes the dilation for the whole preset, e.g.
+            // sizes 3, 8 and 5 give 8; a single-normal preset holds its Size itself. Each Size must
+            // be integer text here, or Int32.Parse throws, even though the same value is read as a
             // double later.
             int dilation = 0;
             int curSize = 0;
-            foreach (XElement xElement in xPresetDoc.Elements())
+            foreach (XElement xElement in (xPresetDoc.Element("Size") != null ? new[] { xPresetDoc } : xPresetDoc.Elements()))
             {
                 curSize = Int32.Parse((string)xElement.Element("Size"));
                 if (curSize > dilation)
@@ -378,6 +378,8 @@ function GroupSelectedExtra(name, opacity, blendmode)
             }
             else
             {
+                if (jsPreset.Length > 0)
+                    ((dynamic)App).DoJavaScript(jsPreset + "CreateScaler();" + PhotoshopCustomFunctions.CreateScalerJS() + CWindowFunctions.SetNormalChannelsJS(false), null, null);
                 SetNormalProperties(xPresetDoc);
                 ApplyNormalProperties();
             }

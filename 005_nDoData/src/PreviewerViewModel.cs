@@ -510,7 +510,8 @@ namespace nDo.Data
             {
                 return "_H";
             }
-            else if (ViewType == EPreviewerViewTypes.VIEW_DIFFUSE)
+            else if ((ViewType == EPreviewerViewTypes.VIEW_DIFFUSE) ||
+                (ViewType == EPreviewerViewTypes.VIEW_COLOR))
             {
                 return "_D";
             }

@@ -807,6 +807,7 @@ namespace nDo.Data
 
         private void Window_Activated(object sender, EventArgs e)
         {
+            EnsureContextAndRender();
         }
 
         private void Window_Deactivated(object sender, EventArgs e)

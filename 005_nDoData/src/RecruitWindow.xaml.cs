@@ -43,6 +43,7 @@ namespace nDo.Data
             {
                 TrialActive.Visibility = Visibility.Hidden;
                 TrialExpired.Visibility = Visibility.Visible;
+                LicenseRadioButton.IsChecked = true;
             }
 
         }

@@ -91,6 +91,7 @@ namespace Photoshop
         }
 
         public string Name { get { return m_Name; } set { m_Name = value; } }
+        public string Typename { get { return "Document"; } }
         public double Width { get { return m_Width; } }
         public double Height { get { return m_Height; } }
         public double Resolution { get { return m_Resolution; } }
