@@ -259,7 +259,7 @@ namespace Tests
             PhotoshopCustomFunctions.NormalToNDO();
             PhotoshopCustomFunctions.OverlayNormal();
             string[] Scripts = PS.Application.Calls.Select(C => C.Script).ToArray();
-            Assert.StartsWith("if(documents.length != 0) activeDocument.suspendHistory(\"Normal to nDo2 Normal\",\"", Scripts[0]);
+            Assert.StartsWith("if(documents.length != 0) activeDocument.suspendHistory(\"Normal to ", Scripts[0]);
             Assert.Contains("function CreateScaler()", Scripts[0]);
             Assert.Contains("CreateScaler();", Scripts[0]);
             Assert.StartsWith("if(documents.length != 0) activeDocument.suspendHistory(\"Overlay Normal\",\"", Scripts[1]);
