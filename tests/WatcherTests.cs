@@ -18,6 +18,12 @@ namespace Tests
             }
         }
 
+        private static string[] ReadShared(string File)
+        {
+            using (var Reader = new StreamReader(new FileStream(File, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                return Reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
         [Fact]
         public void FileWrittenInWatchedFolderReachesTheHandlers()
         {
@@ -54,12 +60,13 @@ namespace Tests
                 File.WriteAllLines(Log, new[] { "1", "2", "3", "4" });
                 var Watcher = new CEHLogWatcher();
                 Watcher.Create(Log, 3);
-                Assert.Equal(new[] { "2", "3", "4" }, File.ReadAllLines(Log));
+                Assert.Equal(new[] { "2", "3", "4" }, ReadShared(Log));
 
-                File.AppendAllText(Log, "5" + Environment.NewLine + "6" + Environment.NewLine);
-                for (int i = 0; i < 100 && File.ReadAllLines(Log).Length != 3; i++)
+                using (var Writer = new StreamWriter(new FileStream(Log, FileMode.Append, FileAccess.Write, FileShare.ReadWrite)))
+                    Writer.Write("5" + Environment.NewLine + "6" + Environment.NewLine);
+                for (int i = 0; i < 100 && ReadShared(Log).Length != 3; i++)
                     Thread.Sleep(100);
-                Assert.Equal(new[] { "4", "5", "6" }, File.ReadAllLines(Log));
+                Assert.Equal(new[] { "4", "5", "6" }, ReadShared(Log));
             }
         }
     }

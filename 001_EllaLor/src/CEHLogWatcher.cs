@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -30,10 +31,27 @@ namespace EllaLor
         {
             try
             {
-                string[] Entries = File.ReadAllLines(m_LogPath);
-                if (Entries.Length > m_NumEntries)
+                // The log is shared with its writer, and it is not truncated on opening: Mono
+                // truncates a file that it then refuses to share.
+                using (FileStream Log = new FileStream(m_LogPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
-                    File.WriteAllLines(m_LogPath, Entries.Skip(Entries.Length - m_NumEntries));
+                    List<string> Entries = new List<string>();
+                    StreamReader Reader = new StreamReader(Log);
+                    string Entry;
+                    while ((Entry = Reader.ReadLine()) != null)
+                    {
+                        Entries.Add(Entry);
+                    }
+                    if (Entries.Count > m_NumEntries)
+                    {
+                        Log.SetLength(0);
+                        StreamWriter Writer = new StreamWriter(Log);
+                        foreach (string Kept in Entries.Skip(Entries.Count - m_NumEntries))
+                        {
+                            Writer.WriteLine(Kept);
+                        }
+                        Writer.Flush();
+                    }
                 }
             }
             catch (IOException)
