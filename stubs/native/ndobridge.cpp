@@ -23,49 +23,20 @@ namespace
         float m_Intensity;
     };
 
-    struct STransform
-    {
-        float m_RotationX = 0.0f;
-        float m_RotationY = 0.0f;
-        float m_Zoom = 0.0f;
-
-        bool operator==(const STransform& Other) const
-        {
-            return m_RotationX == Other.m_RotationX && m_RotationY == Other.m_RotationY && m_Zoom == Other.m_Zoom;
-        }
-    };
-
     struct CLightContext
     {
         std::vector<SLight> m_Lights;
         int m_TransformMode = 0;
-        STransform m_Transform;
-        STransform m_StoredTransform;
         bool m_Dragging = false;
-        float m_LastX = 0.0f;
-        float m_LastY = 0.0f;
-        int m_WindowWidth = 1;
-        int m_WindowHeight = 1;
+        bool m_Moved = false;
     };
 
     struct CCamera
     {
         int m_Mode = 0;
         int m_Type = 1;
-        int m_WindowWidth = 1;
-        int m_WindowHeight = 1;
-        float m_LookAt[3] = {0.0f, 0.0f, 0.0f};
-        float m_Position[3] = {0.0f, 0.0f, 0.0f};
-        float m_InitialRotation[3] = {0.0f, 0.0f, 0.0f};
-        float m_InitialTargetRotation[3] = {0.0f, 0.0f, 0.0f};
-        float m_InitialZoom = 0.0f;
-        float m_Rotation[3] = {0.0f, 0.0f, 0.0f};
-        float m_TargetRotation[3] = {0.0f, 0.0f, 0.0f};
-        float m_Translation[3] = {0.0f, 0.0f, 0.0f};
-        float m_Zoom = 0.0f;
-        bool m_Dragging = false;
-        float m_LastX = 0.0f;
-        float m_LastY = 0.0f;
+        int m_WindowWidth = 0;
+        int m_WindowHeight = 0;
     };
 
     enum EMap
@@ -256,11 +227,6 @@ namespace
         Context->m_LogPath.clear();
     }
 
-    void StoreLightTransform(CLightContext* Lights)
-    {
-        Lights->m_StoredTransform = Lights->m_Transform;
-    }
-
     void SetMaterialValue(void* Handle, float CContext::*Member, float Value)
     {
         std::lock_guard<std::recursive_mutex> Lock(g_Mutex);
@@ -315,22 +281,8 @@ unsigned int CSharp_CnDoContext_Create(void* Handle, const char* DebugEffectFile
     Context->m_PluginPath = Str(PluginPath);
     Context->m_FBXPath = Str(FBXPath);
     Context->m_LogPath = Str(LogPath);
-    CCamera& Camera = Context->m_Camera;
-    const float LookAt[3] = {CameraLookAtX, CameraLookAtY, CameraLookAtZ};
-    const float Position[3] = {CameraPositionX, CameraPositionY, CameraPositionZ};
-    const float Rotation[3] = {CameraInitialRotationX, CameraInitialRotationY, CameraInitialRotationZ};
-    const float TargetRotation[3] = {TargetInitialRotationX, TargetInitialRotationY, TargetInitialRotationZ};
-    for (int i = 0; i < 3; i++)
-    {
-        Camera.m_LookAt[i] = LookAt[i];
-        Camera.m_Position[i] = Position[i];
-        Camera.m_InitialRotation[i] = Camera.m_Rotation[i] = Rotation[i];
-        Camera.m_InitialTargetRotation[i] = Camera.m_TargetRotation[i] = TargetRotation[i];
-        Camera.m_Translation[i] = 0.0f;
-    }
-    Camera.m_InitialZoom = Camera.m_Zoom = InitialZoom;
-    Camera.m_WindowWidth = Context->m_LightContext.m_WindowWidth = WindowWidth;
-    Camera.m_WindowHeight = Context->m_LightContext.m_WindowHeight = WindowHeight;
+    Context->m_Camera.m_WindowWidth = WindowWidth;
+    Context->m_Camera.m_WindowHeight = WindowHeight;
     Context->m_Created = true;
     if (!Context->m_LogPath.empty())
     {
@@ -448,22 +400,7 @@ int CSharp_CnDoContext_GetCameraTransformType(void* Handle)
     return Context ? Context->m_Camera.m_Type : 0;
 }
 
-void CSharp_CnDoContext_EvaluateInitialViewMatrix(void* Handle)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        CCamera& Camera = Context->m_Camera;
-        for (int i = 0; i < 3; i++)
-        {
-            Camera.m_Rotation[i] = Camera.m_InitialRotation[i];
-            Camera.m_TargetRotation[i] = Camera.m_InitialTargetRotation[i];
-            Camera.m_Translation[i] = 0.0f;
-        }
-        Camera.m_Zoom = Camera.m_InitialZoom;
-    }
-}
-
+void CSharp_CnDoContext_EvaluateInitialViewMatrix(void*) {}
 void CSharp_CnDoContext_UpdateCameraWindow(void* Handle, int Width, int Height)
 {
     LOCKED;
@@ -474,60 +411,11 @@ void CSharp_CnDoContext_UpdateCameraWindow(void* Handle, int Width, int Height)
     }
 }
 
-void CSharp_CnDoContext_UpdateCameraTranslation(void* Handle, float X, float Y, float Z)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        Context->m_Camera.m_Translation[0] += X;
-        Context->m_Camera.m_Translation[1] += Y;
-        Context->m_Camera.m_Translation[2] += Z;
-    }
-}
-
-void CSharp_CnDoContext_UpdateCameraRotation(void* Handle, float InputX, float InputY, float Sensitivity)
-{
-    LOCKED;
-    CContext* Context = GetContext(Handle);
-    if (!Context || !Context->m_Camera.m_Dragging)
-    {
-        return;
-    }
-    CCamera& Camera = Context->m_Camera;
-    Camera.m_Rotation[1] += (InputX - Camera.m_LastX) / std::max(Camera.m_WindowWidth, 1) * Sensitivity;
-    Camera.m_Rotation[0] += (InputY - Camera.m_LastY) / std::max(Camera.m_WindowHeight, 1) * Sensitivity;
-    Camera.m_LastX = InputX;
-    Camera.m_LastY = InputY;
-}
-
-void CSharp_CnDoContext_UpdateCameraBegin(void* Handle, float X, float Y)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        Context->m_Camera.m_Dragging = true;
-        Context->m_Camera.m_LastX = X;
-        Context->m_Camera.m_LastY = Y;
-    }
-}
-
-void CSharp_CnDoContext_UpdateCameraZoom(void* Handle, float DeltaZoom)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        Context->m_Camera.m_Zoom += DeltaZoom;
-    }
-}
-
-void CSharp_CnDoContext_UpdateCameraEnd(void* Handle)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        Context->m_Camera.m_Dragging = false;
-    }
-}
+void CSharp_CnDoContext_UpdateCameraTranslation(void*, float, float, float) {}
+void CSharp_CnDoContext_UpdateCameraRotation(void*, float, float, float) {}
+void CSharp_CnDoContext_UpdateCameraBegin(void*, float, float) {}
+void CSharp_CnDoContext_UpdateCameraZoom(void*, float) {}
+void CSharp_CnDoContext_UpdateCameraEnd(void*) {}
 
 void CSharp_CnDoContext_UnloadCustomModels(void* Handle)
 {
@@ -658,24 +546,17 @@ void CSharp_CnDoContext_UpdateLightsBegin(void* Handle, float X, float Y)
     if (Context && Context->m_LightContext.m_TransformMode != 0)
     {
         Context->m_LightContext.m_Dragging = true;
-        Context->m_LightContext.m_LastX = X;
-        Context->m_LightContext.m_LastY = Y;
     }
 }
 
-void CSharp_CnDoContext_UpdateLightsTransform(void* Handle, float X, float Y)
+void CSharp_CnDoContext_UpdateLightsTransform(void* Handle, float, float)
 {
     LOCKED;
     CContext* Context = GetContext(Handle);
-    if (!Context || !Context->m_LightContext.m_Dragging || Context->m_LightContext.m_TransformMode == 0)
+    if (Context && Context->m_LightContext.m_Dragging && Context->m_LightContext.m_TransformMode != 0)
     {
-        return;
+        Context->m_LightContext.m_Moved = true;
     }
-    CLightContext& Lights = Context->m_LightContext;
-    Lights.m_Transform.m_RotationY += (X - Lights.m_LastX) / std::max(Lights.m_WindowWidth, 1);
-    Lights.m_Transform.m_RotationX += (Y - Lights.m_LastY) / std::max(Lights.m_WindowHeight, 1);
-    Lights.m_LastX = X;
-    Lights.m_LastY = Y;
 }
 
 void CSharp_CnDoContext_SetLightTransformMode(void* Handle, int Mode)
@@ -694,22 +575,14 @@ int CSharp_CnDoContext_GetLightTransformMode(void* Handle)
     return Context ? Context->m_LightContext.m_TransformMode : 0;
 }
 
-void CSharp_CnDoContext_UpdateLightsWindow(void* Handle, int Width, int Height)
-{
-    LOCKED;
-    if (CContext* Context = GetContext(Handle))
-    {
-        Context->m_LightContext.m_WindowWidth = Width;
-        Context->m_LightContext.m_WindowHeight = Height;
-    }
-}
+void CSharp_CnDoContext_UpdateLightsWindow(void*, int, int) {}
 
-void CSharp_CnDoContext_UpdateLightsZoom(void* Handle, float DeltaZoom)
+void CSharp_CnDoContext_UpdateLightsZoom(void* Handle, float)
 {
     LOCKED;
     if (CContext* Context = GetContext(Handle))
     {
-        Context->m_LightContext.m_Transform.m_Zoom += DeltaZoom;
+        Context->m_LightContext.m_Moved = true;
     }
 }
 
@@ -722,7 +595,7 @@ void CSharp_CnDoContext_UpdateLightsEnd(void* Handle, unsigned int FreezeTransfo
         Context->m_LightContext.m_Dragging = false;
         if (WasDragging && FreezeTransform)
         {
-            StoreLightTransform(&Context->m_LightContext);
+            Context->m_LightContext.m_Moved = false;
         }
     }
 }
@@ -786,7 +659,7 @@ void CSharp_CnDoLightContext_StoreLightTransform(void* Handle)
     LOCKED;
     if (CLightContext* Lights = GetLightContext(Handle))
     {
-        StoreLightTransform(Lights);
+        Lights->m_Moved = false;
     }
 }
 
@@ -798,8 +671,8 @@ unsigned int CSharp_CnDoLightContext_ResetLightTransform(void* Handle)
     {
         return 0;
     }
-    bool Changed = !(Lights->m_Transform == Lights->m_StoredTransform);
-    Lights->m_Transform = Lights->m_StoredTransform;
+    bool Changed = Lights->m_Moved;
+    Lights->m_Moved = false;
     Lights->m_Dragging = false;
     return Changed ? 1 : 0;
 }
