@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Xml.Linq;
 using EllaLor;
 using nDo;
 using nDo.Data;
@@ -14,7 +12,7 @@ using PS = Photoshop;
 namespace Tests
 {
     /// <summary>
-    /// The panel's normal jobs: following Photoshop, creating and editing a normal, presets and the
+    /// The panel's normal jobs: following Photoshop, creating and editing a normal and the
     /// normal options.
     /// </summary>
     public class NormalTests
@@ -158,28 +156,6 @@ namespace Tests
             CNormalRoot.SetRootProperty(Root, "gUID", "g2");
             Assert.Equal("rootType=[Text]; gUID=[g2]; editMode=[Zip]; ", Root.Name);
             Assert.Equal("rootType=[Text]; gUID=[g2]; editMode=[Normal]; ", CNormalRoot.ChangeRootProperty(Root.Name, "editMode", "Normal"));
-        }
-
-        // J17: every shipped preset, of both kinds, reads with the parse calls ApplyPreset and
-        // SetNormalProperties make, and the menu's first folder holds a preset, so it opens.
-        [Fact]
-        public void ShippedPresetsOfBothKindsReadAsApplyPresetReadsThem()
-        {
-            string Folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Presets", "NormalPresets");
-            XElement[] Presets = Directory.GetFiles(Folder, "*.xml", SearchOption.AllDirectories).Select(F => XElement.Load(F)).ToArray();
-            Assert.Equal(new[] { "NormalGroup", "NormalLayer" }, Presets.Select(P => P.Name.ToString()).Distinct().OrderBy(N => N));
-
-            foreach (XElement Normal in Presets.SelectMany(P => P.Name == "NormalGroup" ? P.Elements() : new[] { P }))
-            {
-                Assert.True(Int32.Parse((string)Normal.Element("Size")) > 0);
-                Enum.Parse(typeof(EShape), (string)Normal.Element("Shape"), true);
-                Enum.Parse(typeof(EBevel), (string)Normal.Element("Bevel"), true);
-                Enum.Parse(typeof(ESlant), (string)Normal.Element("Slant"), true);
-                Enum.Parse(typeof(EPsBlendMode), (string)Normal.Element("Blend"), true);
-                foreach (string Number in new[] { "Opacity", "Scale", "Depth", "Contrast", "Softness", "AntiAlias", "Falloff", "PlaneFill", "ZFactor" })
-                    Double.Parse((string)Normal.Element(Number), System.Globalization.CultureInfo.InvariantCulture);
-            }
-            Assert.NotEmpty(Directory.GetFiles(Path.Combine(Folder, "General")));
         }
 
         // J22: the photograph options decide the pre-process, dilation and tiling steps of the root

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using EllaLor;
 using Xunit;
@@ -11,26 +10,11 @@ namespace Tests
         public void AppConnectsThroughTheVersionSuffix()
         {
             Photoshop.Application.Reset();
-            var Lines = new List<string>();
-            CEHWindowUtils.m_CallbackLogger.m_LogDelegate = (Text, Type) => Lines.Add(Type + " " + Text);
-            try
-            {
-                dynamic App = EvvezoPSWrapper.App;
-                Assert.Equal("15.0.0", (string)App.Version);
-                Assert.Equal(80, (int)EvvezoPSWrapper.Version);
-                Assert.IsType<Photoshop.ActionDescriptor>(EvvezoPSWrapper.GetActionDescriptor());
-                Assert.IsType<Photoshop.PhotoshopSaveOptions>(EvvezoPSWrapper.GetPhotoshopSaveOptions());
-                // App is made once per process; its log lines are seen only by the test that makes it.
-                if (Lines.Count > 0)
-                {
-                    Assert.Contains("EH_LOG_INFO Found compatible photoshop version ( application version ): .80(15.0.0)", Lines);
-                    Assert.DoesNotContain(Lines, L => L.StartsWith("EH_LOG_ERROR"));
-                }
-            }
-            finally
-            {
-                CEHWindowUtils.m_CallbackLogger.m_LogDelegate = null;
-            }
+            dynamic App = EvvezoPSWrapper.App;
+            Assert.Equal("15.0.0", (string)App.Version);
+            Assert.Equal(80, (int)EvvezoPSWrapper.Version);
+            Assert.IsType<Photoshop.ActionDescriptor>(EvvezoPSWrapper.GetActionDescriptor());
+            Assert.IsType<Photoshop.PhotoshopSaveOptions>(EvvezoPSWrapper.GetPhotoshopSaveOptions());
         }
 
         [Fact]

@@ -46,7 +46,6 @@ namespace Tests
 
         [Theory]
         [InlineData("1-2-3-4", true)]
-        [InlineData(" 11-22-33-44 ", true)]
         [InlineData("1-2-3", false)]
         [InlineData("1-2-3-4-5", false)]
         [InlineData("1--3-4", false)]

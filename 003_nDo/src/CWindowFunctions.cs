@@ -26,9 +26,9 @@ namespace nDo
                     {
                         EllaLor.ERootType returnRootType = GetAbstractRootType(App.ActiveDocument);
                         // rootType keeps the root type before any remapping. When the document
-                        // root is eIMAGE it becomes the active layer's own root type, and the
+                        // root is ArtLayer it becomes the active layer's own root type, and the
                         // uncontained case reads it to choose photograph or no-bevel options after
-                        // returnRootType has been changed to eUNCONTAINED_NORMAL_LAYER.
+                        // returnRootType has been changed to Uncontained.
                         EllaLor.ERootType rootType = returnRootType;
                         // A COMException here is caught and dropped. If it is thrown after
                         // HideAllViews, every view stays hidden until the next reload.
@@ -196,8 +196,8 @@ namespace nDo
                                 case EllaLor.ERootType.Uncontained:
                                     Properties.Settings.Default.UncontainedViewVisibility = true;
                                     Data.PreviewerWindow.m_CurrentView = Data.EPreviewerViewTypes.VIEW_COLOR;
-                                    // Photograph options appear for photograph sets, and no-bevel
-                                    // options only for perpendicular sets. In the non-image branch
+                                    // Photograph options appear for Photograph, and no-bevel
+                                    // options only for EdgeBrush. In the non-image branch
                                     // rootType is still the document root type.
                                     if (rootType == EllaLor.ERootType.Photograph)
                                     {
@@ -210,7 +210,7 @@ namespace nDo
                                     break;
                                 case EllaLor.ERootType.eHIGH_MAIN_NORMAL_LAYER:
                                     // The main high normal layer is edited through a NormalObject
-                                    // built for eNORMAL_LAYER. Unlike the group case, LayerSet is
+                                    // built for Normal. Unlike the group case, LayerSet is
                                     // not checked for null here.
                                     NormalView highNormalView = window.FindName("NormalView") as NormalView;
                                     highNormalView.DataContext = new NormalObject(EllaLor.ERootType.Normal);

@@ -63,7 +63,7 @@ namespace nDo {
 					}
 					if (subType == "layerSectionEnd") {
 						// In an empty group the end marker comes first, so i-2 is -1 and the read
-						// throws. That, or a failed Enum.Parse, falls to Emptyuse.
+						// throws. That, or a failed Enum.Parse, falls to EmptyGroup.
 						try {
 							this.m_LastLayerName = stackTypes[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
 							if(this.m_LastLayerName.Contains("rootType=[")) {
@@ -105,7 +105,7 @@ namespace nDo {
 
 			if (this.m_RootType == ERootType.ArtLayer) {
 				var boundsID = PhotoshopCustomFunctions.GetBoundsStringID(psApp.ActiveDocument.ActiveLayer.Bounds as Array);
-				// Any other bounds value leaves the type as Layer.
+				// Any other bounds value leaves the type as ArtLayer.
 				switch(boundsID) {
 					case "exceeds":
 					case "matches":

@@ -25,7 +25,7 @@ namespace nDo
                     // Any rootType marker on the set's last layer maps to this fixed type,
                     // whatever its value.
                     m_RootType = EllaLor.ERootType.NormalContainer;
-                    // The path is prefix, enum member name (e.g. "eRT_NA"), then extension.
+                    // The path is prefix, enum member name (e.g. "NormalContainer"), then extension.
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;          
                 }
                 else if (m_LastLayerOfLastLayerSetName.StartsWith("ao0"))
@@ -35,7 +35,7 @@ namespace nDo
                 }
                 else if (m_Length > 0)
                 {
-                    // Zero or negative length falls through to eRT_NA_Ignore.
+                    // Zero or negative length falls through to EmptyGroup.
                     m_RootType = EllaLor.ERootType.Group;
                     m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;                
                 }

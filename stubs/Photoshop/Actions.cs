@@ -106,11 +106,6 @@ namespace Photoshop
             return Found;
         }
 
-        public IList<string> KeyNames
-        {
-            get { return m_Keys.Select(Application.NameOf).ToList(); }
-        }
-
         internal IList<int> Keys { get { return m_Keys; } }
 
         internal ActionEntry Find(int Key)
@@ -159,27 +154,24 @@ namespace Photoshop
         }
     }
 
-    /// <summary>One part of a reference. Form is Class, Enumerated, Property, Name, Index, Identifier or Offset.</summary>
+    /// <summary>One part of a reference. Form is Class, Enumerated, Property, Name, Index or Identifier.</summary>
     public class ReferencePart
     {
         private readonly int m_ClassId;
         private readonly string m_Form;
         private readonly object m_Value;
-        private readonly int m_EnumType;
 
-        internal ReferencePart(int ClassId, string Form, object Value, int EnumType)
+        internal ReferencePart(int ClassId, string Form, object Value)
         {
             m_ClassId = ClassId;
             m_Form = Form;
             m_Value = Value;
-            m_EnumType = EnumType;
         }
 
         public int ClassId { get { return m_ClassId; } }
         public string ClassName { get { return Application.NameOf(m_ClassId); } }
         public string Form { get { return m_Form; } }
         public object Value { get { return m_Value; } }
-        public int EnumType { get { return m_EnumType; } }
 
         /// <summary>The value as text: string IDs for enumerated values and properties.</summary>
         public string ValueName
@@ -201,13 +193,12 @@ namespace Photoshop
     {
         private readonly List<ReferencePart> m_Parts = new List<ReferencePart>();
 
-        public void PutClass(int DesiredClass) { m_Parts.Add(new ReferencePart(DesiredClass, "Class", null, 0)); }
-        public void PutEnumerated(int DesiredClass, int EnumType, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Enumerated", Value, EnumType)); }
-        public void PutProperty(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Property", Value, 0)); }
-        public void PutName(int DesiredClass, string Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Name", Value ?? "", 0)); }
-        public void PutIndex(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Index", Value, 0)); }
-        public void PutIdentifier(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Identifier", Value, 0)); }
-        public void PutOffset(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Offset", Value, 0)); }
+        public void PutClass(int DesiredClass) { m_Parts.Add(new ReferencePart(DesiredClass, "Class", null)); }
+        public void PutEnumerated(int DesiredClass, int EnumType, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Enumerated", Value)); }
+        public void PutProperty(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Property", Value)); }
+        public void PutName(int DesiredClass, string Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Name", Value ?? "")); }
+        public void PutIndex(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Index", Value)); }
+        public void PutIdentifier(int DesiredClass, int Value) { m_Parts.Add(new ReferencePart(DesiredClass, "Identifier", Value)); }
 
         /// <summary>The parts in the order they were put: the target first, then its containers.</summary>
         public IList<ReferencePart> Parts { get { return m_Parts.AsReadOnly(); } }
@@ -276,17 +267,15 @@ namespace Photoshop
         private readonly ActionDescriptor m_Descriptor;
         private readonly int? m_DialogMode;
         private readonly string m_Script;
-        private readonly object m_Arguments;
         private string m_Error;
 
-        internal HostCall(string Kind, string Event, ActionDescriptor Descriptor, int? DialogMode, string Script, object Arguments)
+        internal HostCall(string Kind, string Event, ActionDescriptor Descriptor, int? DialogMode, string Script)
         {
             m_Kind = Kind;
             m_Event = Event;
             m_Descriptor = Descriptor;
             m_DialogMode = DialogMode;
             m_Script = Script;
-            m_Arguments = Arguments;
         }
 
         /// <summary>"ExecuteAction" or "DoJavaScript".</summary>
@@ -298,7 +287,6 @@ namespace Photoshop
         public int? DialogMode { get { return m_DialogMode; } }
         /// <summary>Script text (DoJavaScript).</summary>
         public string Script { get { return m_Script; } }
-        public object Arguments { get { return m_Arguments; } }
         /// <summary>True when the stand-in refused the call with a COMException.</summary>
         public bool Refused { get { return m_Error != null; } }
         public string Error { get { return m_Error; } }

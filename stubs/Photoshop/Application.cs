@@ -34,9 +34,9 @@ namespace Photoshop
             { "select", "slct" }, { "set", "setd" }, { "to", "T   " }, { "makeVisible", "MkVs" },
             { "red", "Rd  " }, { "green", "Grn " }, { "blue", "Bl  " }, { "constant", "Cnst" },
             { "percentUnit", "#Prc" }, { "pixelsUnit", "#Pxl" }, { "distanceUnit", "#Rlt" }, { "vertical", "Vrtc" },
-            { "height", "Hght" }, { "scale", "Scl " }, { "opacity", "Opct" }, { "enabled", "enab" },
+            { "height", "Hght" }, { "scale", "Scl " }, { "opacity", "Opct" },
             { "antiAlias", "AntA" }, { "strengthRatio", "srgR" }, { "highlightOpacity", "hglO" },
-            { "playbackOptions", "PbkO" }, { "cachePrefs", "CchP" }, { "RGBColorMode", "RGBM" },
+            { "playbackOptions", "PbkO" },
             { "menuItemClass", "Mn  " }, { "menuItemType", "MnIt" }, { "printSize", "PrnS" },
             { "zoomIn", "ZmIn" }, { "zoomOut", "ZmOt" }, { "actualPixels", "ActP" }
         };
@@ -136,7 +136,7 @@ namespace Photoshop
 
         public ActionDescriptor ExecuteAction(int EventID, ActionDescriptor Descriptor = null, object DisplayDialogs = null)
         {
-            var Call = new HostCall("ExecuteAction", NameOf(EventID), Descriptor == null ? new ActionDescriptor() : Descriptor.Copy(), DialogMode(DisplayDialogs), null, null);
+            var Call = new HostCall("ExecuteAction", NameOf(EventID), Descriptor == null ? new ActionDescriptor() : Descriptor.Copy(), DialogMode(DisplayDialogs), null);
             m_Calls.Add(Call);
             try
             {
@@ -174,7 +174,7 @@ namespace Photoshop
 
         public string DoJavaScript(string JavaScriptCode, object Arguments = null, object ExecutionMode = null)
         {
-            m_Calls.Add(new HostCall("DoJavaScript", null, null, DialogMode(ExecutionMode), JavaScriptCode, Arguments));
+            m_Calls.Add(new HostCall("DoJavaScript", null, null, DialogMode(ExecutionMode), JavaScriptCode));
             return "";
         }
 

@@ -90,13 +90,13 @@ namespace Photoshop
             Adopt(new[] { First });
         }
 
-        public string Name { get { return m_Name; } set { m_Name = value; } }
+        public string Name { get { return m_Name; } }
         public string Typename { get { return "Document"; } }
         public double Width { get { return m_Width; } }
         public double Height { get { return m_Height; } }
         public double Resolution { get { return m_Resolution; } }
         /// <summary>8, 16 or 32 (1 for bitmaps).</summary>
-        public int BitsPerChannel { get { return m_BitsPerChannel; } set { m_BitsPerChannel = value; } }
+        public int BitsPerChannel { get { return m_BitsPerChannel; } }
         /// <summary>1 grayscale, 2 RGB, 3 CMYK, ...</summary>
         public int Mode { get { return m_Mode; } }
 
@@ -453,8 +453,8 @@ namespace Photoshop
             m_Kind = Kind;
         }
 
-        public string Name { get { return m_Name; } set { m_Name = value; } }
-        public int Kind { get { return m_Kind; } set { m_Kind = value; } }
+        public string Name { get { return m_Name; } }
+        public int Kind { get { return m_Kind; } }
 
         public void Delete()
         {
@@ -502,7 +502,7 @@ namespace Photoshop
             m_Kind = Kind;
         }
 
-        public string Name { get { return m_Name; } set { m_Name = value; } }
+        public string Name { get { return m_Name; } }
         /// <summary>1 component channel, 2 alpha channel.</summary>
         public int Kind { get { return m_Kind; } }
     }

@@ -224,7 +224,7 @@ namespace Photoshop
         }
 
         /// <summary>1 normal, 2 text, 3 solid fill, 12 channel mixer, ...</summary>
-        public int Kind { get { return m_Kind; } set { m_Kind = value; } }
+        public int Kind { get { return m_Kind; } }
 
         public bool IsBackgroundLayer
         {
