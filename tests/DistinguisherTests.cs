@@ -7,11 +7,20 @@ namespace Tests
 {
     public class DistinguisherTests
     {
-        private static EEHDISTINGUISHSTATE Impulse(TestFolder Folder, out object DaysLeft)
+        /// <summary>
+        /// The program's Data folder copied as it ships, as CEHDistinguisher.Create is given it. cp keeps
+        /// its settings and Settings folders apart; under MONO_IOMAP a file that Mono creates may land
+        /// in either.
+        /// </summary>
+        private static string ShippedData(TestFolder Folder)
         {
-            string DataPath = Folder.Sub("data");
-            Directory.CreateDirectory(Path.Combine(DataPath, "settings"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Settings", "ascertain.dis"), Path.Combine(DataPath, "settings", "ascertain.dis"), true);
+            string DataPath = Path.Combine(Folder.Path, "Data");
+            System.Diagnostics.Process.Start("cp", "-R \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data") + "\" \"" + DataPath + "\"").WaitForExit();
+            return DataPath;
+        }
+
+        private static EEHDISTINGUISHSTATE Impulse(string DataPath, out object DaysLeft)
+        {
             var Distinguisher = new CEHDistinguisher();
             Distinguisher.Create(Path.Combine(DataPath, "license.lic"), DataPath);
             DaysLeft = null;
@@ -34,13 +43,14 @@ namespace Tests
         {
             using (var Folder = new TestFolder())
             {
+                string DataPath = ShippedData(Folder);
                 object DaysLeft;
-                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALOK, Impulse(Folder, out DaysLeft));
+                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALOK, Impulse(DataPath, out DaysLeft));
                 Assert.Equal(30, DaysLeft);
                 Assert.True(File.Exists(CEHWindowUtils.GetAFile()));
                 Assert.StartsWith(Folder.Path, CEHWindowUtils.GetAFile());
 
-                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALOK, Impulse(Folder, out DaysLeft));
+                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALOK, Impulse(DataPath, out DaysLeft));
                 Assert.Equal(30, DaysLeft);
             }
         }
@@ -52,7 +62,7 @@ namespace Tests
             {
                 WriteUserStore(DateTime.Now.AddDays(-31), DateTime.Now.AddDays(-1));
                 object DaysLeft;
-                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALENDED, Impulse(Folder, out DaysLeft));
+                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALENDED, Impulse(ShippedData(Folder), out DaysLeft));
             }
         }
 
@@ -63,7 +73,7 @@ namespace Tests
             {
                 WriteUserStore(DateTime.Now.AddDays(-2), DateTime.Now.AddDays(2));
                 object DaysLeft;
-                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALENDED, Impulse(Folder, out DaysLeft));
+                Assert.Equal(EEHDISTINGUISHSTATE.EH_DISTINGUISH_TRIALENDED, Impulse(ShippedData(Folder), out DaysLeft));
                 Assert.Null(DaysLeft);
             }
         }

@@ -1,11 +1,10 @@
 using System;
-using System.IO;
 
 namespace EllaLor
 {
     /// <summary>
     /// A modal message box; the window is built in ShowDialog, so the class loads where WPF does not.
-    /// A text naming an image file shows that image.
+    /// A text naming an image file shows that image from the program's resources, as its XAML image paths resolve.
     /// </summary>
     public class CEHModalDialog
     {
@@ -29,7 +28,7 @@ namespace EllaLor
             if (m_Text.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             {
                 var Image = new System.Windows.Controls.Image();
-                Image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, m_Text))));
+                Image.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(new Uri("pack://application:,,,/"), m_Text));
                 var Dialog = new System.Windows.Window();
                 Dialog.Title = m_Caption;
                 Dialog.Content = Image;

@@ -180,7 +180,14 @@ namespace EllaLor
 
         private static dynamic CreateObject(string ProgId)
         {
-            return Microsoft.VisualBasic.Interaction.CreateObject(ProgId);
+            try
+            {
+                return Microsoft.VisualBasic.Interaction.CreateObject(ProgId);
+            }
+            catch (Exception CreateException) when (!(CreateException is COMException))
+            {
+                throw new COMException(CreateException.Message + " (" + ProgId + ")", CreateException);
+            }
         }
 
 

@@ -4,6 +4,8 @@
 #include <fstream>
 #include <string>
 
+#include "ResolvePath.h"
+
 #define EHEXPORT extern "C" __attribute__((visibility("default")))
 
 namespace
@@ -69,7 +71,8 @@ namespace
 			m_Open = false;
 			m_Dates[0].clear();
 			m_Dates[1].clear();
-			std::fstream file(filename, std::ios::in | std::ios::out);
+			std::string resolved = ResolvePath(filename);
+			std::fstream file(resolved, std::ios::in | std::ios::out);
 			if (!file)
 			{
 				return false;
@@ -86,7 +89,7 @@ namespace
 					date.pop_back();
 				}
 			}
-			m_Filename = filename;
+			m_Filename = resolved;
 			m_Open = true;
 			return true;
 		}

@@ -11,7 +11,7 @@
 #include <system_error>
 #include <vector>
 
-namespace fs = std::filesystem;
+#include "ResolvePath.h"
 
 namespace
 {
@@ -97,49 +97,6 @@ namespace
     std::string Str(const char* Text)
     {
         return Text ? std::string(Text) : std::string();
-    }
-
-    bool EqualNoCase(const std::string& A, const std::string& B)
-    {
-        return A.size() == B.size() && std::equal(A.begin(), A.end(), B.begin(), [](char X, char Y)
-        {
-            return std::tolower((unsigned char)X) == std::tolower((unsigned char)Y);
-        });
-    }
-
-    // Windows-style names arrive with backslashes and in any case; match them against the disk.
-    std::string ResolvePath(const std::string& Name)
-    {
-        std::string Normalized = Name;
-        std::replace(Normalized.begin(), Normalized.end(), '\\', '/');
-        std::error_code Error;
-        if (Normalized.empty() || fs::exists(Normalized, Error))
-        {
-            return Normalized;
-        }
-        fs::path Input(Normalized);
-        fs::path Result = Input.root_path();
-        bool Matching = true;
-        for (const fs::path& Part : Input.relative_path())
-        {
-            fs::path Next = Result / Part;
-            if (Matching && !fs::exists(Next, Error))
-            {
-                Matching = false;
-                fs::path Folder = Result.empty() ? fs::path(".") : Result;
-                for (fs::directory_iterator It(Folder, Error), End; !Error && It != End; It.increment(Error))
-                {
-                    if (EqualNoCase(It->path().filename().string(), Part.string()))
-                    {
-                        Next = Result / It->path().filename();
-                        Matching = true;
-                        break;
-                    }
-                }
-            }
-            Result = Next;
-        }
-        return Result.string();
     }
 
     bool FileExists(const std::string& Name)
