@@ -8,7 +8,7 @@ namespace Tests
     /// <summary>
     /// The converters implement a WPF interface and do not load under Mono, so the values below are
     /// what their ConvertBack hands the view model: Specular (diffuse, specular, both AO) /100,
-    /// Gloss x4 from 24 up, Height /1000, tiling unconverted.
+    /// Gloss x4 from 6 up, Height /1000, tiling unconverted.
     /// </summary>
     public class PreviewerViewModelTests
     {

@@ -25,15 +25,15 @@ namespace nDo.Data
     }
 
     /// <summary>
-    /// Multiplies values of 24 and above by 4, so 32 is stored as 128. Lower values pass through
-    /// unchanged.
+    /// Multiplies values of 6 and above by 4, so 10 is stored as 40 and Convert shows it as 10
+    /// again. Lower values pass through unchanged.
     /// </summary>
     public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
     {
         double val = double.Parse(value.ToString());
 
-        //If the value is over 24(6 in the ui) we translate it linearly
-        if (val >= 24.0)
+        //If the value is over 6(24 stored) we translate it linearly
+        if (val >= 6.0)
         {
             val = val * 4.0;
         }
