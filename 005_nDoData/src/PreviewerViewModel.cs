@@ -658,6 +658,12 @@ namespace nDo.Data
                 }
                 
 
+                // A missing default context is written back with default data under its own name.
+                if (!System.IO.File.Exists(FullContextPath) && ContextFilename == "nDoContext1.xml")
+                {
+                    new CnDoContextData().SaveContextToFile(FullContextPath);
+                }
+
                 // If the new context doesn't exist, create it.
                 if (!System.IO.File.Exists(FullContextPath))
                 {
