@@ -668,6 +668,7 @@ namespace nDo.Data
                 if (!System.IO.File.Exists(FullContextPath))
                 {
                     CreateNewContextFile(EPreviewerViewTypes.VIEW_NORMAL);
+                    ContextModel.UnloadContext();
 
                     // Recursive kicks back in here. This call should never be more than once.
                     ContextModel.ContextFilename = "";
