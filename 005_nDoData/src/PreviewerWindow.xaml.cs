@@ -729,6 +729,11 @@ namespace nDo.Data
             model.ContextModel.LightTransformMode = EH_LIGHT_TRANSFORMATION_MODE.EH_LIGHT_NONE;
             model.ContextModel.StopCameraTransform();
             model.ContextModel.StopLightTransform();
+            // A window drag keeps the capture until its button is released.
+            if (!m_DragWindow)
+            {
+                this.ReleaseMouseCapture();
+            }
             
             // Shape and light preset keys act on release, not on press.
             if (e.Key == Key.D1)
