@@ -516,10 +516,9 @@ namespace nDo.Data
             }
             else
             {
-                // On a parse failure this returns the parser's Failed flag and leaves m_State
-                // untouched.
+                // On a parse failure this returns false and leaves m_State untouched.
                 CNdoLogger.Error("Parsing of '" + Filename + "' failed.");
-                return m_ContextData.m_XMLObject.Failed;
+                return false;
             }
             // Reached only when the native Load fails. The state drops to UNLOADED even if a
             // context was loaded before.
