@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using nDo.Data;
 using ndobridge;
 using Xunit;
@@ -71,6 +73,14 @@ namespace Tests
                 Assert.Equal(new[] { "LightPresetsId", "SurfaceMesh" }, Changes);
                 Assert.Equal(2, Renders);
             }
+        }
+
+        [Fact]
+        public void EnumerateCommandOnAMissingFolderLeavesTheListEmpty()
+        {
+            var Model = new EnumerateFileViewModel { Folder = Path.Combine(Path.GetTempPath(), "ehtest-missing-" + Guid.NewGuid()) };
+            Model.EnumerateFilesCmd.Execute(null);
+            Assert.Null(Model.Files);
         }
     }
 }

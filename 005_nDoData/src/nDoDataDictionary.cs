@@ -144,8 +144,8 @@ namespace nDo.Data
         }
 
         /// <summary>
-        /// Does nothing while Folder is empty. The Files setter raises no change notification, so
-        /// only this method notifies the view.
+        /// Does nothing while Folder is empty, and only logs a folder that cannot be read. The
+        /// Files setter raises no change notification, so only this method notifies the view.
         /// </summary>
         private void EnumerateFiles()
         {
@@ -153,7 +153,20 @@ namespace nDo.Data
             {
                 return;
             }
-            m_Files = Directory.GetFiles(m_Folder, "*"+m_Extension);
+            try
+            {
+                m_Files = Directory.GetFiles(m_Folder, "*"+m_Extension);
+            }
+            catch (IOException e)
+            {
+                CNdoLogger.Error("EnumerateFiles: " + e.Message);
+                return;
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                CNdoLogger.Error("EnumerateFiles: " + e.Message);
+                return;
+            }
             OnPropertyChanged("Files");
         }
     }
