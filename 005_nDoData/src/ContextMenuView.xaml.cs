@@ -414,10 +414,12 @@ namespace nDo.Data
             string filePath   = app.ActiveDocument.FullName.ToString();
             string dir        = Path.GetDirectoryName(filePath);
             // At most one watcher is kept per document path. Relinking the same document turns the
-            // old watcher off before replacing it, so one save cannot refresh twice.
+            // old watcher off and disposes it before replacing it, so one save cannot refresh
+            // twice.
             if (m_MapWatchers.ContainsKey(filePath))
             {
               m_MapWatchers[filePath].EnableRaisingEvents = false;
+              m_MapWatchers[filePath].Dispose();
               m_MapWatchers.Remove(filePath);
             }
             FileSystemWatcher watcher = new FileSystemWatcher();
@@ -454,6 +456,8 @@ namespace nDo.Data
           }
           catch (System.Runtime.InteropServices.COMException)
           {
+            CEHModalDialog Modal = new CEHModalDialog("The document has no file yet, so saving it will not update the previewer. Please save it and link again!", "Couldn't link!", false);
+            Modal.ShowDialog();
           }
 
           // Stamps the document with the context name. The watcher callback refreshes only while
