@@ -388,7 +388,7 @@ namespace nDo.Data
             }
             else
             {
-                if (m_PreviousOwner != null)
+                if (this.Owner == m_GradientWindow)
                 {
                     this.Owner = m_PreviousOwner;
                 }
@@ -834,7 +834,7 @@ namespace nDo.Data
             if (this.WindowState == WindowState.Maximized || this.WindowState == WindowState.Normal)
             {
                 // Catches up on the cache updates that OnPreviewerChanged skipped while minimized.
-                m_PropagateToPreviewerDelegate(m_CurrentView);
+                OnPreviewerChanged(m_CurrentView);
             }
         }
 
