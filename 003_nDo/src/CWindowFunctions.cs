@@ -58,7 +58,7 @@ namespace nDo
                                 else if (layer.Name == "SPECULAR")
                                 {
                                     returnRootType = EllaLor.ERootType.eSPECULAR_MAP_LAYER;
-                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.DiffuseMainGroup, "Specular");
+                                    mainWindow.DataContext = new Layer(EllaLor.ERootType.SpecularMainGroup, "Specular");
                                 }
                                 else if (abstractRootType == EllaLor.ERootType.DiffuseMainGroup || abstractRootType == EllaLor.ERootType.SpecularMainGroup ||
                                          abstractRootType == EllaLor.ERootType.AmbientOcclusion || abstractRootType == EllaLor.ERootType.AmbientOcclusionContainer)
