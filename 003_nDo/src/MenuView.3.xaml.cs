@@ -234,9 +234,9 @@ function deleteMask() {
             // Filter Gallery effects only run on 8-bit documents. photoCopy has no try/catch, so
             // running it at 16 bits would end the script at that call. contrast() carries no layer
             // reference and acts on whichever layer is active, unlike applyHighPass, which is
-            // called on a named layer. The solid fill is made above the active 'AO Depth' and then
-            // moved to the end, so it lies under the three detail layers before all layers are
-            // grouped.
+            // called on a named layer, so 'Volume' is made active before its own pass. The solid
+            // fill is made above the active 'AO Depth' and then moved to the end, so it lies under
+            // the three detail layers before all layers are grouped.
             String JS = @"
 DuplicateToNewDocument('first', 'Cavity', true);
 var aD = activeDocument;
@@ -259,6 +259,7 @@ setName('Cavity');
 cav.applyHighPass(2);
 contrast(93);
 
+aD.activeLayer = vol;
 vol.applyHighPass(32);
 contrast(40);
 
