@@ -15,34 +15,37 @@ namespace nDo {
         /// </summary>
         private void DiffuseToSpecular()
         {
-            // Every helper catches its own error and returns a flag the script never reads, so a
-            // missing layer name does not stop the run. The failed select leaves the earlier layer
-            // selected, and the next change lands on that layer instead. Each new adjustment layer
-            // becomes the active one, so the setFillOpacity and deleteMask calls right after
-            // addContrastLayer act on that new layer. For the same reason 'Edge contrast' is
-            // stacked above 'Volume contrast', and setBlendIf applies to 'Edge contrast'. The
-            // final select leaves the renamed group active. Script string literals use single
-            // quotes so this C# verbatim string needs no doubled quotes. The helpers can sit after
-            // the calls because JavaScript hoists function declarations.
+            // Every helper catches its own error and returns a flag; only the selects are read, so
+            // the changes for a missing layer name are skipped rather than landing on the layer
+            // that was selected before. Each new adjustment layer becomes the active one, so the
+            // setFillOpacity and deleteMask calls right after addContrastLayer act on that new
+            // layer. For the same reason 'Edge contrast' is stacked above 'Volume contrast', and
+            // setBlendIf applies to 'Edge contrast'. The final select leaves the renamed group
+            // active. Script string literals use single quotes so this C# verbatim string needs no
+            // doubled quotes. The helpers can sit after the calls because JavaScript hoists
+            // function declarations.
             String JS = @"
 var aD = activeDocument;
-SelectLayerByName('DIFFUSE');
-setName('SPECULAR');
+if (SelectLayerByName('DIFFUSE')) {
+	setName('SPECULAR');
+}
 
-SelectLayerByName('AO Depth');
-setBlendAndOpacity('linearBurn', 50);
+if (SelectLayerByName('AO Depth')) {
+	setBlendAndOpacity('linearBurn', 50);
+}
 
-SelectLayerByName('Volume');
-setFillOpacity(90);
+if (SelectLayerByName('Volume')) {
+	setFillOpacity(90);
 
-addContrastLayer('Volume contrast', 100, 50);
-setFillOpacity(75);
-deleteMask();
-addContrastLayer2('Edge contrast', 100, -150, 0, false);
-setFillOpacity(87);
-deleteMask();
+	addContrastLayer('Volume contrast', 100, 50);
+	setFillOpacity(75);
+	deleteMask();
+	addContrastLayer2('Edge contrast', 100, -150, 0, false);
+	setFillOpacity(87);
+	deleteMask();
 
-setBlendIf('gray', 0, 0, 255, 255, 0, 0, 196, 255, 100);
+	setBlendIf('gray', 0, 0, 255, 255, 0, 0, 196, 255, 100);
+}
 SelectLayerByName('SPECULAR');
 
 function setBlendIf(channel, srcBlackMin, srcBlackMax, srcWhiteMin, srcWhiteMax, destBlackMin, destBlackMax, destWhiteMin, desaturate, scale) {
