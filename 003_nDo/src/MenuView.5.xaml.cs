@@ -53,7 +53,7 @@ namespace nDo
             CWindowFunctions.ReloadUI();
             this.PresetPopup.IsOpen = false;
 
-            if (shouldSwitchViewType)
+            if (shouldSwitchViewType || result == null)
             {
                 PreviewerWindow.PropageateToPrevewier();
             }
