@@ -95,8 +95,8 @@ namespace nDo
         private void MenuFromDirectoryRecursive(string _directory, MenuItem _menuItem)
         {
             // Presets live under the data write path. A relative setting such as the preset folder
-            // name is appended after a backslash.
-            string tempString = Data.CnDoSettings.DataWritePath + "\\" + _directory;
+            // name is appended after a backslash; a full path from the recursion is used as it is.
+            string tempString = Path.IsPathRooted(_directory) ? _directory : Data.CnDoSettings.DataWritePath + "\\" + _directory;
 
             if (Directory.Exists(tempString))
             {                
