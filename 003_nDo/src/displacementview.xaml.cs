@@ -75,7 +75,8 @@ function enhanceDetail(value, curve)
 
     var idx = numOfElements - index - 1;
 	var opacity = heightElementOpacity[idx]*(1 - remainder);
-	if(idx != 0) setFillOpacity(opacity, heightElementName[idx]);
+	if(idx < 0) setFillOpacity(100, heightElementName[0]);
+	else if(idx != 0) setFillOpacity(opacity, heightElementName[idx]);
 
     setLevelsToAuto('Overall Contrast');
 }
@@ -174,9 +175,7 @@ function setLevelsToAuto(name) {
                     break;
             }
 
-            // This is integer division: 100 / 9 is 11, so value 50 gives position 4.545 where the
-            // script uses 4.5.
-            var position = value / (100 / numOfElements);
+            var position = value / (100.0 / numOfElements);
             int index = int.Parse(Math.Floor(position).ToString());
             var remainder = position - index;
 
