@@ -285,9 +285,9 @@ function setLevelsToAuto(name) {
                     Data.PreviewerWindow.PropageateToPrevewier();
                 }
             }
-            catch (Exception)
+            catch (Exception exception)
             {
-                
+                EllaLor.CEHWindowUtils.m_CallbackLogger.EHError(exception.ToString());
             }
            
         }
