@@ -69,7 +69,7 @@ namespace nDo
                 "\tselectChannel('RGB ');\r\n" +
                 "\theight.name = 'Normal';\r\n" +
                 "\r\n" +
-                "    if(isResized) canvasSize(false, docHeight, docWidth, 'contrast', 'contrast', 'gray');\r\n" +
+                "    if(isResized) canvasSize(false, docWidth, docHeight, 'contrast', 'contrast', 'gray');\r\n" +
                 "}\r\n" +
                 "\r\n" +
                 "function canvasSize(relative, width, height, horizontal, vertical, canvasExtensionColorType) {\r\n" +
