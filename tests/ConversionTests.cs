@@ -69,6 +69,8 @@ namespace Tests
             Assert.EndsWith("\\Contours\\standard.shc", (string)Contour.Descriptor["to"]);
             Assert.Equal(3, Scripts.Length);
             Assert.Contains("NewDocument(heightMapDocumentName, normalDocument.width, normalDocument.height, 'backgroundColor', 8);", Scripts[0]);
+            // The new height map takes the highest number of those open, read past a file extension.
+            Assert.Contains("heightNameExtension = Math.max(heightNameExtension, parseInt(docName.substring(docName.lastIndexOf(' ')), 10) || 0);", Scripts[0]);
             Assert.StartsWith("activeDocument.suspendHistory(\"Photo-normal to height\",\"", Scripts[1]);
             Assert.Contains("heightFromPhotoNormal(250, false, true, false, false, true);", Scripts[1]);
             Assert.Contains("DuplicateToNewDocument('first', 'Diffuse map', true);", Scripts[2]);

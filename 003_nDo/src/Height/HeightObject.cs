@@ -1505,7 +1505,7 @@ function tileLayer(radius)
             {
                 var docName = documents[i].name;
                 if(docName.replace(heightMapDocumentName, '') != docName)
-                    heightNameExtension = docName.substring(docName.lastIndexOf(' '));
+                    heightNameExtension = Math.max(heightNameExtension, parseInt(docName.substring(docName.lastIndexOf(' ')), 10) || 0);
             }
 
             heightMapDocumentName += heightNameExtension*1 + 1;
