@@ -547,7 +547,12 @@ function tileLayer(radius)
 	                }
 
 	                activeDocument = baseDoc;
-	                nVidia_generateHeight(false);
+	                if(!nVidia_generateHeight(false))
+	                {
+		                baseDoc.close(SaveOptions.DONOTSAVECHANGES);
+		                alert('Please install the nVidia Normal Map Filter to utilize this function!', 'Missing Filter!');
+		                return;
+	                }
 	                if(_compensateGradients) baseLayer.applyHighPass(_radius);
 	                if(_tile) applyImageEvent('RGB', tileDocName, tileMaskName);
 	                if(_compensateGradients) baseLayer.autoLevels();
