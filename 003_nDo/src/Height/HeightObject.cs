@@ -1179,6 +1179,11 @@ function tileLayer(radius)
                 var layerDescriptor = executeActionGet(layerReference);
                 var activeLayerType = typeIDToStringID(layerDescriptor.getEnumerationValue(property));
 
+                var elementNameList = [];
+                var elementPropertyList = [];
+                var layerSetPropertyList = [];
+                var elementBoundsList = [];
+
                 if (activeLayerType == 'layerSectionStart')
                 {
                     var searchLevel = 0;
@@ -1193,11 +1198,6 @@ function tileLayer(radius)
 
                     var layerDescriptorList = [];
                     var descCount = 0;
-
-                    var elementNameList = [];
-                    var elementPropertyList = [];
-                    var layerSetPropertyList = [];
-                    var elementBoundsList = [];
 
                     //var addToSelection = false;
 
