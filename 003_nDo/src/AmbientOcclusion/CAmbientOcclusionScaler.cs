@@ -288,21 +288,27 @@ namespace nDo.AmbientOcclusion
                 // reordered. Show at the end sets it to 100 on every path through this branch.
                 Hide();
 
-                object footer = PhotoshopCustomFunctions.AddSolidColorLayer(footerName, 255.0, 255.0, 255.0);
-                PhotoshopCustomFunctions.DeleteLayerMask(false);
-
-                // Adding the fill layer makes it the active layer, so the copied layer is
-                // reselected before it is moved above the fill.
-                App.ActiveDocument.ActiveLayer = activeLayer;
-                activeLayer.MoveBefore(footer);
-
-                // A layer named "Creating normal" is ungrouped again after being placed above the
-                // fill.
-                if (activeLayer.Name == "Creating normal")
+                try
                 {
-                    PhotoshopCustomFunctions.UngroupLayers();
+                    object footer = PhotoshopCustomFunctions.AddSolidColorLayer(footerName, 255.0, 255.0, 255.0);
+                    PhotoshopCustomFunctions.DeleteLayerMask(false);
+
+                    // Adding the fill layer makes it the active layer, so the copied layer is
+                    // reselected before it is moved above the fill.
+                    App.ActiveDocument.ActiveLayer = activeLayer;
+                    activeLayer.MoveBefore(footer);
+
+                    // A layer named "Creating normal" is ungrouped again after being placed above
+                    // the fill.
+                    if (activeLayer.Name == "Creating normal")
+                    {
+                        PhotoshopCustomFunctions.UngroupLayers();
+                    }
                 }
-                Show();
+                finally
+                {
+                    Show();
+                }
             }
             return document;
         }
