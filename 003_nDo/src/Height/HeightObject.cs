@@ -547,7 +547,12 @@ function tileLayer(radius)
 	                }
 
 	                activeDocument = baseDoc;
-	                nVidia_generateHeight(false);
+	                if(!nVidia_generateHeight(false))
+	                {
+		                baseDoc.close(SaveOptions.DONOTSAVECHANGES);
+		                alert('Please install the nVidia Normal Map Filter to utilize this function!', 'Missing Filter!');
+		                return;
+	                }
 	                if(_compensateGradients) baseLayer.applyHighPass(_radius);
 	                if(_tile) applyImageEvent('RGB', tileDocName, tileMaskName);
 	                if(_compensateGradients) baseLayer.autoLevels();
@@ -1174,6 +1179,11 @@ function tileLayer(radius)
                 var layerDescriptor = executeActionGet(layerReference);
                 var activeLayerType = typeIDToStringID(layerDescriptor.getEnumerationValue(property));
 
+                var elementNameList = [];
+                var elementPropertyList = [];
+                var layerSetPropertyList = [];
+                var elementBoundsList = [];
+
                 if (activeLayerType == 'layerSectionStart')
                 {
                     var searchLevel = 0;
@@ -1188,11 +1198,6 @@ function tileLayer(radius)
 
                     var layerDescriptorList = [];
                     var descCount = 0;
-
-                    var elementNameList = [];
-                    var elementPropertyList = [];
-                    var layerSetPropertyList = [];
-                    var elementBoundsList = [];
 
                     //var addToSelection = false;
 
@@ -1505,7 +1510,7 @@ function tileLayer(radius)
             {
                 var docName = documents[i].name;
                 if(docName.replace(heightMapDocumentName, '') != docName)
-                    heightNameExtension = docName.substring(docName.lastIndexOf(' '));
+                    heightNameExtension = Math.max(heightNameExtension, parseInt(docName.substring(docName.lastIndexOf(' ')), 10) || 0);
             }
 
             heightMapDocumentName += heightNameExtension*1 + 1;
