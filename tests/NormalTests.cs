@@ -142,6 +142,13 @@ namespace Tests
             WithSettings(() => CNormalGroup.Generate(ERootType.Brush, EEditMode.Sculpt, 100, "normal", ShortGuid.NewGuid(), "Brush", true), "SaveOriginalLayer", false);
             Assert.Contains("if ('Sculpt' == 'Normal' && true)", Scripts[0]);
             Assert.Contains("if (true)", Case(Scripts[0], "Brush"));
+
+            // The call-by-call builder shows and bakes a heightmap root's copy as the script does.
+            PS.ArtLayer Root = Open().ArtLayers.Add();
+            PS.Application.Calls.Clear();
+            WithSettings(() => CNormalGroup.Generate2(ERootType.Heightmap, EEditMode.Sculpt, 100, 2, ShortGuid.NewGuid(), "Heightmap", false), "SaveOriginalLayer", true);
+            Assert.Equal(new[] { "make", "duplicate", "set", "make" }, PS.Application.Calls.Select(C => C.Event));
+            Assert.Equal(100, ((PS.LayerSet)Root.Parent).ArtLayers[1].Opacity);
         }
 
         // J16: the root layer's name carries the edit mode that Sculpt and Zip read, and a duplicate

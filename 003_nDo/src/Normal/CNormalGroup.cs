@@ -126,12 +126,12 @@ namespace nDo.Normal
 	                dsc3.putReference( stringIDToTypeID( 'channel' ), ref2 );
 	                dsc3.putInteger( stringIDToTypeID( 'srcBlackMin' ), srcBlackMin );
 	                dsc3.putInteger( stringIDToTypeID( 'srcBlackMax' ), srcBlackMax );
-	                dsc3.putInteger( charIDToTypeID( 'SrcW' ), srcBlackMax );
-	                dsc3.putInteger( charIDToTypeID( 'Srcm' ), srcBlackMax );
+	                dsc3.putInteger( charIDToTypeID( 'SrcW' ), srcWhiteMin );
+	                dsc3.putInteger( charIDToTypeID( 'Srcm' ), srcWhiteMax );
 	                dsc3.putInteger( stringIDToTypeID( 'destBlackMin' ), destBlackMin );
-	                dsc3.putInteger( charIDToTypeID( 'Dstl' ), destBlackMin );
-	                dsc3.putInteger( charIDToTypeID( 'DstW' ), srcBlackMax );
-	                dsc3.putInteger( charIDToTypeID( 'Dstt' ), srcBlackMax );
+	                dsc3.putInteger( charIDToTypeID( 'Dstl' ), destBlackMax );
+	                dsc3.putInteger( charIDToTypeID( 'DstW' ), destWhiteMin );
+	                dsc3.putInteger( charIDToTypeID( 'Dstt' ), desaturate );
 	                lst1.putObject( stringIDToTypeID( 'blendRange' ), dsc3 );
 	                dsc2.putList( stringIDToTypeID( 'blendRange' ), lst1 );
 	                var dsc4 = new ActionDescriptor();
@@ -361,6 +361,7 @@ namespace nDo.Normal
                 case ERootType.Brush:
                 case ERootType.EdgeBrush:
                 case ERootType.Photograph:
+                case ERootType.Heightmap:
                     // When the original layer is not kept, the root is emptied the same way.
                     // Otherwise the root keeps its pixels, hidden at opacity 0.
                     if (!Properties.Settings.Default.SaveOriginalLayer)
