@@ -40,6 +40,14 @@ namespace Tests
             return From.Substring(0, From.IndexOf("break;"));
         }
 
+        /// <summary>Functions the script calls on no object but never declares, apart from the host's own.</summary>
+        private static string[] Undeclared(string Script)
+        {
+            string[] Host = { "if", "for", "while", "switch", "catch", "function", "return", "executeAction", "charIDToTypeID", "stringIDToTypeID" };
+            return Regex.Matches(Script, @"(?<![\w.]|new )([A-Za-z]\w*)\s*\(").Cast<Match>().Select(M => M.Groups[1].Value)
+                .Where(N => !Host.Contains(N) && !Script.Contains("function " + N + "(")).Distinct().ToArray();
+        }
+
         /// <summary>Runs Body with the given settings and puts the old values back afterwards.</summary>
         private static void WithSettings(Action Body, params object[] NamesAndValues)
         {
@@ -175,12 +183,18 @@ namespace Tests
             {
                 CNormalRoot.GenerateRootLayer(ERootType.Photograph, EEditMode.Normal, ShortGuid.NewGuid());
                 CNormalRoot.GenerateRootLayer(ERootType.EdgeBrush, EEditMode.Normal, ShortGuid.NewGuid());
+                CNormalRoot.GenerateRootLayer(ERootType.EdgeSelection, EEditMode.Normal, ShortGuid.NewGuid());
             }, "ShowBWDialog", false, "NoEdgeBevel", true, "IsTileable", false, "Dilation", 24);
+            WithSettings(() => CNormalRoot.GenerateRootLayer2(ERootType.Photograph, EEditMode.Normal, ShortGuid.NewGuid()), "NoEdgeBevel", false, "IsTileable", true, "Dilation", 24);
 
             string Photograph = Case(Scripts[0], "Photograph");
             Assert.Equal(new[] { "false", "true", "false" }, Regex.Matches(Photograph, @"if \((\w+)\)").Cast<Match>().Select(M => M.Groups[1].Value));
             Assert.Contains("var radius = 24;", Photograph);
             Assert.Contains("if (true)", Case(Scripts[1], "EdgeBrush"));
+            // An edge selection on the background removes the layer it first captured.
+            Assert.Contains("activeDocument.activeLayer.isBackgroundLayer = false;", Case(Scripts[2], "EdgeSelection"));
+            Assert.EndsWith("tileLayer(24);\");", Scripts[3]);
+            Assert.All(Scripts, S => Assert.Empty(Undeclared(S)));
         }
     }
 }

@@ -339,7 +339,7 @@ namespace nDo.Normal
 
                             if (" + Properties.Settings.Default.NoEdgeBevel.ToString().ToLower() + @")
                             {
-                                activeLayer.isBackgroundLayer = false;
+                                activeDocument.activeLayer.isBackgroundLayer = false;
                                 var radius = " + Properties.Settings.Default.Dilation + @";
                                 dilateLayer(radius);
                             }
@@ -494,7 +494,6 @@ namespace nDo.Normal
                             }
 
                             function tileLayer(radius) {
-                                duplicateLayerToNewDocument();
                                 var aD = activeDocument;
 					            var layer = aD.activeLayer;
 					            var width = aD.width;
