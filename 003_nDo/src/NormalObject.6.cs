@@ -19,10 +19,11 @@ namespace nDo
             // The script below rewrites the root layer's editMode property to Zip. So the sculpt
             // state has to be read and left before that happens.
             if(CNormalRoot.GetRootProperty(m_RootLayer, "editMode") == "Sculpt") ExitSculptModeSimple();
-            
-            // This is set before the script is built and run, and nothing later in this method
-            // sets it back.
-            m_EditMode = EEditMode.Zip;
+
+            // The script changes nothing while the active layer is the group named 'NORMAL', so
+            // the object keeps its mode and group then as well.
+            dynamic activeLayer = App.ActiveDocument.ActiveLayer;
+            if((string)activeLayer.Typename == "LayerSet" && (string)activeLayer.Name == "NORMAL") return;
 
             // The root is replaced by the layer just above it. That layer takes the root's renamed
             // name, and the old root is removed, so the group needs at least two layers. The
@@ -327,6 +328,8 @@ namespace nDo
             // becomes its own history entry. Any other version runs the wrapped script, which
             // records the whole change as the single undo step "Enter Zip Mode".
             App.DoJavaScript(EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? mainCode : undoableCode, null, null);
+            // Set only once the script has run, so a failing script leaves the old mode.
+            m_EditMode = EEditMode.Zip;
             // The script ends with the rebuilt group as the active layer. It has to be read again
             // here because the ungroup and regroup replaced the group this field held before.
             m_Normal = App.ActiveDocument.ActiveLayer;
