@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows;
 
 namespace nDo
@@ -74,7 +75,7 @@ namespace nDo
                             m_Angle = 90;
                             m_Altitude = 90;
                             m_bFillColor = true;
-                            m_HColor_Z = " + m_ZFactor * (255 / 10) + @";
+                            m_HColor_Z = " + (m_ZFactor * (255 / 10d)).ToString(CultureInfo.InvariantCulture) + @";
                             break;
                     }
                 }
@@ -101,7 +102,7 @@ namespace nDo
                 var m_Dsc3 = new ActionDescriptor();
                 m_Dsc3.putUnitDouble(stringIDToTypeID('globalLightingAngle'), stringIDToTypeID('angleUnit'), 0);
                 m_Dsc3.putUnitDouble(stringIDToTypeID('globalAltitude'), stringIDToTypeID('angleUnit'), 0);
-                m_Dsc3.putUnitDouble(charIDToTypeID('Scl '), charIDToTypeID('#Prc'), " + m_Scale + @");
+                m_Dsc3.putUnitDouble(charIDToTypeID('Scl '), charIDToTypeID('#Prc'), " + m_Scale.ToString(CultureInfo.InvariantCulture) + @");
                 var m_Dsc4 = new ActionDescriptor();
                 m_Dsc4.putBoolean(stringIDToTypeID('enabled'), true);
                 m_Dsc4.putEnumerated(stringIDToTypeID('highlightMode'), stringIDToTypeID('blendMode'), stringIDToTypeID('overlay'));
@@ -110,14 +111,14 @@ namespace nDo
                 m_Dsc5.putDouble(stringIDToTypeID('green'), m_HColor_Y);
                 m_Dsc5.putDouble(stringIDToTypeID('blue'), m_HColor_Z);
                 m_Dsc4.putObject(stringIDToTypeID('highlightColor'), stringIDToTypeID('RGBColor'), m_Dsc5);
-                m_Dsc4.putUnitDouble(charIDToTypeID('hglO'), charIDToTypeID('#Prc'), " + m_Contrast + @");
+                m_Dsc4.putUnitDouble(charIDToTypeID('hglO'), charIDToTypeID('#Prc'), " + m_Contrast.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putEnumerated(stringIDToTypeID('shadowMode'), stringIDToTypeID('blendMode'), stringIDToTypeID('normal'));
                 var m_Dsc6 = new ActionDescriptor();
                 m_Dsc6.putDouble(stringIDToTypeID('red'), m_SColor_X);
                 m_Dsc6.putDouble(stringIDToTypeID('green'), m_SColor_Y);
                 m_Dsc6.putDouble(stringIDToTypeID('blue'), m_SColor_Z);
                 m_Dsc4.putObject(stringIDToTypeID('shadowColor'), stringIDToTypeID('RGBColor'), m_Dsc6);
-                m_Dsc4.putUnitDouble(charIDToTypeID('sdwO'), charIDToTypeID('#Prc'), " + m_Contrast + @");
+                m_Dsc4.putUnitDouble(charIDToTypeID('sdwO'), charIDToTypeID('#Prc'), " + m_Contrast.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putEnumerated(stringIDToTypeID('bevelTechnique'), stringIDToTypeID('bevelTechnique'), " + (int)m_Shape + @");
 
                 if (" + (int)m_Bevel + @" == " + 1231975238 + @" || " + (int)m_Bevel + @" == " + 1333097542 + @" || " + (int)m_Bevel + @" == " + 1131704902 + @")
@@ -132,14 +133,14 @@ namespace nDo
                 m_Dsc4.putBoolean(charIDToTypeID('uglg'), false);
                 m_Dsc4.putUnitDouble(stringIDToTypeID('localLightingAngle'), stringIDToTypeID('angleUnit'), m_Angle);
                 m_Dsc4.putUnitDouble(stringIDToTypeID('localLightingAltitude'), stringIDToTypeID('angleUnit'), m_Altitude);
-                m_Dsc4.putUnitDouble(charIDToTypeID('srgR'), charIDToTypeID('#Prc'), " + m_Depth + @");
-                m_Dsc4.putUnitDouble(stringIDToTypeID('blur'), stringIDToTypeID('pixelsUnit'), " + m_Size + @");
+                m_Dsc4.putUnitDouble(charIDToTypeID('srgR'), charIDToTypeID('#Prc'), " + m_Depth.ToString(CultureInfo.InvariantCulture) + @");
+                m_Dsc4.putUnitDouble(stringIDToTypeID('blur'), stringIDToTypeID('pixelsUnit'), " + m_Size.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putEnumerated(stringIDToTypeID('bevelDirection'), stringIDToTypeID('bevelEmbossStampStyle'), " + (int)m_Slant + @");
                 var m_Dsc7 = new ActionDescriptor();
                 m_Dsc7.putString(stringIDToTypeID('name'), '" + m_BevelCurveType + @"');
                 m_Dsc4.putObject(stringIDToTypeID('transferSpec'), stringIDToTypeID('shapeCurveType'), m_Dsc7);
                 m_Dsc4.putBoolean(stringIDToTypeID('antialiasGloss'), " + m_bAntiAliasGloss.ToString().ToLower() + @");
-                m_Dsc4.putUnitDouble(stringIDToTypeID('softness'), stringIDToTypeID('pixelsUnit'), " + m_Softness + @");
+                m_Dsc4.putUnitDouble(stringIDToTypeID('softness'), stringIDToTypeID('pixelsUnit'), " + m_Softness.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putBoolean(stringIDToTypeID('useShape'), " + m_bUseContour.ToString().ToLower() + @");
 
                 var m_Dsc8 = new ActionDescriptor();
@@ -155,8 +156,8 @@ namespace nDo
 
                 m_Dsc4.putObject(stringIDToTypeID('mappingShape'), stringIDToTypeID('shapeCurveType'), m_Dsc8);
 
-                m_Dsc4.putBoolean(charIDToTypeID('AntA'), (" + m_AntiAlias + @" == 1) ? true : false);
-                m_Dsc4.putUnitDouble(stringIDToTypeID('inputRange'), stringIDToTypeID('percentUnit'), " + m_Falloff + @");
+                m_Dsc4.putBoolean(charIDToTypeID('AntA'), (" + m_AntiAlias.ToString(CultureInfo.InvariantCulture) + @" == 1) ? true : false);
+                m_Dsc4.putUnitDouble(stringIDToTypeID('inputRange'), stringIDToTypeID('percentUnit'), " + m_Falloff.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putBoolean(stringIDToTypeID('useTexture'), " + m_bUseBump.ToString().ToLower() + @");
                 m_Dsc3.putObject(stringIDToTypeID('bevelEmboss'), stringIDToTypeID('bevelEmboss'), m_Dsc4);
 
@@ -165,7 +166,7 @@ namespace nDo
                     var m_Dsc9 = new ActionDescriptor();
                     m_Dsc9.putBoolean(charIDToTypeID('enab'), m_bFillColor);
                     m_Dsc9.putEnumerated(stringIDToTypeID('mode'), stringIDToTypeID('blendMode'), stringIDToTypeID('normal'));
-                    m_Dsc9.putUnitDouble(charIDToTypeID('Opct'), charIDToTypeID('#Prc'), " + m_PlaneFill + @");
+                    m_Dsc9.putUnitDouble(charIDToTypeID('Opct'), charIDToTypeID('#Prc'), " + m_PlaneFill.ToString(CultureInfo.InvariantCulture) + @");
                     var m_Dsc10 = new ActionDescriptor();
                     m_Dsc10.putDouble(stringIDToTypeID('red'), 128);
                     m_Dsc10.putDouble(charIDToTypeID('Grn '), 128);
@@ -183,7 +184,7 @@ namespace nDo
                     m_Dsc15.putEnumerated(stringIDToTypeID('paintType'), stringIDToTypeID('frameFill'), stringIDToTypeID('solidColor'));
                     m_Dsc15.putEnumerated(stringIDToTypeID('mode'), stringIDToTypeID('blendMode'), stringIDToTypeID('normal'));
                     m_Dsc15.putUnitDouble(charIDToTypeID('Opct'), charIDToTypeID('#Prc'), 0);
-                    m_Dsc15.putUnitDouble(charIDToTypeID('Sz  '), charIDToTypeID('#Pxl'), " + m_Size + @" + 10);
+                    m_Dsc15.putUnitDouble(charIDToTypeID('Sz  '), charIDToTypeID('#Pxl'), " + m_Size.ToString(CultureInfo.InvariantCulture) + @" + 10);
                     var m_Dsc16 = new ActionDescriptor();
                     m_Dsc16.putDouble(charIDToTypeID('Rd  '), 128);
                     m_Dsc16.putDouble(charIDToTypeID('Grn '), 128);

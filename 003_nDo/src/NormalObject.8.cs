@@ -296,18 +296,18 @@ function GroupSelectedExtra(name, opacity, blendmode)
                     string curTruePreset =
                         "'Normal'," +
                         Double.Parse((string)xPresetElement.Element("Scale"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
-                        Double.Parse((string)xPresetElement.Element("Contrast")) + "," +
+                        Double.Parse((string)xPresetElement.Element("Contrast"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
                         ((int)(EShape)Enum.Parse(typeof(EShape), (string)xPresetElement.Element("Shape"), true)) + "," +
                         ((int)(EBevel)Enum.Parse(typeof(EBevel), (string)xPresetElement.Element("Bevel"), true)) + "," +
-                        Double.Parse((string)xPresetElement.Element("Depth")) + "," +
-                        Double.Parse((string)xPresetElement.Element("Size")) + "," +
+                        Double.Parse((string)xPresetElement.Element("Depth"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
+                        Double.Parse((string)xPresetElement.Element("Size"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
                         ((int)(ESlant)Enum.Parse(typeof(ESlant), (string)xPresetElement.Element("Slant"), true)) + "," +
-                        "'Linear',true," + Double.Parse((string)xPresetElement.Element("Softness")) + ",true," +
+                        "'Linear',true," + Double.Parse((string)xPresetElement.Element("Softness"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + ",true," +
                         ToJsStringExpression((string)xPresetElement.Element("Curve")) + "," +
-                        Double.Parse((string)xPresetElement.Element("AntiAlias")) + "," +
-                        Double.Parse((string)xPresetElement.Element("Falloff")) + ",true," +
-                        Double.Parse((string)xPresetElement.Element("PlaneFill")) + "," +
-                        Double.Parse((string)xPresetElement.Element("ZFactor"));
+                        Double.Parse((string)xPresetElement.Element("AntiAlias"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
+                        Double.Parse((string)xPresetElement.Element("Falloff"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + ",true," +
+                        Double.Parse((string)xPresetElement.Element("PlaneFill"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
+                        Double.Parse((string)xPresetElement.Element("ZFactor"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
 
                     // Each entry duplicates the base root layer into presetGroup under a name with
                     // the base GUID swapped for the new one. The five base direction layers are
@@ -335,7 +335,7 @@ function GroupSelectedExtra(name, opacity, blendmode)
                         ApplyMerged();
                         SelectContinuous(newRootLayerName);
                         GroupSelectedExtra(" + ToJsStringExpression((string)xPresetElement.Element("Name")) + @", " +
-                        Double.Parse((string)xPresetElement.Element("Opacity")) + @", '" +
+                        Double.Parse((string)xPresetElement.Element("Opacity"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + @", '" +
                             PhotoshopCustomFunctions.BlendModeEnumToStringID(
                             (EPsBlendMode)Enum.Parse(typeof(EPsBlendMode), (string)xPresetElement.Element("Blend"), true)
                         ) + @"');
