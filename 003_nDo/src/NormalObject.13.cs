@@ -52,9 +52,9 @@ namespace nDo
 			}
 			set
 			{
-				// Written straight through to the live layer, so m_Normal must be set before
-				// assigning.
-				m_Opacity = m_Normal.Opacity = value;
+				// Written straight through to the live layer when one exists.
+				m_Opacity = value;
+				if(m_Normal != null) m_Normal.Opacity = value;
 			}
 		}
 	
