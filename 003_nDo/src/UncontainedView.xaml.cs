@@ -99,7 +99,7 @@ namespace nDo
             }
             else
             {
-                setContourFile(new File( '" + CnDoSettings.DataWritePath.Replace("\\", "/") + @"/Contours/standard.shc'));
+                setContourFile(new File( '" + CnDoSettings.DataWritePath.Replace("\\", "/").Replace("'", "\\'") + @"/Contours/standard.shc'));
                 if(aD.mode == DocumentMode.GRAYSCALE) aD.changeMode(ChangeMode.RGB);
 
                 if(aL.typename != 'LayerSet')
@@ -118,7 +118,7 @@ namespace nDo
             // Tabs and line breaks become spaces so the whole script fits as one string argument
             // to suspendHistory. That call records the preparation as a single history step.
             string func = string.Format("activeDocument.suspendHistory(\"Prepare normal creation\",\"{0}\");",
-                Regex.Replace(jsString, @"[\n\r\t]", " "));
+                Regex.Replace(jsString, @"[\n\r\t]", " ").Replace("\\", "\\\\"));
             dynamic app = EllaLor.EvvezoPSWrapper.App;
             // On host versions whose number starts with "9", the script runs without the
             // suspendHistory wrapper.
