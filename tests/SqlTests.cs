@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using EllaLor;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -16,7 +17,7 @@ namespace Tests
         public SqlTests()
         {
             Assert.True(m_Connection.Open(Environment.GetEnvironmentVariable("EH_TEST_MYSQL")), m_Connection.GetLastError());
-            new MySqlCommand("CREATE TABLE " + m_Table + " (name VARCHAR(64), amount INT)", m_Connection.Connection).ExecuteNonQuery();
+            new MySqlCommand("CREATE TABLE " + m_Table + " (name VARCHAR(64), amount DOUBLE)", m_Connection.Connection).ExecuteNonQuery();
         }
 
         public void Dispose()
@@ -48,8 +49,18 @@ namespace Tests
         {
             var Statement = Insert();
             Statement.AddData(new object[] { "O'Brien", 7 }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
-            Statement.AddData(new object[] { "plain", 42 }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
-            Assert.True(Statement.Execute(m_Connection), Statement.GetLastError());
+            Statement.AddData(new object[] { "plain", 42.5 }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
+            Statement.AddData(new object[] { "none", null }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
+            CultureInfo Culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Statement.Execute(m_Connection), Statement.GetLastError());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = Culture;
+            }
             Statement.Close();
 
             var Read = Select("name, amount", "amount = 7");
@@ -60,7 +71,7 @@ namespace Tests
             Assert.False(Reader.Read());
             Read.Close();
 
-            var Count = Select("COUNT(*)", "");
+            var Count = Select("COUNT(*)", "amount = 42.5 OR amount IS NULL");
             Assert.True(Count.Execute(m_Connection));
             Assert.True(Count.GetReader().Read());
             Assert.Equal(2, Count.GetReader().GetInt32(0));

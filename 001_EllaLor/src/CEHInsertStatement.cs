@@ -90,15 +90,15 @@ namespace EllaLor
 
                 foreach ( CEHSQLInsertData currentData in currentRow.m_RowData )
                 {
-                    // Strings are escaped and quoted; numeric values are inserted as their
-                    // ToString text, and values of any other type add only a comma.
+                    // Strings are escaped and quoted; numeric values are inserted as invariant-culture
+                    // text (NULL for null), and values of any other type add only a comma.
                     if ( EEHSQL_DATATYPES.EH_SQL_STRING == currentData.m_Type )
                     {
                         szInsert += string.Format("'{0}'", MySqlHelper.EscapeString(Convert.ToString(currentData.m_Data)));
                     }
                     else if ( EEHSQL_DATATYPES.EH_SQL_NUMERIC == currentData.m_Type )
                     {
-                        szInsert += string.Format("{0}", currentData.m_Data.ToString());
+                        szInsert += string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", currentData.m_Data ?? "NULL");
                     }
 
                     szInsert += ",";
