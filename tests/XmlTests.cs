@@ -64,6 +64,9 @@ namespace Tests
                 Assert.False(Load(Xml, File));
                 Assert.True(Xml.Failed);
                 Assert.Contains("Size", Xml.Error);
+
+                System.IO.File.Delete(Path.ChangeExtension(File, ".xsd"));
+                Assert.False(Load(new CEHXmlObject(), File));
             }
         }
 

@@ -46,7 +46,7 @@ namespace EllaLor.Xml
             catch ( IOException )
             {
                 m_XmlReader = null;
-                return true;
+                return false;
             }
 
             return false;
