@@ -47,6 +47,10 @@ namespace Tests
             Photoshop.HostCall Export = Photoshop.Application.Calls.Single();
             Assert.Equal("DoJavaScript", Export.Kind);
             Assert.Contains("activeDocument.saveAs(new File('C:/nDo/cache/context_7_n.tga'), new TargaSaveOptions(), true, null);", Export.Script);
+
+            Assert.True(EvvezoPSWrapper.SetContextFilename("it's"));
+            Assert.Equal(@"C:\nDo\cache\it's_n.tga", EvvezoPSWrapper.WriteToPreviewerCache(@"C:\nDo\cache", "_n"));
+            Assert.Contains("new File('C:/nDo/cache/it\\'s_n.tga')", Photoshop.Application.Calls.Last().Script);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace EllaLor
                             activeDocument.bitsPerChannel = BitsPerChannelType.EIGHT;
                         }
 
-                        activeDocument.saveAs(new File('" + contextFilename.Replace("\\","/") + @"'), new TargaSaveOptions(), true, null);
+                        activeDocument.saveAs(new File('" + contextFilename.Replace("\\","/").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n") + @"'), new TargaSaveOptions(), true, null);
 
                         if (!isEightBit)
                         {
@@ -144,6 +144,10 @@ namespace EllaLor
                     PhotoshopConnectionState State = PhotoshopConnectionState.PS_CONNECTION_FAILED;
                     m_App = GetApplication(out State, out ExtendedInfo);
                     ReportConnectionState(State, ExtendedInfo);
+                    if (m_App == null)
+                    {
+                        throw new COMException("Failed to connect to photoshop");
+                    }
                 }
                 return m_App;
             }
@@ -153,7 +157,9 @@ namespace EllaLor
         {
             get
             {
-                return int.Parse(m_Version.Substring(1));
+                int Major;
+                int.TryParse(m_Version.TrimStart('.').Split('.')[0], out Major);
+                return Major;
             }
         }
 
@@ -308,7 +314,11 @@ namespace EllaLor
                         }
                         else
                         {
-                            m_Version = Version.Substring(0, Version.IndexOf("."));
+                            int Major;
+                            if (int.TryParse(Version.Split('.')[0], out Major) && Major > 16)
+                            {
+                                m_Version = Major.ToString();
+                            }
                         }
 
                         //PS Version not supported

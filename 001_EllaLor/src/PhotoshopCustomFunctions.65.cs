@@ -10,7 +10,7 @@ namespace EllaLor
         {
             get
             {
-                // The application object is fetched once and cached; if it comes back null, the
+                // The application object is fetched once and cached; if the connection fails, the
                 // next access asks again.
                 if (m_App == null)
                 {
