@@ -28,6 +28,13 @@ namespace Tests
             return (PS.ActionDescriptor)Descriptor[Key];
         }
 
+        private static object[] BlendRange(params string[] SourceKeys)
+        {
+            var Range = (PS.ActionDescriptor)((PS.ActionList)Nested(Last.Descriptor, "to")["blendRange"])[0].Value;
+            Assert.Equal("gray", ((PS.ActionReference)Range["channel"]).Parts[0].ValueName);
+            return SourceKeys.Concat(new[] { "Srcm", "DstB", "Dstl", "DstW", "Dstt" }).Select(Key => Range[Key]).ToArray();
+        }
+
         private static PS.ReferencePart Target(string Key)
         {
             return ((PS.ActionReference)Last.Descriptor[Key]).Parts[0];
@@ -114,9 +121,11 @@ namespace Tests
         {
             PS.Application.Reset();
             PS.Document Document = Open(true);
+            Document.PathItems.Add("Saved Path", 1);
+            Assert.Equal(1, PhotoshopCustomFunctions.LastPathIndexOf(1));
             Document.PathItems.Add("Work Path", 3);
             Document.PathItems.Add("Layer 1 Vector Mask", 4);
-            Assert.Equal(2, PhotoshopCustomFunctions.FirstPathIndexOf(4));
+            Assert.Equal(3, PhotoshopCustomFunctions.FirstPathIndexOf(4));
 
             PS.PathItem Path = PhotoshopCustomFunctions.ConvertVectorToPath("Temporary Path");
             Assert.Equal("Temporary Path", Path.Name);
@@ -140,11 +149,10 @@ namespace Tests
             PhotoshopCustomFunctions.CutLayerStyle();
             Assert.Equal(new[] { "copyEffects", "pasteEffects", "hide", "copyEffects", "disableLayerStyle" }, PS.Application.Calls.Select(C => C.Event));
 
-            Assert.True(PhotoshopCustomFunctions.BlendIf2("gray", 0, 0, 255, 255, 0, 0, 255, 255));
-            var Range = (PS.ActionDescriptor)((PS.ActionList)Nested(Last.Descriptor, "to")["blendRange"])[0].Value;
-            Assert.Equal(new object[] { 0, 255 }, new[] { Range["srcBlackMin"], Range["srcWhiteMin"] });
-            Assert.Equal("gray", ((PS.ActionReference)Range["channel"]).Parts[0].ValueName);
-            Assert.True(PhotoshopCustomFunctions.BlendIf("gray", 0, 255, 255, 255, 0, 0, 255, 255, 50));
+            Assert.True(PhotoshopCustomFunctions.BlendIf2("gray", 0, 10, 200, 255, 5, 15, 240, 250));
+            Assert.Equal(new object[] { 0, 10, 200, 255, 5, 15, 240, 250 }, BlendRange("srcBlackMin", "Srcl", "srcWhiteMin"));
+            Assert.True(PhotoshopCustomFunctions.BlendIf("gray", 0, 10, 200, 255, 5, 15, 240, 250, 50));
+            Assert.Equal(new object[] { 0, 10, 200, 255, 5, 15, 240, 250 }, BlendRange("srcBlackMin", "srcBlackMax", "SrcW"));
             Assert.Equal(50.0, Nested(Document.ActiveLayer.Descriptor, "layerEffects")["scale"]);
         }
 
@@ -247,6 +255,8 @@ namespace Tests
             PhotoshopCustomFunctions.MakeActiveByIndex(5, false);
             Assert.Same(Group, Document.ActiveLayer);
             Assert.Equal(1, PhotoshopCustomFunctions.GetLayerSetLayerCount());
+            Assert.Equal(new[] { "Layer 3" }, PhotoshopCustomFunctions.GetLayerNames(false, true));
+            Assert.Equal(new[] { 4 }, PhotoshopCustomFunctions.GetLayersIndex(false, true));
         }
 
         [Fact]
@@ -284,7 +294,8 @@ namespace Tests
             Assert.False(PhotoshopCustomFunctions.DuplicateLayerToNewDocument("Missing", "New"));
             Assert.False(PhotoshopCustomFunctions.OpenFile("/nonexistent/photo.png"));
             Assert.False(PhotoshopCustomFunctions.LayerExists("Missing"));
-            Assert.Equal(11, PS.Application.Calls.Count);
+            Assert.Null(PhotoshopCustomFunctions.DuplicateByName("Missing", "Copy", 2));
+            Assert.Equal(12, PS.Application.Calls.Count);
             Assert.All(PS.Application.Calls, C => Assert.True(C.Refused));
         }
     }

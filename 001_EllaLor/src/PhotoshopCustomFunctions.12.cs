@@ -29,14 +29,10 @@ namespace EllaLor
         public static int LastPathIndexOf(int pathKind) {
             dynamic paths = App.ActiveDocument.PathItems;
 
-            for (int i = 1; i <= paths.Count; i++) {
-                // Stops at the first path of another kind and returns the one before it, so a
-                // document whose first path differs gives 0.
-                if ((int)paths[i].Kind != pathKind)
-                    return i - 1;
+            for (int i = paths.Count; i >= 1; i--) {
+                if ((int)paths[i].Kind == pathKind)
+                    return i;
             }
-            // Reached when every path matches or there are no paths; both cases give -1, not the
-            // count.
             return -1;
         }
     }

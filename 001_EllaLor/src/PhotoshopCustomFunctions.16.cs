@@ -43,15 +43,14 @@ namespace EllaLor
             actionDescriptor.PutReference((int)App.StringIDToTypeID("null"), actionReference);
             try
             {
-                // A failed make is ignored here.
                 App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor, 3);
             }
             catch (COMException ex)
             {
+                return null;
             }
 
-            // After a successful make the new layer is active, so it is returned. If make failed,
-            // the previously active layer comes back.
+            // After a successful make the new layer is active, so it is returned.
             return App.ActiveDocument.ActiveLayer;
         }
 

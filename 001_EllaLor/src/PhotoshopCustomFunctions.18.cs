@@ -6,9 +6,8 @@ namespace EllaLor
     public partial class PhotoshopCustomFunctions
     {
         /// <summary>
-        /// Duplicates the current layer via a scripted action; any COM error from the editor is
-        /// swallowed, so the caller cannot tell success from failure and just gets whatever layer
-        /// is active afterwards.
+        /// Duplicates the current layer via a scripted action and returns the copy, which is active
+        /// afterwards; a COM error from the editor returns null.
         /// </summary>
         public static dynamic Duplicate(string name, int version)
         {
@@ -30,9 +29,10 @@ namespace EllaLor
                 App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), actionDescriptor, 3);
             }
             catch(COMException)
-            {}
+            {
+                return null;
+            }
 
-            // Read after the try, so it runs even when the duplicate failed.
             return App.ActiveDocument.ActiveLayer;
         }
     }

@@ -25,13 +25,11 @@ namespace EllaLor
             //Need to end up with the active layer being the new duped one
             try
             {
-                // A COMException from the duplicate is swallowed, so a failed duplicate still
-                // falls through and returns whatever layer is active, which may be the original
-                // layer rather than a copy.
                 App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), result, 3);
             }
             catch (System.Runtime.InteropServices.COMException)
             {
+                return null;
             }
 
             return App.ActiveDocument.ActiveLayer;

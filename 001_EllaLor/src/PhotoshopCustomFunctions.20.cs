@@ -21,8 +21,6 @@ namespace EllaLor
       groupDescriptor.PutString((int) App.StringIDToTypeID("name"), name);
       int usingId = (int) App.StringIDToTypeID("using");
       actionDescriptor.PutObject(usingId, (int) App.StringIDToTypeID("layerSection"), groupDescriptor);
-      // A COMException from the make action is swallowed, so if grouping fails, the caller gets
-      // whatever layer is active instead of a new group.
       try
       {
         // Dialog mode 3 runs the action without showing dialogs.
@@ -30,6 +28,7 @@ namespace EllaLor
       }
       catch (COMException)
       {
+        return null;
       }
       return App.ActiveDocument.ActiveLayer;
     }

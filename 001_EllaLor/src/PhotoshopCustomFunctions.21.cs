@@ -8,8 +8,8 @@ namespace EllaLor
     public partial class PhotoshopCustomFunctions
     {
         /// <summary>
-        /// Wraps the target layers in a new group; any COMException from the make action is
-        /// swallowed, so the return value may be a layer that was not grouped.
+        /// Wraps the target layers in a new group and returns it; a COMException from the make
+        /// action returns null.
         /// </summary>
         public static dynamic GroupSelected(string name, double opacity, string mode)
         {
@@ -40,6 +40,7 @@ namespace EllaLor
             }
             catch (COMException)
             {
+                return null;
             }
             // After a successful make, the new group is the active layer.
             return App.ActiveDocument.ActiveLayer;

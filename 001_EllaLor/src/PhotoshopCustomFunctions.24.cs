@@ -39,12 +39,12 @@ namespace EllaLor
             
             rangeDesc.PutInteger((int)App.StringIDToTypeID("srcBlackMin"), srcBlackMin);
             rangeDesc.PutInteger((int)App.StringIDToTypeID("srcBlackMax"), srcBlackMax);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("SrcW"), srcBlackMax);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("Srcm"), srcBlackMax);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstB"), srcBlackMin);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstl"), srcBlackMin);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstW"), srcBlackMax);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstt"), srcBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("SrcW"), srcWhiteMin);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Srcm"), srcWhiteMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstB"), destBlackMin);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstl"), destBlackMax);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("DstW"), destWhiteMin);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstt"), desaturate);
             
             rangeList.PutObject((int)App.StringIDToTypeID("blendRange"), rangeDesc);
             

@@ -27,13 +27,13 @@ namespace EllaLor
             rStr2.PutEnumerated( (int)App.StringIDToTypeID( "channel" ), (int)App.StringIDToTypeID( "channel" ), (int)App.StringIDToTypeID( channel ) );
             st1Str.PutReference( (int)App.StringIDToTypeID( "channel" ), rStr2 );
             st1Str.PutInteger( (int)App.StringIDToTypeID( "srcBlackMin" ), srcBlackMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "Srcl" ), srcBlackMin );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "Srcl" ), srcBlackMax );
             st1Str.PutInteger( (int)App.StringIDToTypeID( "srcWhiteMin" ), srcWhiteMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "Srcm" ), srcWhiteMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "DstB" ), srcBlackMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "Dstl" ), srcBlackMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "DstW" ), srcWhiteMin );
-            st1Str.PutInteger( (int)App.CharIDToTypeID( "Dstt" ), srcWhiteMin );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "Srcm" ), srcWhiteMax );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "DstB" ), destBlackMin );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "Dstl" ), destBlackMax );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "DstW" ), destWhiteMin );
+            st1Str.PutInteger( (int)App.CharIDToTypeID( "Dstt" ), desaturate );
             vArrayStr.PutObject( (int)App.StringIDToTypeID( "blendRange" ), st1Str );
             // The list holds a single range descriptor, so only the chosen channel's range is
             // sent.

@@ -31,6 +31,7 @@ namespace EllaLor
             }
 			catch (System.Runtime.InteropServices.COMException)
 			{
+				App.ActiveDocument.ResizeImage(null, null, resolution, EPsResampleMethod.psNoResampling);
 				return false;
 			}
 		}

@@ -42,7 +42,7 @@ namespace EllaLor
 				   try
 				   {
 					   int transform = (int)App.StringIDToTypeID("transform");
-					   // Mode 1 runs the action without showing its dialog.
+					   // Mode 1 shows all dialogs, so the user drives the transform that this starts.
 					   App.ExecuteAction(transform, descriptor2, 1);
 					   return true;
 				   }

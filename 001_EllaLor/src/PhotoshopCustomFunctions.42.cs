@@ -23,9 +23,9 @@ namespace EllaLor
 			}
 			catch(System.Runtime.InteropServices.COMException)
 			{
+				return null;
 			}
-			// Runs even when the duplicate fails, since COM errors are swallowed above; callers
-			// then get whatever document was already active, not necessarily a new one.
+			// The duplicate becomes the active document.
 			return App.ActiveDocument;
 		}
 	}

@@ -43,6 +43,7 @@ namespace EllaLor
             }
             catch (System.Runtime.InteropServices.COMException)
             {
+                return null;
             }
 
 

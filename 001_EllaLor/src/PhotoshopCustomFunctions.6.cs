@@ -7,9 +7,8 @@ namespace EllaLor
     public partial class PhotoshopCustomFunctions
     {
         /// <summary>
-        /// Builds and runs a "make" action for a solid-colour fill layer; the returned layer is
-        /// whatever is active afterwards, so a cancelled request yields the previously active
-        /// layer.
+        /// Builds and runs a "make" action for a solid-colour fill layer and returns the new layer,
+        /// which is active afterwards; a refused request returns null.
         /// </summary>
         public static dynamic AddSolidColorLayer(String name, Double red, Double green, Double blue)
         {
@@ -39,13 +38,13 @@ namespace EllaLor
 
             try
             {
-                // Dialog mode 3 lets the editor show its dialog; cancelling raises a COMException,
-                // which is swallowed below.
+                // Dialog mode 3 shows no dialog; a refused make raises a COMException.
                 App.ExecuteAction(App.StringIDToTypeID("make"), objDescriptorLayer, 3); // CREATE LAYER CUSTOMISED
             }
             catch (System.Runtime.InteropServices.COMException)
             {
                 // PS Dialog Error
+                return null;
             }
             return App.ActiveDocument.ActiveLayer;
 

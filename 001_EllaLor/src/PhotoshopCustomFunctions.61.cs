@@ -30,9 +30,11 @@ namespace EllaLor
 
         public static List<int> GetLayersIndex(bool _searchEntireDocument, bool _includeLayers)
         {
-            int LayerCount = (_searchEntireDocument ? PhotoshopCustomFunctions.GetDocumentLayerCount() : App.ActiveDocument.ActiveLayer.Layers.Count);
+            // In a group, the scan covers the GetLayerSetLayerCount items just below the group; its
+            // item index counts from 1 even where a background makes layer indexes count from 0.
+            int LayerCount = (_searchEntireDocument ? PhotoshopCustomFunctions.GetDocumentLayerCount() : PhotoshopCustomFunctions.GetItemIndexOfActiveLayer() - (PhotoshopCustomFunctions.DocumentHasBackground() ? 2 : 1));
             List<int> LayersIndex = new List<int>();
-            int StartIndex = PhotoshopCustomFunctions.DocumentHasBackground() ? 0 : 1;
+            int StartIndex = _searchEntireDocument ? (PhotoshopCustomFunctions.DocumentHasBackground() ? 0 : 1) : LayerCount + 1 - PhotoshopCustomFunctions.GetLayerSetLayerCount();
             int LayerSection = (int)App.StringIDToTypeID("layerSection");
 
             // Index 0 is the background when there is one; the count leaves the background out, so

@@ -8,14 +8,14 @@ namespace EllaLor
     {
         public static List<String> GetLayerNames(Boolean _searchEntireDocument, Boolean _includeLayers)
         {
-            // When false, the bound comes from the active layer's children, yet the loop still
-            // reads items by their document index.
-            int count = _searchEntireDocument == false ? App.ActiveDocument.ActiveLayer.Layers.Count : GetDocumentLayerCount();
+            // When false, the scan covers the GetLayerSetLayerCount items just below the active group;
+            // its item index counts from 1 even where a background makes layer indexes count from 0.
+            int count = _searchEntireDocument == false ? GetItemIndexOfActiveLayer() - (DocumentHasBackground() ? 2 : 1) : GetDocumentLayerCount();
             List<String> returnLayerNames = new List<String>();
 
             // Index 0 is the background when there is one; the count leaves the background out, so
             // the top layer has index count either way.
-            int i = ( DocumentHasBackground() == true ) ? 0 : 1;
+            int i = _searchEntireDocument == false ? count + 1 - GetLayerSetLayerCount() : ( DocumentHasBackground() == true ) ? 0 : 1;
             // The type ID is looked up once, outside the loop, and reused for every item.
             int layerSection = (int)App.StringIDToTypeID("layerSection");
             for (; i <= count; i++)

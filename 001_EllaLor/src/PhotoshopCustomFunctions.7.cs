@@ -49,6 +49,7 @@ namespace EllaLor
             }
             catch (System.Runtime.InteropServices.COMException)
             {
+                return null;
             }
             // A newly made layer becomes the active layer, so the active layer is returned.
             return App.ActiveDocument.ActiveLayer;
