@@ -27,13 +27,15 @@ namespace nDo.Data
       {
         if (m_XMLObject.ProcessXMLFile(ProcessXMLContent))
         {
-          // The reader is closed and released only on success.
           m_XMLObject.Close();
           m_XMLObject = null;
           return true;
         }
+        m_XMLObject.Close();
       }
 
+      // A failed load has closed its reader already; either way the object is released.
+      m_XMLObject = null;
       return false;
     }    
 
