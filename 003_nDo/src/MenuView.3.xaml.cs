@@ -60,13 +60,13 @@ function setBlendIf(channel, srcBlackMin, srcBlackMax, srcWhiteMin, srcWhiteMax,
 	m_Ref2.putEnumerated( stringIDToTypeID( 'channel' ), stringIDToTypeID( 'channel' ), stringIDToTypeID( channel ) );
 	m_Dsc3.putReference( stringIDToTypeID( 'channel' ), m_Ref2 );
 	m_Dsc3.putInteger( stringIDToTypeID( 'srcBlackMin' ), srcBlackMin );
-	m_Dsc3.putInteger( charIDToTypeID( 'Srcl' ), srcBlackMin );
+	m_Dsc3.putInteger( charIDToTypeID( 'Srcl' ), srcBlackMax );
 	m_Dsc3.putInteger( stringIDToTypeID( 'srcWhiteMin' ), srcWhiteMin );
-	m_Dsc3.putInteger( charIDToTypeID( 'Srcm' ), srcWhiteMin );
-	m_Dsc3.putInteger( charIDToTypeID( 'DstB' ), srcBlackMin );
-	m_Dsc3.putInteger( charIDToTypeID( 'Dstl' ), srcBlackMin );
+	m_Dsc3.putInteger( charIDToTypeID( 'Srcm' ), srcWhiteMax );
+	m_Dsc3.putInteger( charIDToTypeID( 'DstB' ), destBlackMin );
+	m_Dsc3.putInteger( charIDToTypeID( 'Dstl' ), destBlackMax );
 	m_Dsc3.putInteger( stringIDToTypeID( 'destWhiteMin' ), destWhiteMin );
-	m_Dsc3.putInteger( charIDToTypeID( 'Dstt' ), srcWhiteMin );
+	m_Dsc3.putInteger( charIDToTypeID( 'Dstt' ), desaturate );
 	m_Lst1.putObject( stringIDToTypeID( 'blendRange' ), m_Dsc3 );
 	m_Dsc2.putList( stringIDToTypeID( 'blendRange' ), m_Lst1 );
 	var m_Dsc4 = new ActionDescriptor();
