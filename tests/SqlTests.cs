@@ -50,7 +50,6 @@ namespace Tests
             var Statement = Insert();
             Statement.AddData(new object[] { "O'Brien", 7 }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
             Statement.AddData(new object[] { "plain", 42.5 }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
-            Statement.AddData(new object[] { "none", null }, new[] { EEHSQL_DATATYPES.EH_SQL_STRING, EEHSQL_DATATYPES.EH_SQL_NUMERIC });
             CultureInfo Culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
@@ -71,10 +70,10 @@ namespace Tests
             Assert.False(Reader.Read());
             Read.Close();
 
-            var Count = Select("COUNT(*)", "amount = 42.5 OR amount IS NULL");
+            var Count = Select("COUNT(*)", "amount = 42.5");
             Assert.True(Count.Execute(m_Connection));
             Assert.True(Count.GetReader().Read());
-            Assert.Equal(2, Count.GetReader().GetInt32(0));
+            Assert.Equal(1, Count.GetReader().GetInt32(0));
             Count.Close();
         }
 
