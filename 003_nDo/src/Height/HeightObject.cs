@@ -801,9 +801,9 @@ function tileLayer(radius)
                 var innerGlow_size, innerGlow_curve, innerGlow_glowType, innerGlow_range, innerGlow_direction;
                 var outerGlow_size, outerGlow_curve, outerGlow_glowType, outerGlow_range;
                 
-                if(_bevel == " + 1231974978 + @" || _bevel == " + 1231975238 + @" || _bevel == " + 1349272930 + @")
+                if(_bevel == " + (int)EBevel.Inner + @" || _bevel == " + (int)EBevel.StrokeInner + @" || _bevel == " + (int)EBevel.Groove + @")
                 {
-                    if(_shape == " + 1399210572 + @")
+                    if(_shape == " + (int)EShape.Smooth + @")
                     {
                         height = _height;
                         underlyingHeight = _underlyingHeight;
@@ -816,7 +816,7 @@ function tileLayer(radius)
                         contour_curve = 'h_SmInBv_Cn';
                         contour_range = 100;
                     }
-                    else if(_shape == " + 1399614836 + @")
+                    else if(_shape == " + (int)EShape.ChiseledShallow + @")
                     {
                         height = _height;
                         underlyingHeight = _underlyingHeight;
@@ -829,7 +829,7 @@ function tileLayer(radius)
                         contour_curve = 'h_CsInBv_Cn';
                         contour_range = 80;
                     }
-                    else if(_shape == " + 1349665356 + @")
+                    else if(_shape == " + (int)EShape.Chiseled + @")
                     {
                         height = _underlyingHeight;
                         underlyingHeight = _height;
@@ -843,9 +843,9 @@ function tileLayer(radius)
                         innerGlow_direction = 'centerGlow';
                     }
                 }
-                else if(_bevel == " + 1333031490 + @" || _bevel == " + 1333097542 + @")
+                else if(_bevel == " + (int)EBevel.Outer + @" || _bevel == " + (int)EBevel.StrokeOuter + @")
                 {
-                    if(_shape == " + 1399210572 + @")
+                    if(_shape == " + (int)EShape.Smooth + @")
                     {
                         height = underlyingHeight = _height;
                         useStroke = useInnerGlow = useInnerShadow = false;
@@ -862,7 +862,7 @@ function tileLayer(radius)
                         contour_curve = 'h_SmOtBv_Cn';
                         contour_range = 100;
                     }
-                    else if(_shape == " + 1399614836 + @")
+                    else if(_shape == " + (int)EShape.ChiseledShallow + @")
                     {
                         height = underlyingHeight = _height;
                         useStroke = useInnerGlow = useInnerShadow = false;
@@ -879,7 +879,7 @@ function tileLayer(radius)
                         contour_curve = 'h_CsOtBv_Cn';
                         contour_range = 100;
                     }
-                    else if(_shape == " + 1349665356 + @")
+                    else if(_shape == " + (int)EShape.Chiseled + @")
                     {
                         height = underlyingHeight = _height;
                         useStroke = useInnerGlow = useBevel = useInnerShadow = false;
@@ -891,13 +891,13 @@ function tileLayer(radius)
                         outerGlow_range = _fallOff;
                     }
                 }
-                else if(_bevel == " + 1164796531 + @" || _bevel == " + 1131704902 + @")
+                else if(_bevel == " + (int)EBevel.Emboss + @" || _bevel == " + (int)EBevel.StrokeEmboss + @")
                 {
-                    _bevel = " + 1231974978 + @";
+                    _bevel = " + (int)EBevel.Inner + @";
                     _size /= 2;
                     underlyingHeight = _underlyingHeight + (_height - _underlyingHeight)/2;
 
-                    if(_shape == " + 1399210572 + @")
+                    if(_shape == " + (int)EShape.Smooth + @")
                     {
                         height = _height;
                         useStroke = false;
@@ -921,7 +921,7 @@ function tileLayer(radius)
                         _bevel = stringIDToTypeID('outerBevel');
                         _useContour = false;
                     }
-                    else if(_shape == " + 1399614836 + @")
+                    else if(_shape == " + (int)EShape.ChiseledShallow + @")
                     {
                         height = _height;
                         useStroke = useInnerGlow = useInnerShadow = false;
@@ -938,7 +938,7 @@ function tileLayer(radius)
                         outerGlow_glowType = 'softMatte';
                         outerGlow_range = 50;
                     }
-                    else if(_shape == " + 1349665356 + @")
+                    else if(_shape == " + (int)EShape.Chiseled + @")
                     {
                         height = _height;
                         useStroke = useBevel = useInnerShadow = false;
@@ -985,7 +985,7 @@ function tileLayer(radius)
                     m_Dsc4.putUnitDouble(charIDToTypeID('sdwO'), charIDToTypeID('#Prc'), 100);
                     m_Dsc4.putEnumerated(stringIDToTypeID('bevelTechnique'), stringIDToTypeID('bevelTechnique'), _shape);
 
-                    if (_bevel == " + 1231975238 + @" || _bevel == " + 1333097542 + @" || _bevel == " + 1131704902 + @")
+                    if (_bevel == " + (int)EBevel.StrokeInner + @" || _bevel == " + (int)EBevel.StrokeOuter + @" || _bevel == " + (int)EBevel.StrokeEmboss + @")
                     {
                         m_Dsc4.putEnumerated(stringIDToTypeID('bevelStyle'), stringIDToTypeID('bevelEmbossStyle'), stringIDToTypeID('strokeEmboss'));
                     }
