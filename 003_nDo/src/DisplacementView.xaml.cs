@@ -14,7 +14,7 @@ namespace nDo
         /// <summary>
         /// Slider value at mouse-down; a release at the same value skips the host update.
         /// </summary>
-        private double m_GeneralValue;
+        private double m_MouseDownValue;
 		public DisplacementView()
 		{
 			InitializeComponent();
@@ -148,7 +148,7 @@ function setLevelsToAuto(name) {
             var currentValue = slider.Value;
 
             // The host runs once per release, and only if the value moved since mouse-down.
-            if (currentValue != m_GeneralValue)
+            if (currentValue != m_MouseDownValue)
             {
                 EnhanceDetail(currentValue, Settings.Default.TweakingCurve);
                 Data.PreviewerWindow.PropageateToPrevewier();
@@ -157,11 +157,11 @@ function setLevelsToAuto(name) {
 
         private void UpdateSliders(double value)
         {
-            var lb = CWindowFunctions.mainWindow.DisplacementView.LayoutRoot;
+            var listBox = CWindowFunctions.mainWindow.DisplacementView.LayoutRoot;
 
             // The tables hold nine entries, so the list must hold at most nine items; an empty
             // list divides by zero below.
-            var numOfElements = lb.Items.Count;
+            var numOfElements = listBox.Items.Count;
             double[] heightElementOpacity = null;
 
             switch (Settings.Default.TweakingCurve)
@@ -176,13 +176,13 @@ function setLevelsToAuto(name) {
             }
 
             var position = value / (100.0 / numOfElements);
-            int index = int.Parse(Math.Floor(position).ToString());
+            int index = (int)Math.Floor(position);
             var remainder = position - index;
 
             for (var i = 0; i < numOfElements; i++)
             {
-                var item = lb.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
-                var sb = FindFirstElementInVisualTree<Slider>(item);
+                var item = listBox.ItemContainerGenerator.ContainerFromIndex(i) as ListBoxItem;
+                var slider = FindFirstElementInVisualTree<Slider>(item);
 
                 if (i + index < numOfElements)
                 {
@@ -200,7 +200,7 @@ function setLevelsToAuto(name) {
 
                 try
                 {
-                    sb.Value = Math.Round(heightElementOpacity[i]);
+                    slider.Value = Math.Round(heightElementOpacity[i]);
                 }
                 catch (Exception)
                 {
@@ -211,29 +211,28 @@ function setLevelsToAuto(name) {
             var idx = numOfElements - index - 1;
             if (idx >= 0)
             {
-                var item = lb.ItemContainerGenerator.ContainerFromIndex(idx) as ListBoxItem;
-                var sb = FindFirstElementInVisualTree<Slider>(item);
+                var item = listBox.ItemContainerGenerator.ContainerFromIndex(idx) as ListBoxItem;
+                var slider = FindFirstElementInVisualTree<Slider>(item);
                 if (idx != 0)
                 {
-                    sb.Value = Math.Round(heightElementOpacity[idx] * (1 - remainder));
+                    slider.Value = Math.Round(heightElementOpacity[idx] * (1 - remainder));
                 }
             }
             else
             {
                 // At the top of the range index passes the last layer, idx turns negative and the
                 // first slider is pinned to 100.
-                var item = lb.ItemContainerGenerator.ContainerFromIndex(0) as ListBoxItem;
-                var sb = FindFirstElementInVisualTree<Slider>(item);
-                sb.Value = 100;
+                var item = listBox.ItemContainerGenerator.ContainerFromIndex(0) as ListBoxItem;
+                var slider = FindFirstElementInVisualTree<Slider>(item);
+                slider.Value = 100;
             }
         }
 
         private void DisplacementSlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             var slider = sender as Slider;
-            var value = slider.Value;
 
-            UpdateSliders(value);
+            UpdateSliders(slider.Value);
         }
 
         /// <summary>
@@ -265,7 +264,7 @@ function setLevelsToAuto(name) {
         private void DisplacementSlider_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var slider = sender as Slider;
-            m_GeneralValue = slider.Value;
+            m_MouseDownValue = slider.Value;
         }
 
         private void Curve_SelectionChanged(object sender, SelectionChangedEventArgs e)
