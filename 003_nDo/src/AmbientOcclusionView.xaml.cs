@@ -8,8 +8,7 @@ namespace nDo {
 
         public AmbientOcclusionView()
         {
-            AmbientOcclusionObject _aoObject = new AmbientOcclusionObject(false);
-            this.DataContext = _aoObject;
+            this.DataContext = new AmbientOcclusionObject(false);
             InitializeComponent();
         }
 
