@@ -1,6 +1,0 @@
-namespace EllaLor
-{
-    public partial class PhotoshopCustomFunctions
-    {
-    }
-}
