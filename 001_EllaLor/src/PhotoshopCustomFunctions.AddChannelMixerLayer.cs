@@ -9,12 +9,12 @@ namespace EllaLor
         public static object AddChannelMixerLayer(string name, double red, double green, double blue, double constant)
         {
             dynamic makeLayerDescriptor = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic classTypeDescriptor = EvvezoPSWrapper.GetActionReference();
+            dynamic adjustmentLayerReference = EvvezoPSWrapper.GetActionReference();
 
             // The reference names a class rather than an existing layer, so the action creates a
             // new adjustment layer.
-            classTypeDescriptor.PutClass(App.StringIDToTypeID("adjustmentLayer"));
-            makeLayerDescriptor.PutReference(App.StringIDToTypeID("null"), classTypeDescriptor);
+            adjustmentLayerReference.PutClass(App.StringIDToTypeID("adjustmentLayer"));
+            makeLayerDescriptor.PutReference(App.StringIDToTypeID("null"), adjustmentLayerReference);
 
             dynamic layerNameDescriptor = EvvezoPSWrapper.GetActionDescriptor();
             layerNameDescriptor.PutString(App.StringIDToTypeID("name"), name);
@@ -22,21 +22,21 @@ namespace EllaLor
             dynamic normalChannelMixerDescriptor = EvvezoPSWrapper.GetActionDescriptor();
 
             normalChannelMixerDescriptor.PutEnumerated(App.StringIDToTypeID("presetKind"), App.StringIDToTypeID("presetKindType"), App.StringIDToTypeID("presetKindCustom"));
-            dynamic red1Descriptor = EvvezoPSWrapper.GetActionDescriptor();
-            red1Descriptor.PutUnitDouble(App.StringIDToTypeID("red"), App.StringIDToTypeID("percentUnit"), red);
-            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("red"), App.StringIDToTypeID("channelMatrix"), red1Descriptor);
+            dynamic redDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+            redDescriptor.PutUnitDouble(App.StringIDToTypeID("red"), App.StringIDToTypeID("percentUnit"), red);
+            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("red"), App.StringIDToTypeID("channelMatrix"), redDescriptor);
 
-            dynamic green1Descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic greenDescriptor = EvvezoPSWrapper.GetActionDescriptor();
             // Four-character IDs must keep their trailing spaces, because CharIDToTypeID expects
             // exactly four characters.
-            green1Descriptor.PutUnitDouble(App.CharIDToTypeID("Grn "), App.CharIDToTypeID("#Prc"), green);
-            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("green"), App.StringIDToTypeID("channelMatrix"), green1Descriptor);
+            greenDescriptor.PutUnitDouble(App.CharIDToTypeID("Grn "), App.CharIDToTypeID("#Prc"), green);
+            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("green"), App.StringIDToTypeID("channelMatrix"), greenDescriptor);
 
-            dynamic blue1Descriptor = EvvezoPSWrapper.GetActionDescriptor();
-            blue1Descriptor.PutUnitDouble(App.CharIDToTypeID("Bl  "), App.CharIDToTypeID("#Prc"), blue);
+            dynamic blueDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+            blueDescriptor.PutUnitDouble(App.CharIDToTypeID("Bl  "), App.CharIDToTypeID("#Prc"), blue);
             // The constant sits inside the blue matrix, so it offsets only the blue output.
-            blue1Descriptor.PutUnitDouble(App.StringIDToTypeID("constant"), App.StringIDToTypeID("percentUnit"), constant);
-            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("blue"), App.StringIDToTypeID("channelMatrix"), blue1Descriptor);
+            blueDescriptor.PutUnitDouble(App.StringIDToTypeID("constant"), App.StringIDToTypeID("percentUnit"), constant);
+            normalChannelMixerDescriptor.PutObject(App.StringIDToTypeID("blue"), App.StringIDToTypeID("channelMatrix"), blueDescriptor);
 
             // Descriptors nest from the inside out: the channel matrices go into the mixer, then
             // the mixer and name into the layer, then the layer into "make".

@@ -25,19 +25,14 @@ namespace EllaLor
 
             selectionDescriptor.PutReference((int)App.StringIDToTypeID("at"), channelRef);
 
-            int usingKey = (int)App.StringIDToTypeID("using");
-            int shouldIncludeEverythingDescriptor = (int)App.StringIDToTypeID("userMaskEnabled");
-            int hideAllKey = (int)App.StringIDToTypeID("hideAll");
-            
             // hideAll makes the new mask conceal the whole layer, whatever is currently selected.
-            selectionDescriptor.PutEnumerated(usingKey, shouldIncludeEverythingDescriptor, hideAllKey);
+            selectionDescriptor.PutEnumerated((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("userMaskEnabled"), (int)App.StringIDToTypeID("hideAll"));
 
             try
             {
-                int makeKey = (int)App.StringIDToTypeID("make");
                 // psDisplayNoDialogs stops Photoshop from opening a dialog, so the call never
                 // waits on the user. A rejected action comes back as a COMException.
-                App.ExecuteAction(makeKey, selectionDescriptor, (int)DialogModes.psDisplayNoDialogs);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), selectionDescriptor, (int)DialogModes.psDisplayNoDialogs);
 
                 return true;
 

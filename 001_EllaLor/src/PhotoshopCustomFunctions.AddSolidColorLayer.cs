@@ -10,11 +10,11 @@ namespace EllaLor
         public static dynamic AddSolidColorLayer(double red, double green, double blue)
         {
             // The "null" key carries the target: a reference to the contentLayer class to create.
-            dynamic ex = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic makeDesc = EvvezoPSWrapper.GetActionDescriptor();
             dynamic actionRef = EvvezoPSWrapper.GetActionReference();
             actionRef.PutClass(
            (int)App.StringIDToTypeID("contentLayer"));
-            ex.PutReference(
+            makeDesc.PutReference(
              (int)App.StringIDToTypeID("null"), actionRef);
 
             dynamic layerDesc = EvvezoPSWrapper.GetActionDescriptor();
@@ -34,12 +34,12 @@ namespace EllaLor
             // descriptors.
             layerDesc.PutObject((int)App.StringIDToTypeID("type"),
                 (int)App.StringIDToTypeID("solidColorLayer"), colorDesc);
-            ex.PutObject((int)App.StringIDToTypeID("using"),
+            makeDesc.PutObject((int)App.StringIDToTypeID("using"),
                 (int)App.StringIDToTypeID("contentLayer"), layerDesc);
 
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), ex, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), makeDesc, 3);
             }
             catch (System.Runtime.InteropServices.COMException)
             {

@@ -22,18 +22,18 @@ namespace EllaLor
             // The "null" key names the class of object the "make" event creates.
             actionDescriptor.PutReference((int)App.StringIDToTypeID("null"), actionReference);
 
-            var actionReference2 = EvvezoPSWrapper.GetActionReference();
+            var vectorMaskReference = EvvezoPSWrapper.GetActionReference();
             // Place it at the vector mask
-            actionReference2.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("vectorMask"));
+            vectorMaskReference.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("vectorMask"));
 
-            actionDescriptor.PutReference((int)App.StringIDToTypeID("at"), actionReference2);
+            actionDescriptor.PutReference((int)App.StringIDToTypeID("at"), vectorMaskReference);
 
-            var actionReference3 = EvvezoPSWrapper.GetActionReference();
+            var targetPathReference = EvvezoPSWrapper.GetActionReference();
             // Select the (current) target
-            actionReference3.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
+            targetPathReference.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
 
             // Use the current target path.
-            actionDescriptor.PutReference((int)App.StringIDToTypeID("using"), actionReference3);
+            actionDescriptor.PutReference((int)App.StringIDToTypeID("using"), targetPathReference);
 
             // Only COMException is caught, so a refusal from Photoshop, such as no active path,
             // becomes false; other exceptions still propagate.

@@ -10,14 +10,14 @@ namespace EllaLor
 		public static bool ApplyMerged()
 		{
 			dynamic actionDesc = EvvezoPSWrapper.GetActionDescriptor();
-			dynamic actionDesc1 = EvvezoPSWrapper.GetActionDescriptor();
+			dynamic calculationDesc = EvvezoPSWrapper.GetActionDescriptor();
 			dynamic actionRef = EvvezoPSWrapper.GetActionReference();
 			// Reference order matters: the channel goes first, then the merged layer.
 			actionRef.PutEnumerated((int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("RGB"));
 			actionRef.PutEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("merged"));
-			actionDesc1.PutReference((int)App.StringIDToTypeID("to"), actionRef);
-			actionDesc1.PutBoolean((int)App.StringIDToTypeID("preserveTransparency"), true);
-			actionDesc.PutObject((int)App.StringIDToTypeID("with"), (int)App.StringIDToTypeID("calculation"), actionDesc1);
+			calculationDesc.PutReference((int)App.StringIDToTypeID("to"), actionRef);
+			calculationDesc.PutBoolean((int)App.StringIDToTypeID("preserveTransparency"), true);
+			actionDesc.PutObject((int)App.StringIDToTypeID("with"), (int)App.StringIDToTypeID("calculation"), calculationDesc);
 			try
 			{
 				// Mode 3 suppresses Photoshop's dialog so the step runs without user input.

@@ -10,19 +10,19 @@ namespace EllaLor
         /// Builds one "set" action on the selected layer and runs it. It returns false only when
         /// the editor throws a COMException; any other exception reaches the caller.
         /// </summary>
-        public static Boolean BlendIf(String channel, Int32 srcBlackMin, Int32 srcBlackMax, Int32 srcWhiteMin, Int32 srcWhiteMax, Int32 destBlackMin, Int32 destBlackMax, Int32 destWhiteMin, Int32 desaturate, Double scale)
+        public static Boolean BlendIf(String channel, Int32 srcBlackMin, Int32 srcBlackMax, Int32 srcWhiteMin, Int32 srcWhiteMax, Int32 destBlackMin, Int32 destBlackMax, Int32 destWhiteMin, Int32 destWhiteMax, Double scale)
         {
-            dynamic actionDesc2 = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic actionRef2 = EvvezoPSWrapper.GetActionReference();
+            dynamic setDesc = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic layerRef = EvvezoPSWrapper.GetActionReference();
             
             // The ordinal targetEnum reference points at the layer that is currently selected, not
             // at a fixed layer.
-            actionRef2.PutEnumerated((int)App.StringIDToTypeID("layer"),
+            layerRef.PutEnumerated((int)App.StringIDToTypeID("layer"),
                                     (int)App.StringIDToTypeID("ordinal"),
                                     (int)App.StringIDToTypeID("targetEnum"));
             
             // The "null" key carries the action's target, so the "set" applies to that layer.
-            actionDesc2.PutReference((int)App.StringIDToTypeID("null"), actionRef2);
+            setDesc.PutReference((int)App.StringIDToTypeID("null"), layerRef);
 
             dynamic effectsDesc = EvvezoPSWrapper.GetActionDescriptor();
             dynamic rangeList = EvvezoPSWrapper.GetActionList();
@@ -44,27 +44,27 @@ namespace EllaLor
             rangeDesc.PutInteger((int)App.CharIDToTypeID("DstB"), destBlackMin);
             rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstl"), destBlackMax);
             rangeDesc.PutInteger((int)App.CharIDToTypeID("DstW"), destWhiteMin);
-            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstt"), desaturate);
+            rangeDesc.PutInteger((int)App.CharIDToTypeID("Dstt"), destWhiteMax);
             
             rangeList.PutObject((int)App.StringIDToTypeID("blendRange"), rangeDesc);
             
             effectsDesc.PutList((int)App.StringIDToTypeID("blendRange"), rangeList);
             
-            dynamic actionDesc = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic layerEffectsDesc = EvvezoPSWrapper.GetActionDescriptor();
             
             // The scale is in percent. For example, 100 keeps the effects at their current size
             // and 50 halves them.
-            actionDesc.PutUnitDouble((int)App.StringIDToTypeID("scale"), (int)App.StringIDToTypeID("percentUnit"), scale);
+            layerEffectsDesc.PutUnitDouble((int)App.StringIDToTypeID("scale"), (int)App.StringIDToTypeID("percentUnit"), scale);
             
-            effectsDesc.PutObject((int)App.StringIDToTypeID("layerEffects"), (int)App.StringIDToTypeID("layerEffects"), actionDesc);
+            effectsDesc.PutObject((int)App.StringIDToTypeID("layerEffects"), (int)App.StringIDToTypeID("layerEffects"), layerEffectsDesc);
             
-            actionDesc2.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), effectsDesc);
+            setDesc.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), effectsDesc);
             
             try
             {
                 // Dialog mode 3 runs the action without showing any dialogs, so failures come back
                 // as exceptions rather than prompts.
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), actionDesc2, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), setDesc, 3);
             }
             catch (COMException)
             {

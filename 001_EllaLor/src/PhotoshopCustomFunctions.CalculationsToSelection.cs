@@ -12,14 +12,14 @@ namespace EllaLor
         /// </summary>
         public static bool CalculationsToSelection(string _channel, string _layer, string _document, string _channel1, string _layer1, string _document1)
         {
-            dynamic e = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic setDescriptor = EvvezoPSWrapper.GetActionDescriptor();
 
             dynamic selectionRef = EvvezoPSWrapper.GetActionReference();
 
 
             selectionRef.PutProperty(App.StringIDToTypeID("channel"), App.StringIDToTypeID("selection"));
             // The "null" key is the action's target: the document's selection channel.
-            e.PutReference(App.StringIDToTypeID("null"), selectionRef);
+            setDescriptor.PutReference(App.StringIDToTypeID("null"), selectionRef);
 
             dynamic calculationDesc = EvvezoPSWrapper.GetActionDescriptor();
             dynamic sourceRef = EvvezoPSWrapper.GetActionReference();
@@ -38,12 +38,12 @@ namespace EllaLor
             source2Ref.PutName(App.CharIDToTypeID("Dcmn"), _document1);
             calculationDesc.PutReference(App.StringIDToTypeID("source2"), source2Ref);
 
-            e.PutObject(App.StringIDToTypeID("to"), App.StringIDToTypeID("calculation"), calculationDesc);
+            setDescriptor.PutObject(App.StringIDToTypeID("to"), App.StringIDToTypeID("calculation"), calculationDesc);
 
             try
             {
                 // Mode 3 runs the action without showing dialogs.
-                App.ExecuteAction(App.StringIDToTypeID("set"), e, 3);
+                App.ExecuteAction(App.StringIDToTypeID("set"), setDescriptor, 3);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException comException)

@@ -10,16 +10,16 @@ namespace EllaLor
 		{
 			// Passed as the dialog mode so the editor shows no dialog.
 			const int noDialogs = 3;
-			var code = EvvezoPSWrapper.GetActionDescriptor();
-			var layer = EvvezoPSWrapper.GetActionReference();
-			layer.PutEnumerated(
+			var descriptor = EvvezoPSWrapper.GetActionDescriptor();
+			var maskRef = EvvezoPSWrapper.GetActionReference();
+			maskRef.PutEnumerated(
 				(int)App.StringIDToTypeID("channel"),
 				(int)App.StringIDToTypeID("channel"),
 				(int)App.StringIDToTypeID("mask"));
-			code.PutReference((int)App.StringIDToTypeID("null"), layer);
+			descriptor.PutReference((int)App.StringIDToTypeID("null"), maskRef);
 			try
 			{
-				App.ExecuteAction((int)App.StringIDToTypeID("delete"), code, noDialogs);
+				App.ExecuteAction((int)App.StringIDToTypeID("delete"), descriptor, noDialogs);
 				return true;
 			}
 			catch (System.Runtime.InteropServices.COMException)

@@ -11,18 +11,18 @@ namespace EllaLor
         /// </summary>
         public static bool DeleteVectorMask()
         {
-            dynamic id370 = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic id371 = EvvezoPSWrapper.GetActionReference();
-            id371.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("vectorMask"));
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
+            reference.PutEnumerated((int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("path"), (int)App.StringIDToTypeID("vectorMask"));
             // The mask reference comes first, then the layer holding it; the reference is built
             // from the inner element outward.
-            id371.PutEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
-            id370.PutReference((int)App.StringIDToTypeID("null"), id371);
+            reference.PutEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
+            descriptor.PutReference((int)App.StringIDToTypeID("null"), reference);
 
             try
             {
                 // Mode 3 runs the action without showing any dialog.
-                App.ExecuteAction((int)App.StringIDToTypeID("delete"), id370, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("delete"), descriptor, 3);
             }
             catch (COMException)
             {

@@ -4,15 +4,15 @@ namespace EllaLor
     {
         public static bool DocumentHasBackground()
         {
-            dynamic docId = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
 
-            docId.PutProperty(
+            reference.PutProperty(
                 (int)App.CharIDToTypeID("Prpr"),
                 (int)App.CharIDToTypeID("Bckg"));
 
             // Targets the background layer by ordinal, so the query reads a property of that layer
             // and not of the current one.
-            docId.PutEnumerated(
+            reference.PutEnumerated(
                 (int)App.CharIDToTypeID("Lyr "),
                 (int)App.CharIDToTypeID("Ordn"),
                 (int)App.CharIDToTypeID("Back"));
@@ -21,7 +21,7 @@ namespace EllaLor
             {
                 // A document without a background layer makes this property query throw a
                 // COMException, so the catch maps that failure to false.
-                return App.ExecuteActionGet(docId).GetBoolean((int)App.CharIDToTypeID("Bckg"));
+                return App.ExecuteActionGet(reference).GetBoolean((int)App.CharIDToTypeID("Bckg"));
             }
             catch (System.Runtime.InteropServices.COMException)
             {
@@ -34,13 +34,13 @@ namespace EllaLor
         /// </summary>
         public static string GetLayerType(int _index, int _property)
         {
-            dynamic docId = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
 
-            docId.PutIndex((int)App.CharIDToTypeID("Lyr "), _index);
+            reference.PutIndex((int)App.CharIDToTypeID("Lyr "), _index);
 
             // The descriptor returns an enumeration type ID, which is converted back to its string
             // ID for the caller.
-            return App.TypeIDToStringID(App.ExecuteActionGet(docId).GetEnumerationValue(_property));
+            return App.TypeIDToStringID(App.ExecuteActionGet(reference).GetEnumerationValue(_property));
         }
     }
 }

@@ -8,24 +8,24 @@ namespace EllaLor
         public static dynamic DuplicateByName(string inName, string outName, int version)
         {
             //In some cases we may need to access the information stored in the CS5 ActionDescriptor, so we store it for later use
-            dynamic result = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic appRef = EvvezoPSWrapper.GetActionReference();
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic layerRef = EvvezoPSWrapper.GetActionReference();
 
             // The source layer is looked up by name, so inName must match an existing layer in the
             // active document.
-            appRef.PutName((int)App.StringIDToTypeID("layer"), inName);
+            layerRef.PutName((int)App.StringIDToTypeID("layer"), inName);
 
             //Dupe!
-            result.PutReference((int)App.StringIDToTypeID("null"), appRef);
+            descriptor.PutReference((int)App.StringIDToTypeID("null"), layerRef);
 
-            result.PutString((int)App.StringIDToTypeID("name"), outName);
+            descriptor.PutString((int)App.StringIDToTypeID("name"), outName);
 
-            result.PutInteger((int)App.StringIDToTypeID("version"), version);
+            descriptor.PutInteger((int)App.StringIDToTypeID("version"), version);
 
             //Need to end up with the active layer being the new duped one
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), result, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), descriptor, 3);
             }
             catch (System.Runtime.InteropServices.COMException)
             {

@@ -9,16 +9,16 @@ namespace EllaLor
         //Get Number of Document Layers
         public static int GetDocumentLayerCount()
         {
-            dynamic aif = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
             // Property must be put before the enumerated target document.
-            aif.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("NmbL"));
-            aif.putEnumerated((int)App.CharIDToTypeID("Dcmn"),
+            reference.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("NmbL"));
+            reference.putEnumerated((int)App.CharIDToTypeID("Dcmn"),
                               (int)App.CharIDToTypeID("Ordn"),
                               (int)App.CharIDToTypeID("Trgt"));
 
             // The key read back must be the same "NmbL" put on the reference; the descriptor holds
             // only the requested property.
-            return App.ExecuteActionGet(aif)
+            return App.ExecuteActionGet(reference)
                       .GetInteger((int)App.CharIDToTypeID("NmbL"));
         }
     }

@@ -17,14 +17,9 @@ namespace EllaLor
             Ref.putEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
 
 
-            dynamic descGet = App.ExecuteActionGet(Ref);
-
-
             // The index comes back as the layer's item index. An unknown name throws instead of
             // returning a value.
-            int index = descGet.GetInteger((int)App.CharIDToTypeID("ItmI"));
-
-            return index;
+            return App.ExecuteActionGet(Ref).GetInteger((int)App.CharIDToTypeID("ItmI"));
         }
 
         public static int GetItemIndexByName(string _name)
@@ -33,12 +28,7 @@ namespace EllaLor
 
             Ref.putName((int)App.StringIDToTypeID("layer"), _name);
 
-            dynamic descGet = App.ExecuteActionGet(Ref);
-
-
-            int index = descGet.GetInteger((int)App.CharIDToTypeID("ItmI"));
-
-            return index;
+            return App.ExecuteActionGet(Ref).GetInteger((int)App.CharIDToTypeID("ItmI"));
         }
 
 

@@ -17,11 +17,11 @@ namespace EllaLor
         {
             // Builds an action reference aimed at one property of one layer, so the get below
             // returns only the item index rather than the whole layer descriptor.
-            dynamic ref1 = EvvezoPSWrapper.GetActionReference();
-            ref1.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("ItmI"));
-            ref1.putIdentifier((int)App.CharIDToTypeID("Lyr "), _ID);
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
+            reference.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("ItmI"));
+            reference.putIdentifier((int)App.CharIDToTypeID("Lyr "), _ID);
             // The key read back must match the property requested above.
-            return App.ExecuteActionGet(ref1).GetInteger((int)App.CharIDToTypeID("ItmI"));
+            return App.ExecuteActionGet(reference).GetInteger((int)App.CharIDToTypeID("ItmI"));
         }
     }
 }

@@ -9,14 +9,13 @@ namespace EllaLor
     {
         public static int GetLayerIDByItemIndex(int _index)
         {
-            dynamic r = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
             // Requests only the layer-ID property, so the descriptor returned by ExecuteActionGet
             // carries just that key.
-            r.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("LyrI"));
+            reference.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("LyrI"));
             // The layer is addressed by its position, not by its ID.
-            r.putIndex((int)App.CharIDToTypeID("Lyr "), _index);
-            dynamic d = App.ExecuteActionGet(r);
-            return d.GetInteger((int)App.CharIDToTypeID("LyrI"));
+            reference.putIndex((int)App.CharIDToTypeID("Lyr "), _index);
+            return App.ExecuteActionGet(reference).GetInteger((int)App.CharIDToTypeID("LyrI"));
         }
     }
 }

@@ -18,10 +18,9 @@ namespace EllaLor
                 (int)App.StringIDToTypeID("targetEnum")
             );
 
-            dynamic id604 = App.ExecuteActionGet(typeIDActionReference);
             // Reads the same "LyrI" key requested above; changing one without the other breaks the
             // lookup.
-            return id604.GetInteger((int)App.CharIDToTypeID("LyrI"));
+            return App.ExecuteActionGet(typeIDActionReference).GetInteger((int)App.CharIDToTypeID("LyrI"));
         }
     }
 }

@@ -9,13 +9,13 @@ namespace EllaLor
     {   
         public static int GetLayerSetLayerCount()
         {   
-            dynamic e = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
             // The property key must be added before the layer reference.
-            e.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("NmbL"));
+            reference.PutProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("NmbL"));
             // The reference is resolved against the target (selected) layer, so the count comes
             // from whichever layer or group is currently selected in the open document.
-            e.putEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
-            return App.ExecuteActionGet(e).GetInteger((int)App.CharIDToTypeID("NmbL"));
+            reference.putEnumerated((int)App.StringIDToTypeID("layer"), (int)App.StringIDToTypeID("ordinal"), (int)App.StringIDToTypeID("targetEnum"));
+            return App.ExecuteActionGet(reference).GetInteger((int)App.CharIDToTypeID("NmbL"));
         }
     }
 }

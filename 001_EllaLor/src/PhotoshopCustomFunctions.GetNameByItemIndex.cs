@@ -8,14 +8,13 @@ namespace EllaLor
     {
         public static string GetNameByItemIndex(int _index)
         {
-            dynamic pstr = EvvezoPSWrapper.GetActionReference();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
             // Narrows the reference to the single name property, so the get returns only that key
             // instead of the layer's full descriptor.
-            pstr.putProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("Nm  "));
+            reference.putProperty((int)App.CharIDToTypeID("Prpr"), (int)App.CharIDToTypeID("Nm  "));
             // Selects the layer by index value.
-            pstr.putIndex((int)App.CharIDToTypeID("Lyr "), _index);
-            string result = App.ExecuteActionGet(pstr).GetString((int)App.CharIDToTypeID("Nm  "));
-            return result;
+            reference.putIndex((int)App.CharIDToTypeID("Lyr "), _index);
+            return App.ExecuteActionGet(reference).GetString((int)App.CharIDToTypeID("Nm  "));
         }
     }
 }

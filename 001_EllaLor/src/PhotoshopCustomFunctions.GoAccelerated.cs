@@ -35,15 +35,15 @@ namespace EllaLor
 
             // The new value goes in a separate descriptor, which is nested into the outer one
             // below.
-            dynamic Actiondescriptor2 = EvvezoPSWrapper.GetActionDescriptor();
-            Actiondescriptor2.PutEnumerated(App.StringIDToTypeID(sID), App.StringIDToTypeID(sID), App.StringIDToTypeID(sKey));
+            dynamic performanceDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+            performanceDescriptor.PutEnumerated(App.StringIDToTypeID(sID), App.StringIDToTypeID(sID), App.StringIDToTypeID(sKey));
 
 
 
 
 
 
-            ActionDescriptor.PutObject(App.CharIDToTypeID("T   "), App.CharIDToTypeID("PbkO"), Actiondescriptor2);
+            ActionDescriptor.PutObject(App.CharIDToTypeID("T   "), App.CharIDToTypeID("PbkO"), performanceDescriptor);
 
             try
             {

@@ -16,16 +16,16 @@ namespace EllaLor
 		{
 			// Get Transparency Selection.
 			dynamic descTransparency = EvvezoPSWrapper.GetActionDescriptor();
-		  dynamic refTransparency0 = EvvezoPSWrapper.GetActionReference();
+		  dynamic selectionRef = EvvezoPSWrapper.GetActionReference();
 			// The target is the selection channel, so this descriptor replaces the whole current
 			// selection.
-			refTransparency0.PutProperty((int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("selection"));
-			descTransparency.PutReference((int)App.StringIDToTypeID("null"), refTransparency0);
+			selectionRef.PutProperty((int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("selection"));
+			descTransparency.PutReference((int)App.StringIDToTypeID("null"), selectionRef);
 
-			dynamic refTransparency1 = EvvezoPSWrapper.GetActionReference();
+			dynamic transparencyRef = EvvezoPSWrapper.GetActionReference();
 			// The source is the layer's transparency channel.
-			refTransparency1.PutEnumerated((int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("transparencyEnum"));
-			descTransparency.PutReference((int)App.StringIDToTypeID("to"), refTransparency1);
+			transparencyRef.PutEnumerated((int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("channel"), (int)App.StringIDToTypeID("transparencyEnum"));
+			descTransparency.PutReference((int)App.StringIDToTypeID("to"), transparencyRef);
 
 			try
 			{

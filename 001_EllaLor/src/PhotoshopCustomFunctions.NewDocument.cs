@@ -12,7 +12,7 @@ namespace EllaLor
         /// </summary>
         public static bool NewDocument(double _width, double _height, double _resolution, string _fill, int _depth)
         {
-            dynamic actionList = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
             dynamic param = EvvezoPSWrapper.GetActionDescriptor();
             //  set up parameters for new image
             param.PutClass((int)App.StringIDToTypeID("mode"), (int)App.StringIDToTypeID("RGBColorMode"));
@@ -26,12 +26,12 @@ namespace EllaLor
             param.PutString((int)App.StringIDToTypeID("profile"), "sRGB IEC61966-2.1");
 
             // The "new" key wraps the document settings, and "make" consumes it.
-            actionList.PutObject((int)App.StringIDToTypeID("new"), (int)App.StringIDToTypeID("document"), param);
+            descriptor.PutObject((int)App.StringIDToTypeID("new"), (int)App.StringIDToTypeID("document"), param);
 
             try
             {
                 // Mode 3 runs without dialogs. Any failure becomes false.
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), actionList, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), descriptor, 3);
                 return true;
             }
             catch (System.Exception)

@@ -6,16 +6,16 @@ namespace EllaLor
 
         public static bool SelectAllLayers()
         {
-            dynamic desc14 = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic ref15 = EvvezoPSWrapper.GetActionReference();
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
 
             // The reference targets the current layer; the editor's own selectAllLayers action
             // expands that to every layer.
-            ref15.putEnumerated((int)App.CharIDToTypeID("Lyr "), (int)App.CharIDToTypeID("Ordn"), (int)App.CharIDToTypeID("Trgt"));
-            desc14.putReference((int)App.CharIDToTypeID("null"), ref15);
+            reference.putEnumerated((int)App.CharIDToTypeID("Lyr "), (int)App.CharIDToTypeID("Ordn"), (int)App.CharIDToTypeID("Trgt"));
+            descriptor.putReference((int)App.CharIDToTypeID("null"), reference);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("selectAllLayers"), desc14, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("selectAllLayers"), descriptor, 3);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -12,21 +12,21 @@ namespace EllaLor
         {
             try
             {
-                dynamic desc13 = EvvezoPSWrapper.GetActionDescriptor();
-                dynamic desc18 = EvvezoPSWrapper.GetActionReference();
-                desc18.PutProperty(App.StringIDToTypeID("property"), App.StringIDToTypeID("unitsPrefs"));
-                desc18.PutEnumerated(App.StringIDToTypeID("application"), App.StringIDToTypeID("ordinal"), App.StringIDToTypeID("targetEnum"));
-                desc13.PutReference(App.StringIDToTypeID("null"), desc18);
-                dynamic desc14 = EvvezoPSWrapper.GetActionDescriptor();
-                desc14.PutEnumerated(App.StringIDToTypeID("rulerUnits"), App.StringIDToTypeID("rulerUnits"), App.CharIDToTypeID(rulerUnits));
+                dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+                dynamic reference = EvvezoPSWrapper.GetActionReference();
+                reference.PutProperty(App.StringIDToTypeID("property"), App.StringIDToTypeID("unitsPrefs"));
+                reference.PutEnumerated(App.StringIDToTypeID("application"), App.StringIDToTypeID("ordinal"), App.StringIDToTypeID("targetEnum"));
+                descriptor.PutReference(App.StringIDToTypeID("null"), reference);
+                dynamic unitsDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+                unitsDescriptor.PutEnumerated(App.StringIDToTypeID("rulerUnits"), App.StringIDToTypeID("rulerUnits"), App.CharIDToTypeID(rulerUnits));
                 // typeUnits is stored with the rulerUnits enum type, so both arguments draw from
                 // the same unit codes.
-                desc14.PutEnumerated(App.StringIDToTypeID("typeUnits"), App.StringIDToTypeID("rulerUnits"), App.CharIDToTypeID(typeUnits));
-                desc13.PutObject(App.StringIDToTypeID("to"), App.StringIDToTypeID("unitsPrefs"), desc14);
+                unitsDescriptor.PutEnumerated(App.StringIDToTypeID("typeUnits"), App.StringIDToTypeID("rulerUnits"), App.CharIDToTypeID(typeUnits));
+                descriptor.PutObject(App.StringIDToTypeID("to"), App.StringIDToTypeID("unitsPrefs"), unitsDescriptor);
                 try 
                 {
                     // Mode 3 runs without dialogs; a rejected change surfaces as a COMException.
-                    App.ExecuteAction(App.StringIDToTypeID("set"), desc13, 3);
+                    App.ExecuteAction(App.StringIDToTypeID("set"), descriptor, 3);
                     return true;
                 }
                 catch (COMException)

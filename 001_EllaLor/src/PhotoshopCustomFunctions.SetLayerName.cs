@@ -8,26 +8,26 @@ namespace EllaLor
 		/// </summary>
 		public static bool SetLayerName(string _originalName, string _newName)
 		{
-			dynamic desc8 = EvvezoPSWrapper.GetActionDescriptor();
-			dynamic ref8 = EvvezoPSWrapper.GetActionReference();
+			dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+			dynamic reference = EvvezoPSWrapper.GetActionReference();
 
 			// Create reference
-			ref8.PutName((int)App.StringIDToTypeID("layer"), _originalName);
+			reference.PutName((int)App.StringIDToTypeID("layer"), _originalName);
 
 			// Create descriptor
-			desc8.PutReference((int)App.StringIDToTypeID("null"), ref8);
+			descriptor.PutReference((int)App.StringIDToTypeID("null"), reference);
 
 			// Create rename descriptor
-			dynamic desc9 = EvvezoPSWrapper.GetActionDescriptor();
-			desc9.PutString((int)App.StringIDToTypeID("name"), _newName);
+			dynamic nameDescriptor = EvvezoPSWrapper.GetActionDescriptor();
+			nameDescriptor.PutString((int)App.StringIDToTypeID("name"), _newName);
 			// The new name sits in a layer-typed object under "to", while the target layer
 			// reference sits under "null".
-			desc8.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), desc9);
+			descriptor.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), nameDescriptor);
 
 			try
 			{
 				// Execute
-				App.ExecuteAction((int)App.StringIDToTypeID("set"), desc8, 3);
+				App.ExecuteAction((int)App.StringIDToTypeID("set"), descriptor, 3);
 				return true;
 			}
 			catch (System.Runtime.InteropServices.COMException)

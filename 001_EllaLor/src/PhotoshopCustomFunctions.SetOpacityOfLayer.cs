@@ -11,30 +11,24 @@ namespace EllaLor
         /// </summary>
         public static bool SetOpacityOfLayer(double opacity, string layer)
         {
-            var playObjRefLayer = EvvezoPSWrapper.GetActionDescriptor();
-            var idOrdn = EvvezoPSWrapper.GetActionReference();
+            var descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            var layerRef = EvvezoPSWrapper.GetActionReference();
 
             // The layer is targeted by name, so the reference resolves to whichever layer
             // Photoshop finds under that name.
-            idOrdn.PutName((int)App.StringIDToTypeID("layer"), layer);
-            playObjRefLayer.PutReference((int)App.StringIDToTypeID("null"), idOrdn);
+            layerRef.PutName((int)App.StringIDToTypeID("layer"), layer);
+            descriptor.PutReference((int)App.StringIDToTypeID("null"), layerRef);
 
-            var playObjTemplatei = EvvezoPSWrapper.GetActionDescriptor();
-            var idOpct = (int)App.StringIDToTypeID("opacity");
-            var idPrc = (int)App.StringIDToTypeID("percentUnit");
+            var opacityDesc = EvvezoPSWrapper.GetActionDescriptor();
             // Opacity is sent in percent units, so 50 means half opaque.
-            playObjTemplatei.PutUnitDouble(idOpct, idPrc, opacity);
+            opacityDesc.PutUnitDouble((int)App.StringIDToTypeID("opacity"), (int)App.StringIDToTypeID("percentUnit"), opacity);
 
-            var idTo = (int)App.StringIDToTypeID("to");
-            var idLyr = (int)App.StringIDToTypeID("layer");
-
-            playObjRefLayer.PutObject(idTo, idLyr, playObjTemplatei);
+            descriptor.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), opacityDesc);
 
             try
             {
-                var idSetd = (int)App.StringIDToTypeID("set");
                 // Only this call is guarded; failures while building descriptors propagate.
-                App.ExecuteAction(idSetd, playObjRefLayer, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), descriptor, 3);
                 return true;
             }
             catch (COMException)

@@ -25,18 +25,18 @@ namespace EllaLor
                 );
 
 			dynamic color = EvvezoPSWrapper.GetActionDescriptor();
-			dynamic color2 = EvvezoPSWrapper.GetActionDescriptor();
+			dynamic rgbColor = EvvezoPSWrapper.GetActionDescriptor();
 
 			// Red uses a string ID while green and blue use four-character IDs.
-			color2.PutDouble(
+			rgbColor.PutDouble(
 				(int)App.StringIDToTypeID("red"),
 				red
 				);
-			color2.PutDouble(
+			rgbColor.PutDouble(
 				(int)App.CharIDToTypeID("Grn "),
 				green
 				);
-			color2.PutDouble(
+			rgbColor.PutDouble(
 				(int)App.CharIDToTypeID("Bl  "),
 				blue
 				);
@@ -45,7 +45,7 @@ namespace EllaLor
 			color.PutObject(
 				(int)App.StringIDToTypeID("color"),
 				(int)App.StringIDToTypeID("RGBColor"),
-				color2
+				rgbColor
 				);
 
 			actionDescriptor.PutObject(

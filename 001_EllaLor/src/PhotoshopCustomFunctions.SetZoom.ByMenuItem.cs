@@ -10,14 +10,14 @@ namespace EllaLor
         /// </summary>
         public static bool SetZoom(string zoomStringID)
         {
-            dynamic desc3 = Wrapper.GetActionDescriptor();
-            dynamic ref4 = Wrapper.GetActionReference();
-            ref4.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID(zoomStringID));
-            desc3.PutReference((int)App.CharIDToTypeID("null"), ref4);
+            dynamic descriptor = Wrapper.GetActionDescriptor();
+            dynamic reference = Wrapper.GetActionReference();
+            reference.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID(zoomStringID));
+            descriptor.PutReference((int)App.CharIDToTypeID("null"), reference);
             try
             {
                 // The final argument 3 is passed as the dialog mode.
-                App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc3, 3);
+                App.ExecuteAction((int)App.CharIDToTypeID("slct"), descriptor, 3);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

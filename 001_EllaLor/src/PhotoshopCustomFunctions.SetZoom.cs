@@ -17,15 +17,15 @@ namespace EllaLor
                 GetScreenResolution() / (zoom / 100.0),
                 EPsResampleMethod.psNoResampling);
 
-            dynamic res = EvvezoPSWrapper.GetActionDescriptor();
-            dynamic dest = EvvezoPSWrapper.GetActionReference();
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
 
-            dest.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID("PrnS"));
-            res.PutReference((int)App.CharIDToTypeID("null"), dest);
+            reference.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID("PrnS"));
+            descriptor.PutReference((int)App.CharIDToTypeID("null"), reference);
             try
             {
                 // Print-size view must run while the temporary resolution is set.
-                App.ExecuteAction((int)App.CharIDToTypeID("slct"), res, 3);
+                App.ExecuteAction((int)App.CharIDToTypeID("slct"), descriptor, 3);
                 App.ActiveDocument.ResizeImage(null, null, resolution, EPsResampleMethod.psNoResampling);
 				return true;
             }

@@ -11,12 +11,11 @@ namespace EllaLor
         /// </summary>
         public static double GetScreenResolution()
         {
-            var ut = EvvezoPSWrapper.GetActionReference();
+            var reference = EvvezoPSWrapper.GetActionReference();
             // Targets the application object itself, not a document, so it works with none open.
-            ut.PutEnumerated((int)App.CharIDToTypeID("capp"), (int)App.CharIDToTypeID("Ordn"), (int)App.CharIDToTypeID("Trgt"));
+            reference.PutEnumerated((int)App.CharIDToTypeID("capp"), (int)App.CharIDToTypeID("Ordn"), (int)App.CharIDToTypeID("Trgt"));
             // Divides by 72 so a 72 ppi screen preset gives 1.0; 144 ppi gives 2.0.
-            double res = App.ExecuteActionGet(ut).GetObjectValue((int)App.StringIDToTypeID("unitsPrefs")).GetUnitDoubleValue((int)App.StringIDToTypeID("newDocPresetScreenResolution")) / 72;
-            return res;
+            return App.ExecuteActionGet(reference).GetObjectValue((int)App.StringIDToTypeID("unitsPrefs")).GetUnitDoubleValue((int)App.StringIDToTypeID("newDocPresetScreenResolution")) / 72;
         }
     }
 }
