@@ -108,8 +108,7 @@ namespace EllaLor
         {
             try
             {
-                string ContextFilename = App.ActiveDocument.Info.Instructions;
-                return ContextFilename;
+                return App.ActiveDocument.Info.Instructions;
             }
             catch (COMException COMException)
             {
@@ -121,18 +120,15 @@ namespace EllaLor
 
         public static dynamic GetActionDescriptor()
         {
-            var ActionDescriptor = CreateObject("Photoshop.ActionDescriptor" + m_Version);
-            return ActionDescriptor;
+            return CreateObject("Photoshop.ActionDescriptor" + m_Version);
         }
         public static dynamic GetActionReference()
         {
-            var ActionReference = CreateObject("Photoshop.ActionReference" + m_Version);
-            return ActionReference;
+            return CreateObject("Photoshop.ActionReference" + m_Version);
         }
         public static dynamic GetActionList()
         {
-            var ActionList = CreateObject("Photoshop.ActionList" + m_Version);
-            return ActionList;
+            return CreateObject("Photoshop.ActionList" + m_Version);
         }
         public static dynamic App
         {
@@ -165,8 +161,7 @@ namespace EllaLor
 
         public static dynamic GetPhotoshopSaveOptions()
         {
-            var TiffSaveOptions = CreateObject("Photoshop.PhotoshopSaveOptions" + m_Version);
-            return TiffSaveOptions;
+            return CreateObject("Photoshop.PhotoshopSaveOptions" + m_Version);
         }
 
         private static dynamic GetTargaSaveOptions()
@@ -211,11 +206,11 @@ namespace EllaLor
             return TiffSaveOptions;
         }
 
-        public static void PSErrorDialog(string ExpectionText)
+        public static void PSErrorDialog(string ExceptionText)
         {
-            CEHWindowUtils.m_CallbackLogger.EHError(ExpectionText);
-            var Dlg2 = new CEHModalDialog("Failed to execute command to photoshop, indicating a failed connection to Photoshop. \n\nPlease contact support. Press OK to terminate nDo2.", "Photoshop Connection Error", true);
-            Dlg2.ShowDialog();
+            CEHWindowUtils.m_CallbackLogger.EHError(ExceptionText);
+            var ModalDlg = new CEHModalDialog("Failed to execute command to photoshop, indicating a failed connection to Photoshop. \n\nPlease contact support. Press OK to terminate nDo2.", "Photoshop Connection Error", true);
+            ModalDlg.ShowDialog();
             return;
         }
 
@@ -256,8 +251,8 @@ namespace EllaLor
             }
             if (bShowDefaultMsg)
             {
-                var Dlg2 = new CEHModalDialog("../img/modalWindow_registryGuide.png", "Almost there!");
-                Dlg2.ShowDialog();
+                var ModalDlg = new CEHModalDialog("../img/modalWindow_registryGuide.png", "Almost there!");
+                ModalDlg.ShowDialog();
             }
 
         }

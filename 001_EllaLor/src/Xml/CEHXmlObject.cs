@@ -68,14 +68,14 @@ namespace EllaLor.Xml
             m_XmlReader.Close();
         }
 
-        public bool ProcessXMLFile(ProcessXMLElement Deletegate)
+        public bool ProcessXMLFile(ProcessXMLElement ElementDelegate)
         {
             try
             {
                 while (m_XmlReader.Read())
                 {
                     // A false return from the callback stops reading at once and reports failure.
-                    if (false == Deletegate(m_XmlReader, m_XmlReader.NodeType, m_XmlReader.Name, m_XmlReader.Value))
+                    if (false == ElementDelegate(m_XmlReader, m_XmlReader.NodeType, m_XmlReader.Name, m_XmlReader.Value))
                     {
                         return false;
                     }
