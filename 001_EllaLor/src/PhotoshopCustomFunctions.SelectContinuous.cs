@@ -28,7 +28,7 @@ namespace EllaLor
                 // selection.
                 actionDescriptor.PutBoolean((int)App.StringIDToTypeID("makeVisible"), false);
 
-                // Mode 1 runs the select action without showing a dialog.
+                // Mode 1 allows all dialogs; selecting a layer has none to show.
                 App.ExecuteAction((int)App.StringIDToTypeID("select"), actionDescriptor, 1);
                 return true;
             }
