@@ -11,23 +11,23 @@ namespace nDo
 			return m_Visible;
 			}
 			set{
-			dynamic psRef = EllaLor.EvvezoPSWrapper.App;
-			dynamic e = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
-			dynamic s = EllaLor.EvvezoPSWrapper.GetActionList();
+			dynamic app = EllaLor.EvvezoPSWrapper.App;
+			dynamic desc = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
+			dynamic targets = EllaLor.EvvezoPSWrapper.GetActionList();
 			
 			try{
-			s.PutReference(m_LayerReference);
+			targets.PutReference(m_LayerReference);
 			
 			// The target layer goes in a reference list under the "null" key of the action
 			// descriptor.
-			e.PutList(
-				(int)psRef.StringIDToTypeID("null"),
-				s
+			desc.PutList(
+				(int)app.StringIDToTypeID("null"),
+				targets
 				);
 			
-			psRef.ExecuteAction(
-				(int)psRef.StringIDToTypeID(value ? "show" : "hide"),
-				e,
+			app.ExecuteAction(
+				(int)app.StringIDToTypeID(value ? "show" : "hide"),
+				desc,
 				3
 				);
 			// Cached only after the host command succeeds; a swallowed COMException leaves Visible

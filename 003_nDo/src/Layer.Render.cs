@@ -6,16 +6,16 @@ namespace nDo
         {
             dynamic app = EllaLor.EvvezoPSWrapper.App;
 
-            dynamic ref1 = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
-            ref1.PutReference((int)app.StringIDToTypeID("null"), m_LayerReference);
-            dynamic ref2 = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
-            ref2.PutUnitDouble((int)app.StringIDToTypeID("opacity"), (int)app.StringIDToTypeID("percentUnit"), m_Opacity);
+            dynamic desc = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
+            desc.PutReference((int)app.StringIDToTypeID("null"), m_LayerReference);
+            dynamic layerDesc = EllaLor.EvvezoPSWrapper.GetActionDescriptor();
+            layerDesc.PutUnitDouble((int)app.StringIDToTypeID("opacity"), (int)app.StringIDToTypeID("percentUnit"), m_Opacity);
 
             // Fill opacity is sent only for "layerSectionContent" layers; every other layer gets
             // just the opacity value.
             if (LayerType == "layerSectionContent")
             {
-                ref2.PutUnitDouble(
+                layerDesc.PutUnitDouble(
                     (int)app.StringIDToTypeID("fillOpacity"),
                     (int)app.StringIDToTypeID("percentUnit"),
                     m_FillOpacity);
@@ -23,12 +23,12 @@ namespace nDo
 
             // Both values ride in one "to" layer descriptor, so a single "set" action applies them
             // together.
-            ref1.PutObject(
+            desc.PutObject(
                 (int)app.StringIDToTypeID("to"),
                 (int)app.StringIDToTypeID("layer"),
-                ref2);
+                layerDesc);
 
-            app.ExecuteAction((int)app.StringIDToTypeID("set"), ref1, 3);
+            app.ExecuteAction((int)app.StringIDToTypeID("set"), desc, 3);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace nDo
         /// </summary>
         public void GetRootType()
         {
-            dynamic m_App = EllaLor.EvvezoPSWrapper.App;
+            dynamic app = EllaLor.EvvezoPSWrapper.App;
                 
             // The set name wins over the layer name. The layer name is read only when the set name
             // is null, and section content only when both are null. Every path sets both
@@ -79,16 +79,16 @@ namespace nDo
                 
                 // Row order sets priority. When both keys exist, adjustment wins because the loop
                 // stops at the first match.
-                object[][] tmpArray = new object[][]
+                object[][] roots = new object[][]
                 {
                     new object[] { "adjustment", EllaLor.ERootType.Unsupported },
                     new object[] { "textKey", EllaLor.ERootType.Text }
                 };
-                for(int i = 0; i < tmpArray.Length; i++)
+                for(int i = 0; i < roots.Length; i++)
                 {
-                    if (m_LayerDescriptor.HasKey((int)m_App.StringIDToTypeID(tmpArray[i][0].ToString())))
+                    if (m_LayerDescriptor.HasKey((int)app.StringIDToTypeID(roots[i][0].ToString())))
                     {
-                        m_RootType = (EllaLor.ERootType)tmpArray[i][1];
+                        m_RootType = (EllaLor.ERootType)roots[i][1];
                         break;
                     }
                 }            

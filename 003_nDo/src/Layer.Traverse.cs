@@ -9,27 +9,27 @@ namespace nDo {
 	public partial class Layer {
 		private void Traverse() {
 			var psApp = EvvezoPSWrapper.App;
-			int lTypeID = psApp.ExecuteActionGet(this.m_LayerReference).GetInteger((int)psApp.CharIDToTypeID("ItmI"));
+			int itemIndex = psApp.ExecuteActionGet(this.m_LayerReference).GetInteger((int)psApp.CharIDToTypeID("ItmI"));
 			int layerSectionTypeID = (int)psApp.StringIDToTypeID("layerSection");
 			// The item index counts the background layer, so it is lowered by one to line up with
 			// the index-based references built below.
 			if(PhotoshopCustomFunctions.DocumentHasBackground()) {
-				lTypeID--;
+				itemIndex--;
 			}
-			this.m_Index = lTypeID;
+			this.m_Index = itemIndex;
 			this.m_ID = psApp.ExecuteActionGet(this.m_LayerReference).GetInteger((int)psApp.CharIDToTypeID("LyrI"));
 			if (this.m_LayerType == "layerSectionStart") {
 				int contentsCount = 0;
-				List<dynamic> stackTypes = new List<dynamic>();
+				List<dynamic> stackDescriptors = new List<dynamic>();
 				int i = 0;
 				// Walks down the stack one index at a time from the group's start marker. It stops
 				// only at a nested start or at an end marker.
 				while (true) {
-					lTypeID--;
+					itemIndex--;
 					var nextReference = EvvezoPSWrapper.GetActionReference();
-					nextReference.PutIndex((int)psApp.CharIDToTypeID("Lyr "), lTypeID);
+					nextReference.PutIndex((int)psApp.CharIDToTypeID("Lyr "), itemIndex);
 					var nextDesc = psApp.ExecuteActionGet(nextReference);
-					stackTypes.Add(nextDesc);
+					stackDescriptors.Add(nextDesc);
 					i++;
 					string subType = psApp.TypeIDToStringID(nextDesc.GetEnumerationValue(layerSectionTypeID));
 					// A nested group start means this group holds groups. Scanning goes on to the
@@ -37,18 +37,18 @@ namespace nDo {
 					if (subType == "layerSectionStart") {
 						this.m_RootType = ERootType.Group;
 						while (true) {
-							lTypeID--;
+							itemIndex--;
 							nextReference = EvvezoPSWrapper.GetActionReference();
-							nextReference.PutIndex((int)psApp.CharIDToTypeID("Lyr "), lTypeID);
+							nextReference.PutIndex((int)psApp.CharIDToTypeID("Lyr "), itemIndex);
 							nextDesc = psApp.ExecuteActionGet(nextReference);
-							stackTypes.Add(nextDesc);
+							stackDescriptors.Add(nextDesc);
 							i++;
 							subType = psApp.TypeIDToStringID(nextDesc.GetEnumerationValue(layerSectionTypeID));
 							if (subType == "layerSectionEnd") {
-								// i counts entries added, so stackTypes[i-1] is the end marker and
-								// stackTypes[i-2] is the layer just before it. For [content, end],
+								// i counts entries added, so stackDescriptors[i-1] is the end marker and
+								// stackDescriptors[i-2] is the layer just before it. For [content, end],
 								// i is 2 and index 0 is read.
-								string name = stackTypes[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
+								string name = stackDescriptors[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
 								if (name.Contains("rootType=[")) { this.m_RootType = ERootType.NormalContainer; }
 								else if (name.StartsWith("ao0")) { this.m_RootType = ERootType.AmbientOcclusionContainer; }
 								break;
@@ -65,7 +65,7 @@ namespace nDo {
 						// In an empty group the end marker comes first, so i-2 is -1 and the read
 						// throws. That, or a failed Enum.Parse, falls to EmptyGroup.
 						try {
-							this.m_LastLayerName = stackTypes[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
+							this.m_LastLayerName = stackDescriptors[i-2].GetString((int)psApp.CharIDToTypeID("Nm  "));
 							if(this.m_LastLayerName.Contains("rootType=[")) {
 								this.m_RootType = (ERootType)Enum.Parse(typeof(ERootType), CNormalRoot.GetRootProperty(this.m_LastLayerName, "rootType"));
 								this.m_RootTypeImagePath = normalConversionPath + this.m_RootType.ToString() + fileExtension;

@@ -15,7 +15,7 @@ namespace nDo
         {
 
             int layerIndex = PhotoshopCustomFunctions.GetItemIndexOfActiveLayer();
-            int layerSetEndIndex = (int)App.StringIDToTypeID("layerSection");
+            int layerSectionKey = (int)App.StringIDToTypeID("layerSection");
 
             // When the document has a background, the active-layer index is lowered by one before
             // it is used as a layer reference.
@@ -26,41 +26,38 @@ namespace nDo
             actionReference.PutIndex((int)App.CharIDToTypeID("Lyr "), (layerIndex));
             dynamic actionDescriptor = App.ExecuteActionGet(actionReference);
             
-            string layerSection = App.TypeIDToStringID(actionDescriptor.GetEnumerationValue(layerSetEndIndex));
+            string layerSection = App.TypeIDToStringID(actionDescriptor.GetEnumerationValue(layerSectionKey));
 
             // The list is filled only when the active layer opens a group. Otherwise it stays
             // empty.
             if(layerSection == "layerSectionStart")
             {
-                int layerCountInSet = 0;
-                int Set = 0;
-                int indexOffset = 0;
+                int depth = 0;
                 Layer set = null;
                 int length = 0;
 
-                List<dynamic> layerSetIndexes = new List<dynamic>();
+                List<dynamic> layerDescriptors = new List<dynamic>();
                 int layerSetCount = 0;
 
                 bool ended = false;
-                // Walks downward through the stack, one index at a time. layerCountInSet is the
-                // nesting depth: 0 for direct children of the selected group, 1 inside a nested
-                // group, 2 or more deeper.
+                // Walks downward through the stack, one index at a time. depth is 0 for direct
+                // children of the selected group, 1 inside a nested group, 2 or more deeper.
                 while (!ended)
                 {
                     layerIndex--;
                     actionReference = EvvezoPSWrapper.GetActionReference();
                     actionReference.PutIndex((int)App.CharIDToTypeID("Lyr "), layerIndex);
                     actionDescriptor = App.ExecuteActionGet(actionReference);
-                    layerSetIndexes.Add(actionDescriptor);
+                    layerDescriptors.Add(actionDescriptor);
                     layerSetCount++;
 
-                    layerSection = App.TypeIDToStringID(actionDescriptor.GetEnumerationValue(layerSetEndIndex));
+                    layerSection = App.TypeIDToStringID(actionDescriptor.GetEnumerationValue(layerSectionKey));
 
                     if(layerSection == "layerSectionStart")
                     {
                         // Only a group opening at depth 0 becomes an entry. Deeper groups only
                         // raise the depth.
-                        if (layerCountInSet == 0)
+                        if (depth == 0)
                         {
                             string name;
                             double opacity;
@@ -71,13 +68,11 @@ namespace nDo
 
                             set = new Layer(actionDescriptor, actionReference, layerSection, name, opacity, fillOpacity, visible, false);
                         }
-                        layerCountInSet++;
-                        Set++;
-                        indexOffset++;
+                        depth++;
                     }
                     else if(layerSection == "layerSectionContent")
                     {
-                        if (layerCountInSet == 0)
+                        if (depth == 0)
                         {
                             string name = actionDescriptor.GetString((int)App.CharIDToTypeID("Nm  "));
                             // Blank-named and "white" layers are treated as helpers and left out.
@@ -94,26 +89,25 @@ namespace nDo
                                 Add(layer);
                             }
                         }
-                        else if(layerCountInSet == 1)
+                        else if(depth == 1)
                         {
                             // Counts only content layers directly inside the nested group. Layers
                             // in deeper groups are not counted.
                             length++;
                         }
-                        indexOffset++;
                     }
                     else if(layerSection == "layerSectionEnd")
                     {
-                        if(layerCountInSet == 2)
+                        if(depth == 2)
                         {
                             // The end marker itself sits at layerSetCount - 1, so the entry before
                             // it is the last layer of the inner group.
-                            string bucket = layerSetIndexes[layerSetCount - 2].GetString((int)App.CharIDToTypeID("Nm  "));
-                            set.LastLayerOfLastLayerSetName = bucket;
+                            string lastLayerName = layerDescriptors[layerSetCount - 2].GetString((int)App.CharIDToTypeID("Nm  "));
+                            set.LastLayerOfLastLayerSetName = lastLayerName;
                         }
-                        else if(layerCountInSet == 1)
+                        else if(depth == 1)
                         {
-                            string name = layerSetIndexes[layerSetCount - 2].GetString((int)App.CharIDToTypeID("Nm  "));
+                            string name = layerDescriptors[layerSetCount - 2].GetString((int)App.CharIDToTypeID("Nm  "));
                             set.LastLayerName = name;
                             set.Length = length;
                             // Reset so the next nested group at depth 0 starts its count from
@@ -123,13 +117,13 @@ namespace nDo
                             Add(set);
                             
                         }
-                        else if(layerCountInSet == 0)
+                        else if(depth == 0)
                         {
                             // An end marker at depth 0 closes the selected group itself, so the
                             // walk stops here.
                             ended = true;
                         }
-                        layerCountInSet--;
+                        depth--;
                     }
                 }
                 
