@@ -100,43 +100,43 @@ namespace nDo
 
         private void ButtonCheckBoxClick(object sender, RoutedEventArgs e)
         {
-            CheckBox i = sender as CheckBox;
-            NormalObject nO = i.DataContext as NormalObject;
+            CheckBox checkBox = sender as CheckBox;
+            NormalObject normalObject = checkBox.DataContext as NormalObject;
 
-            if (i.Name == "Sculpt")
+            if (checkBox.Name == "Sculpt")
             {
-                if (i.IsChecked.Value)
+                if (checkBox.IsChecked.Value)
                 {
-                    nO.EnterSculptMode();
+                    normalObject.EnterSculptMode();
                     Process.Start(EvvezoPSWrapper.App.Path + "/Photoshop.exe");
                     PhotoshopCustomFunctions.SelectTool("paintbrushTool");
                 }
                 else
                 {
-                    nO.ExitSculptMode();
+                    normalObject.ExitSculptMode();
                     CWindowFunctions.mainWindow.DataContext = new Layer(false);
                 }
                 Data.PreviewerWindow.PropageateToPrevewier();
 
             }
-            else if (i.Name == "Zip")
+            else if (checkBox.Name == "Zip")
             {
-                if (i.IsChecked.Value)
+                if (checkBox.IsChecked.Value)
                 {
-                    nO.EnterZipMode();
+                    normalObject.EnterZipMode();
                     Data.PreviewerWindow.PropageateToPrevewier();
                 }
                 else
                 {
-                    nO.ExitZipMode();
+                    normalObject.ExitZipMode();
                 }
             }
         }
         private void ListBoxItemButtonClick(object sender, RoutedEventArgs e)
         {
-            Button s = sender as Button;
-            Layer l = s.DataContext as Layer;
-            l.MakeActive();
+            Button button = sender as Button;
+            Layer layer = button.DataContext as Layer;
+            layer.MakeActive();
             CWindowFunctions.ReloadUI();
         }
 
@@ -145,8 +145,8 @@ namespace nDo
             BindingExpression bindingExpression = _uiElement.GetBindingExpression(_property);
             // The text box is bound to a Slider. The slider's own Value binding is the one pushed
             // to the data object.
-            var sender = bindingExpression.DataItem as Slider;
-            UpdateBindingSource(sender, Slider.ValueProperty);
+            var slider = bindingExpression.DataItem as Slider;
+            UpdateBindingSource(slider, Slider.ValueProperty);
         }
 
         private void UpdateBindingSource(dynamic _uiElement, DependencyProperty _property)
@@ -210,24 +210,24 @@ namespace nDo
 
         private void ListBoxButtonContextMenu_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            Button s = sender as Button;
-            Layer l = s.DataContext as Layer;
-            dynamic Document = EvvezoPSWrapper.App.ActiveDocument;
-            dynamic ActiveLayer = Document.ActiveLayer;
-            l.MakeActive();
+            Button button = sender as Button;
+            Layer layer = button.DataContext as Layer;
+            dynamic document = EvvezoPSWrapper.App.ActiveDocument;
+            dynamic activeLayer = document.ActiveLayer;
+            layer.MakeActive();
             
-            var s_i = s.ContextMenu;
+            var contextMenu = button.ContextMenu;
             // The menu is rebuilt on every open, so clearing keeps exactly one settings panel in
             // it.
-            s_i.Items.Clear();
-            s_i.Visibility = Visibility.Visible;
-            var mI = new MenuItem
+            contextMenu.Items.Clear();
+            contextMenu.Visibility = Visibility.Visible;
+            var menuItem = new MenuItem
             {
                 StaysOpenOnClick = true,
                 MaxHeight = 320, // NB! Change this value if the layer UI size changes!.
                 MinWidth = 256
             };
-            switch (l.RootType)
+            switch (layer.RootType)
             {
                 case ERootType.PathClosed:
                 case ERootType.CLOSED_BYPASS:
@@ -238,42 +238,42 @@ namespace nDo
                 case ERootType.PathOpen:
                 case ERootType.OPEN_BYPASS:
                 case ERootType.OPEN_INHERIT:
-                    var normalObject = new NormalObject(Document.ActiveLayer);
+                    var normalObject = new NormalObject(document.ActiveLayer);
                     var normalView = new NormalView(normalObject);
                     normalView.Dropdowns.Visibility = Visibility.Collapsed;
                     normalView.ScrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
-                    mI.Header = normalView;
-                    mI.Margin = new Thickness(0, 8, 8, 0);
-                    s_i.Items.Add(mI);
+                    menuItem.Header = normalView;
+                    menuItem.Margin = new Thickness(0, 8, 8, 0);
+                    contextMenu.Items.Add(menuItem);
                     break;
                 case ERootType.AmbientOcclusion:
-                    var nObj = new AmbientOcclusionObject(Document.ActiveLayer);
-                    var plip = new AmbientOcclusionView(nObj);
-                    mI.Header = plip;
-                    s_i.Items.Add(mI);
+                    var ambientOcclusionObject = new AmbientOcclusionObject(document.ActiveLayer);
+                    var ambientOcclusionView = new AmbientOcclusionView(ambientOcclusionObject);
+                    menuItem.Header = ambientOcclusionView;
+                    contextMenu.Items.Add(menuItem);
                     break;
                 case ERootType.NormalContainer:
                 case ERootType.COLOR_SET_BYPASS:
                 case ERootType.Group:
                 case ERootType.SELECT_SET_BYPASS:
                 case ERootType.AmbientOcclusionContainer:
-                    var lS = new LayerSetView();
-                    lS.LayoutRoot.ItemsSource = new ObservableLayerSet();
-                    var window = Window.GetWindow(s);
-                    lS.LayoutRoot.ItemContainerStyle = (Style)window.FindResource("LayerListBoxItemFixedHeight");
-                    mI.Header = lS;
-                    mI.Margin = new Thickness(0, 8, 0, 8);
-                    s_i.Items.Add(mI);
+                    var layerSetView = new LayerSetView();
+                    layerSetView.LayoutRoot.ItemsSource = new ObservableLayerSet();
+                    var window = Window.GetWindow(button);
+                    layerSetView.LayoutRoot.ItemContainerStyle = (Style)window.FindResource("LayerListBoxItemFixedHeight");
+                    menuItem.Header = layerSetView;
+                    menuItem.Margin = new Thickness(0, 8, 0, 8);
+                    contextMenu.Items.Add(menuItem);
                     break;
                 default:
                     // Root types without a settings panel leave the menu empty and hidden.
-                    s_i.Visibility = Visibility.Hidden;
+                    contextMenu.Visibility = Visibility.Hidden;
                     break;
             }
             // Restores the host document's active layer that was saved before MakeActive(). The
             // panel was built from the clicked layer, and the user's own selection comes back
             // afterwards.
-            Document.ActiveLayer = ActiveLayer;
+            document.ActiveLayer = activeLayer;
         }
     }
 }
