@@ -27,7 +27,7 @@ namespace nDo
             // current on entry.
             bool shouldSwitchViewType = PreviewerWindow.m_CurrentView == EPreviewerViewTypes.VIEW_CREATENORMAL;
 
-            dynamic result = null;
+            dynamic originalDocument = null;
 
             if (Properties.Settings.Default.NormalViewVisibility)
             {
@@ -37,7 +37,7 @@ namespace nDo
             {
                 // Keeps the document that was active before duplication, so it can be made active
                 // again after the preset runs on the copy.
-                result = ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument;
+                originalDocument = EllaLor.EvvezoPSWrapper.App.ActiveDocument;
                 dynamic tempDoc = PhotoshopCustomFunctions.DuplicateToNewDocument("first", "New Photo-normal", true);
                 tempDoc.ArtLayers.Add().Delete();
 
@@ -53,20 +53,20 @@ namespace nDo
             CWindowFunctions.ReloadUI();
             this.PresetPopup.IsOpen = false;
 
-            if (shouldSwitchViewType || result == null)
+            if (shouldSwitchViewType || originalDocument == null)
             {
                 PreviewerWindow.PropageateToPrevewier();
             }
             else
             {
                 PreviewerWindow.EnsurePreviewerContext();
-                var tempDoc = ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument;
+                var tempDoc = EllaLor.EvvezoPSWrapper.App.ActiveDocument;
                 // The preset's instructions are read from the copy and written onto the original
                 // document before the previews refresh.
-                string instructions = ((dynamic)tempDoc.Info).Instructions;
+                string instructions = tempDoc.Info.Instructions;
 
-                ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument = result;
-                ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument.Info.Instructions = instructions;
+                EllaLor.EvvezoPSWrapper.App.ActiveDocument = originalDocument;
+                EllaLor.EvvezoPSWrapper.App.ActiveDocument.Info.Instructions = instructions;
 
                 // Both previews refresh while the original document is active, Normal first and
                 // then Specular.
@@ -75,7 +75,7 @@ namespace nDo
                 PreviewerWindow.m_CurrentView = EPreviewerViewTypes.VIEW_SPECULAR;
                 PreviewerWindow.PropageateToPrevewier();
 
-                ((dynamic)EllaLor.EvvezoPSWrapper.App).ActiveDocument = tempDoc;
+                EllaLor.EvvezoPSWrapper.App.ActiveDocument = tempDoc;
 
                 // The copy becomes active again and the view is left at NormalView, so the next
                 // call takes the first path.
@@ -137,7 +137,7 @@ namespace nDo
         {
             // docs enabled if there are any open in the application 
             ActiveDocConvertButton.IsEnabled = 
-                ((dynamic)EllaLor.EvvezoPSWrapper.App).Documents.Count > 0 ? true : false;
+                EllaLor.EvvezoPSWrapper.App.Documents.Count > 0;
             //works for some reason, simple clipboard.containsImage() doesn't find image with right-click paste in photoshop alt window
             ClipBoardConvertButton.IsEnabled = Clipboard.GetDataObject().GetDataPresent(DataFormats.Bitmap);
         }        
