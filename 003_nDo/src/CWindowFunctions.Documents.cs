@@ -16,7 +16,7 @@ namespace nDo
             // script literal, and a null name becomes empty.
             String safeName = (_name ?? "").Replace("\\", "\\\\").Replace("'", "\\'");
 
-            String normalNCode = "documents.add(" + _width + ", " + _height + ", 72, '" + safeName + "', NewDocumentMode.RGB, " +
+            String script = "documents.add(" + _width + ", " + _height + ", 72, '" + safeName + "', NewDocumentMode.RGB, " +
                 "DocumentFill.TRANSPARENT, 1.0, " + bitdepth + ", 'sRGB IEC61966-2.1');" +
                 EllaLor.PhotoshopCustomFunctions.CreateScalerJS() + "CreateScaler();" + SetNormalChannelsJS(false) +
                 @"
@@ -24,7 +24,7 @@ namespace nDo
                 activeDocument.selection.clear();
                 activeDocument.selection.deselect();";
 
-            App.DoJavaScript(normalNCode, null, null);
+            App.DoJavaScript(script, null, null);
         }
 
         public static void SaveDocument(Window _window)

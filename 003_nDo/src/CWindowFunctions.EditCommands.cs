@@ -71,11 +71,11 @@ namespace nDo
             // Tabs and line breaks become spaces because the script is embedded in a double-quoted
             // string literal, which cannot span lines; a double quote added to the script would
             // end that literal early.
-            string scriptLive = "activeDocument.suspendHistory(\"Copy to Clipboard\",\"" + Regex.Replace(script, @"[\n\r\t]", " ") + "\");";
+            string historyScript = "activeDocument.suspendHistory(\"Copy to Clipboard\",\"" + Regex.Replace(script, @"[\n\r\t]", " ") + "\");";
 
             // Versions starting with "9" run the plain script, so the copy is not grouped into one
             // history step.
-            App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? script : scriptLive, null, null);
+            App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? script : historyScript, null, null);
         }
     }
 }

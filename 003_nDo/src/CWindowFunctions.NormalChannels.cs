@@ -31,32 +31,32 @@ namespace nDo
     /// </summary>
     public static void SetNormalChannelDefines(bool propagate, Data.PreviewerViewModel viewModel)
     {
-      string propName = "FLIPX";
-      string propName2 = "FLIPY";
-      string propName3 = "REVERSERGB";
+      string flipXDefine = "FLIPX";
+      string flipYDefine = "FLIPY";
+      string reverseRgbDefine = "REVERSERGB";
       if (Properties.Settings.Default.FlipX)
       {
-        viewModel.ContextModel.AddShaderDefine(propName);
+        viewModel.ContextModel.AddShaderDefine(flipXDefine);
       }
       else
       {
-        viewModel.ContextModel.RemoveShaderDefine(propName);
+        viewModel.ContextModel.RemoveShaderDefine(flipXDefine);
       }
       if (Properties.Settings.Default.FlipY)
       {
-        viewModel.ContextModel.AddShaderDefine(propName2);
+        viewModel.ContextModel.AddShaderDefine(flipYDefine);
       }
       else
       {
-        viewModel.ContextModel.RemoveShaderDefine(propName2);
+        viewModel.ContextModel.RemoveShaderDefine(flipYDefine);
       }
       if (Properties.Settings.Default.ReverseRGB)
       {
-        viewModel.ContextModel.AddShaderDefine(propName3);
+        viewModel.ContextModel.AddShaderDefine(reverseRgbDefine);
       }
       else
       {
-        viewModel.ContextModel.RemoveShaderDefine(propName3);
+        viewModel.ContextModel.RemoveShaderDefine(reverseRgbDefine);
       }
       if (propagate)
       {

@@ -19,7 +19,7 @@ namespace nDo
         {
             if (edgeLess)
             {
-                string sJSFIXBigger = @"
+                string script = @"
 var layerName = 'New sculpt layer';
 var aD = activeDocument;
 var radius = 128;
@@ -176,11 +176,11 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
                 // suspendHistory makes the whole script one history step. Newlines, returns and
                 // tabs become spaces so the script fits inside one string literal of the outer
                 // call.
-                string sJSFixSmaller = @"activeDocument.suspendHistory(""New Edgeless Sculpt Layer"",""" + System.Text.RegularExpressions.Regex.Replace(sJSFIXBigger, @"[\n\r\t]", " ") + @""");";
+                string historyScript = @"activeDocument.suspendHistory(""New Edgeless Sculpt Layer"",""" + System.Text.RegularExpressions.Regex.Replace(script, @"[\n\r\t]", " ") + @""");";
 
                 // When the reported version starts with "9", the script runs unwrapped, so each
                 // action gets its own history step there.
-                App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? sJSFIXBigger : sJSFixSmaller, null, null);
+                App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? script : historyScript, null, null);
             }
             else
             {
@@ -193,7 +193,7 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
             bool sculptMode = Settings.Default.CreateInSculptMode;
             Settings.Default.AutoCreateNormal = true;
             Settings.Default.CreateInSculptMode = true;
-            NormalObject NO = new NormalObject(ERootType.Brush);
+            new NormalObject(ERootType.Brush);
             // Requires the active layer to have an entry at index 1 in its Layers collection.
             App.ActiveDocument.ActiveLayer = App.ActiveDocument.ActiveLayer.Layers[1];
             Settings.Default.AutoCreateNormal = autoNormal;
@@ -213,26 +213,26 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
         {
             // The window must hold an element named "NormalView" of that type whose DataContext is
             // a NormalObject. Otherwise `as` yields null and the next access fails.
-            NormalView nWindow = _window.FindName("NormalView") as NormalView;
-            NormalObject nO = nWindow.DataContext as NormalObject;
+            NormalView normalView = _window.FindName("NormalView") as NormalView;
+            NormalObject normalObject = normalView.DataContext as NormalObject;
             // With no layer set, nothing changes.
-            if (nO.LayerSet != null)
+            if (normalObject.LayerSet != null)
             {
                 // Redraw tweaks are turned off only while the slant is changed, then set back to
                 // their previous value.
-                bool redrawT = Settings.Default.RedrawTweaks;
+                bool redrawTweaks = Settings.Default.RedrawTweaks;
                 Settings.Default.RedrawTweaks = false;
 
                 // Any slant other than Down becomes Down, so this toggles only between Up and
                 // Down.
-                if (nO.Slant == ESlant.Down)
-                    nO.Slant = ESlant.Up;
+                if (normalObject.Slant == ESlant.Down)
+                    normalObject.Slant = ESlant.Up;
                 else
-                    nO.Slant = ESlant.Down;
-                nO.Render();
-                nWindow.DataContext = nO;
+                    normalObject.Slant = ESlant.Down;
+                normalObject.Render();
+                normalView.DataContext = normalObject;
 
-                Settings.Default.RedrawTweaks = redrawT;
+                Settings.Default.RedrawTweaks = redrawTweaks;
             }
         }
     }

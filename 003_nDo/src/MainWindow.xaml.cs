@@ -21,8 +21,8 @@ namespace nDo
         {
             try
             {
-                dynamic dbounds = ((dynamic)_document).Selection.Bounds;
-                if (EllaLor.PhotoshopCustomFunctions.GetBoundsStringID(dbounds as Array) == "matches")
+                dynamic bounds = ((dynamic)_document).Selection.Bounds;
+                if (EllaLor.PhotoshopCustomFunctions.GetBoundsStringID(bounds as Array) == "matches")
                     return ERootType.EdgeSelection;
                 return ERootType.Selection;
             }
@@ -30,13 +30,13 @@ namespace nDo
 
             try
             {
-                int selindex = EllaLor.PhotoshopCustomFunctions.FirstPathIndexOf(3, (dynamic)_document);
+                int pathIndex = EllaLor.PhotoshopCustomFunctions.FirstPathIndexOf(3, (dynamic)_document);
                 // -1 means no path matched, so the plain document result is used.
-                if (selindex != -1)
+                if (pathIndex != -1)
                 {
                     // The subpath at index 1 decides: open gives the lasso root, closed gives the
                     // free root.
-                    if (!((dynamic)_document).PathItems[selindex].SubPathItems[1].Closed)
+                    if (!((dynamic)_document).PathItems[pathIndex].SubPathItems[1].Closed)
                         return ERootType.PathOpen;
                     else
                         return ERootType.PathClosed;
