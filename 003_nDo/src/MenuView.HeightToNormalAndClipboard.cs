@@ -53,17 +53,17 @@ namespace nDo
                     // The true value is needed only while the object is built, and the user's
                     // setting is restored right after.
                     Settings.Default.AutoCreateNormal = true;
-                    NormalObject no = new NormalObject(EllaLor.ERootType.Heightmap);
+                    NormalObject heightNormal = new NormalObject(EllaLor.ERootType.Heightmap);
                     Settings.Default.AutoCreateNormal = createNormalValue;
-                    no.Size = 16;
-                    no.Curve = "Half Round";
+                    heightNormal.Size = 16;
+                    heightNormal.Curve = "Half Round";
                     CNormalScaler.CreateScaler();
-                    no.Render();
+                    heightNormal.Render();
                     break;
                 case 1:
-                    string prestPath = Path.GetFullPath(CnDoSettings.DataWritePath + "\\Presets\\NormalPresets\\General\\Standard\\Height to Normal.xml");
-                    NormalObject nno = new NormalObject(EllaLor.ERootType.Normal);
-                    nno.ApplyPreset(prestPath);
+                    string presetPath = Path.GetFullPath(CnDoSettings.DataWritePath + "\\Presets\\NormalPresets\\General\\Standard\\Height to Normal.xml");
+                    NormalObject presetNormal = new NormalObject(EllaLor.ERootType.Normal);
+                    presetNormal.ApplyPreset(presetPath);
                     CWindowFunctions.ReloadUI();
                     PresetPopup.IsOpen = false;
                     break;
@@ -170,8 +170,8 @@ namespace nDo
                     return true;
                 }
             }
-            CEHModalDialog m = new CEHModalDialog("No image was found in clipboard!", "Oops!", false);
-            m.ShowDialog();
+            CEHModalDialog dialog = new CEHModalDialog("No image was found in clipboard!", "Oops!", false);
+            dialog.ShowDialog();
             return false;
         }
     }

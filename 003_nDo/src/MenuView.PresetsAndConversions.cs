@@ -182,9 +182,9 @@ namespace nDo
 		/// previewer in over 150 ms and restores the fade animation, but does not reopen the popup.
 		/// Both paths call ToggleUICompress once.
 		/// </summary>
-		private void TogglePopup(Popup popup, bool toggle)
+		private void TogglePopup(Popup popup, bool show)
 		{
-			if (!toggle)
+			if (!show)
 			{
 				CWindowFunctions.mainWindow.m_Previewer.Visibility = Visibility.Hidden;
 				popup.PopupAnimation = PopupAnimation.None;

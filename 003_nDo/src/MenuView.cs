@@ -158,7 +158,7 @@ function setBlend(mode) {
         /// </summary>
         private void CavityToNormal()
         {
-            nDo.Height.HeightObject height = new nDo.Height.HeightObject("Cavity",
+            new nDo.Height.HeightObject("Cavity",
                                                 true, nDo.Properties.Settings.Default.SixteenBit, false, nDo.Properties.Settings.Default.TweakingCurve);
 
             // The user's tiling setting is saved here so it can be put back once the conversion

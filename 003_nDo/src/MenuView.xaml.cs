@@ -96,46 +96,46 @@ namespace nDo
         {
             // Presets live under the data write path. A relative setting such as the preset folder
             // name is appended after a backslash; a full path from the recursion is used as it is.
-            string tempString = Path.IsPathRooted(_directory) ? _directory : Data.CnDoSettings.DataWritePath + "\\" + _directory;
+            string presetFolder = Path.IsPathRooted(_directory) ? _directory : Data.CnDoSettings.DataWritePath + "\\" + _directory;
 
-            if (Directory.Exists(tempString))
+            if (Directory.Exists(presetFolder))
             {                
                 // Only subfolders become submenus. Files lying directly in the preset root folder
                 // are never listed here.
-                foreach (string directory in Directory.GetDirectories(tempString, "*", SearchOption.TopDirectoryOnly))
+                foreach (string directory in Directory.GetDirectories(presetFolder, "*", SearchOption.TopDirectoryOnly))
                 {   
                     //create a menu item for each directory. "_" is replaced with " " for visual purposes
-                    MenuItem _newItem = new MenuItem();
+                    MenuItem folderItem = new MenuItem();
                     // GetFileNameWithoutExtension also trims folder names, so a folder
                     // "Soft_Edges.v2" shows as "Soft Edges".
-                    _newItem.Header = Path.GetFileNameWithoutExtension(directory).Replace("_", " ");
-                    _newItem.ItemContainerStyle = (Style)FindResource("CMSMenuItemExtended");
+                    folderItem.Header = Path.GetFileNameWithoutExtension(directory).Replace("_", " ");
+                    folderItem.ItemContainerStyle = (Style)FindResource("CMSMenuItemExtended");
                     
-                    _menuItem.Items.Add(_newItem);                    
+                    _menuItem.Items.Add(folderItem);                    
 
-                    string[] Files = Directory.GetFiles(directory);
+                    string[] files = Directory.GetFiles(directory);
                     // A folder with no files still gets an item so it stays visible, but it is
                     // disabled and cannot be opened.
-                    if (Files.Length == 0)
-                        _newItem.IsEnabled = false;
+                    if (files.Length == 0)
+                        folderItem.IsEnabled = false;
                     else
                     {
-                        foreach (string file in Files)
+                        foreach (string file in files)
                         {
-                            MenuItem newItem = new MenuItem();
-                            newItem.Header = Path.GetFileNameWithoutExtension(file).Replace("_", " ");
+                            MenuItem fileItem = new MenuItem();
+                            fileItem.Header = Path.GetFileNameWithoutExtension(file).Replace("_", " ");
                             // The full file path rides in Tag, and menuContent_Click reads it back
                             // with ToString.
-                            newItem.Tag = file;
+                            fileItem.Tag = file;
 
-                            newItem.Click += new RoutedEventHandler(menuContent_Click);
+                            fileItem.Click += new RoutedEventHandler(menuContent_Click);
 
-                            _newItem.Items.Add(newItem);
+                            folderItem.Items.Add(fileItem);
 
                         }
                     }
 
-                    MenuFromDirectoryRecursive(directory, _newItem);
+                    MenuFromDirectoryRecursive(directory, folderItem);
                 }
             }
         }
