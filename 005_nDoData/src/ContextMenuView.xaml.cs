@@ -106,9 +106,9 @@ namespace nDo.Data
     /// set while the box is cleared. With reverseToggle, as for the solo boxes, a checked box adds
     /// the SOLO define instead.
     /// </summary>
-    private void ToggleDefine(object o, string define, bool reverseToggle)
+    private void ToggleDefine(object sender, string define, bool reverseToggle)
     {
-      CheckBox checkbox = o as CheckBox;
+      CheckBox checkbox = sender as CheckBox;
       PreviewerViewModel viewModel = (PreviewerViewModel)DataContext;
       bool bChecked = (bool)checkbox.IsChecked;
       if (reverseToggle)
@@ -120,7 +120,7 @@ namespace nDo.Data
       PreviewerWindow.ForceRender();
     }
 
-    private void LoadTextureMap(object o, ETextureMapType mapType)
+    private void LoadTextureMap(object sender, ETextureMapType mapType)
     {
       // Pick a texture map - and apply it
       string cwd = System.Environment.CurrentDirectory;
@@ -140,10 +140,10 @@ namespace nDo.Data
       {
         PreviewerViewModel viewModel = (PreviewerViewModel)DataContext;
 
-        Button b        = o as Button;
+        Button button   = sender as Button;
         // The Tag is set before applying, so the bound text box shows the chosen path even if
         // applying fails.
-        b.Tag = dlg.FileName;
+        button.Tag = dlg.FileName;
 
         if (viewModel.ApplyTextureToContext(dlg.FileName, mapType))
           PreviewerWindow.ForceRender();
@@ -151,9 +151,9 @@ namespace nDo.Data
       return;
     }
 
-    private void EnterTextureMap(object o, KeyEventArgs e, ETextureMapType mapType)
+    private void EnterTextureMap(object sender, KeyEventArgs e, ETextureMapType mapType)
     {
-      TextBox txtbox  = o as TextBox;
+      TextBox txtbox  = sender as TextBox;
       UIElement ele   = e.OriginalSource as UIElement;
 
       // Moving focus away commits the text box's binding to the button Tag, because the default
@@ -386,7 +386,7 @@ namespace nDo.Data
 
 
     [System.Security.Permissions.PermissionSetAttribute(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]
-    private void AddMapWatcher(EPreviewerViewTypes _viewType)
+    private void AddMapWatcher(EPreviewerViewTypes viewType)
     {
       try
       {
@@ -394,14 +394,14 @@ namespace nDo.Data
         // Just bring current open document in here
         if (app != null)
         {
-          PreviewerViewModel Vm = (PreviewerViewModel)DataContext;
+          PreviewerViewModel viewModel = (PreviewerViewModel)DataContext;
 
           // Here - see if we can do some magic with our * filenames
-          string asd = Path.GetFileNameWithoutExtension(Vm.ContextModel.ContextFilename);
+          string contextName = Path.GetFileNameWithoutExtension(viewModel.ContextModel.ContextFilename);
 
           // A context file named nDoContext1 is taken to mean no project has been linked yet, so
           // the other maps refuse to link until the normal map has created one.
-          if (asd == "nDoContext1")
+          if (contextName == "nDoContext1")
           {
             EllaLor.CEHModalDialog Modal = new CEHModalDialog("No project was found. Please link normal map first!","Couldn't link!",false);
             Modal.ShowDialog();
@@ -439,9 +439,9 @@ namespace nDo.Data
                     dynamic currentApp = EvvezoPSWrapper.App;
                     // The refresh is skipped when another document is active in the editor, even
                     // if the linked file changed.
-                    if (currentApp.ActiveDocument.FullName == filePath && currentApp.ActiveDocument.Info.Instructions == Path.GetFileNameWithoutExtension(Vm.ContextModel.ContextFilename))
+                    if (currentApp.ActiveDocument.FullName == filePath && currentApp.ActiveDocument.Info.Instructions == Path.GetFileNameWithoutExtension(viewModel.ContextModel.ContextFilename))
                     {
-                      PreviewerWindow.m_CurrentView = _viewType;
+                      PreviewerWindow.m_CurrentView = viewType;
                       PreviewerWindow.PropageateToPrevewier();
                     }
                   }
@@ -463,9 +463,9 @@ namespace nDo.Data
           // Stamps the document with the context name. The watcher callback refreshes only while
           // this stamp still matches, so linking the document to another context stops the refresh
           // for this one.
-          app.ActiveDocument.Info.Instructions = asd;
+          app.ActiveDocument.Info.Instructions = contextName;
 
-          PreviewerWindow.m_CurrentView = _viewType;
+          PreviewerWindow.m_CurrentView = viewType;
           PreviewerWindow.PropageateToPrevewier();
 
         }
