@@ -283,7 +283,7 @@ namespace nDo.Data
                 {
                     Value = Reader.Value;
                     // Convert.ToSingle throws FormatException when the text is not a number.
-                    m_MaterialData.m_Gloss = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_Gloss = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // Parse material specular
@@ -292,7 +292,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_Specular = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_Specular = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // Parse UV Tiling value
@@ -301,7 +301,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_UvTiling = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_UvTiling = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // AO Intensity value
@@ -310,7 +310,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_AOIntensity = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_AOIntensity = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // Specular AO Intensity value
@@ -319,7 +319,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_SpecularAOIntensity = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_SpecularAOIntensity = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // Diffuse Intensity value
@@ -328,7 +328,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_DiffuseIntensity = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_DiffuseIntensity = Convert.ToSingle(Value, m_Culture);
                 }
             }
             // Heightmap scale
@@ -337,7 +337,7 @@ namespace nDo.Data
                 if (Reader.Read())
                 {
                     Value = Reader.Value;
-                    m_MaterialData.m_HeightMapScale = (float)Convert.ToSingle(Value, m_Culture);
+                    m_MaterialData.m_HeightMapScale = Convert.ToSingle(Value, m_Culture);
                 }
             }
             

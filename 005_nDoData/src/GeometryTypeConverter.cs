@@ -15,8 +15,7 @@ namespace nDo.Data
     {
         public Object Convert(Object value, Type targetType, Object parameter, CultureInfo culture)
         {
-            ndobridge.NDOGeometryTypes D =  (ndobridge.NDOGeometryTypes)value;
-            return D.ToString();
+            return ((ndobridge.NDOGeometryTypes)value).ToString();
         }
 
         public Object ConvertBack(Object value, Type targetType, Object parameter, CultureInfo culture)

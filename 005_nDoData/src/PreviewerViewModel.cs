@@ -103,7 +103,7 @@ namespace nDo.Data
         /// Assigns the model's own value back, only so that the change notification for
         /// LightPresetsId fires.
         /// </summary>
-        private void ContextLoaded(String m_ContextFilename, CnDoContext Context)
+        private void ContextLoaded(String ContextFilename, CnDoContext Context)
         {
             // Set the material control binding to the new Materialsetup.
             this.LightPresetsId = m_ContextModel.LightPresetsId;
@@ -319,10 +319,7 @@ namespace nDo.Data
         public void ChangeLightPreset(Object parameter)
         {
             // Transform that string into an int.
-            String Str = (String)(parameter);
-            int Id = System.Convert.ToInt32(Str);
-
-            LightPresetsId = Id;
+            LightPresetsId = System.Convert.ToInt32((String)parameter);
 
             ForceRender();
         }
@@ -333,10 +330,7 @@ namespace nDo.Data
         public void ChangeSurfaceModel(Object parameter)
         {
             // Transform that string into a geometry type.
-            String Str = (String)(parameter);
-            NDOGeometryTypes Geo = (NDOGeometryTypes)Enum.Parse(typeof(NDOGeometryTypes), Str, true);
-
-            SurfaceMesh = Geo;
+            SurfaceMesh = (NDOGeometryTypes)Enum.Parse(typeof(NDOGeometryTypes), (String)parameter, true);
 
             ForceRender();
         }
@@ -604,11 +598,9 @@ namespace nDo.Data
                 // a new context.
                 if (ContextFilename.Length == 0 && EllaLor.EvvezoPSWrapper.OpenDocuments() > 0)
                 {
-                    EPreviewerViewTypes ViewType = EPreviewerViewTypes.VIEW_NORMAL;
-
                     // Creates a GUID-named file and registers its name with the wrapper, which is
                     // then read back.
-                    CreateNewContextFile(ViewType);
+                    CreateNewContextFile(EPreviewerViewTypes.VIEW_NORMAL);
 
                     ContextFilename = EllaLor.EvvezoPSWrapper.GetContextFilename();
                     RetState = EContextSwitchState.CONTEXT_NEW;
@@ -714,8 +706,7 @@ namespace nDo.Data
             if ((ViewType == EPreviewerViewTypes.VIEW_NORMAL) ||
                 (ViewType == EPreviewerViewTypes.VIEW_CREATENORMAL))
             {
-                Guid guid = Guid.NewGuid();
-                String ContextFilename = guid.ToString();
+                String ContextFilename = Guid.NewGuid().ToString();
 
                 // Fetch the path to the contextfolder.
                 String ContextFolder = CnDoSettings.DataWritePath + "\\Context";
@@ -738,9 +729,8 @@ namespace nDo.Data
                 }
 
                 EllaLor.EvvezoPSWrapper.SetContextFilename(ContextFilename);
-                CnDoContextData ContextData = new CnDoContextData();
                 // Saves default context data for the new file.
-                ContextData.SaveContextToFile(FullContextPath);
+                new CnDoContextData().SaveContextToFile(FullContextPath);
             }
         }
     }

@@ -136,8 +136,7 @@ namespace nDo.Data
                 // Most handlers cast DataContext to PreviewerViewModel and use it directly, so
                 // they rely on this assignment having run.
                 this.DataContext = model;
-                ContextMenuView context = new ContextMenuView(this);
-                PreviewerContextMenu.Header = context;
+                PreviewerContextMenu.Header = new ContextMenuView(this);
 
                 // File watcher to automatically update built-in shaders
                 m_ShaderWatcher = new CEHFileWatcher();
@@ -204,11 +203,11 @@ namespace nDo.Data
         {
             string relativeSettingsPath = "Data\\Settings\\nDoApplication.xml";
             string exePath = CEHWindowUtils.GetAssemblyExePath();
-            string exeSettingsDirecotry = Path.GetFullPath(exePath + "\\..\\Data\\Settings");
+            string exeSettingsDirectory = Path.GetFullPath(exePath + "\\..\\Data\\Settings");
 
             // Check to see if settings folder exist relative to exe location
             // If it does not exit, must be run from Visual Studio => check ..\..\..\..\run for settings folder
-            if (!Directory.Exists(exeSettingsDirecotry))
+            if (!Directory.Exists(exeSettingsDirectory))
             {
                 // Path.GetFullPath collapses each ".." against the segment before it. With exePath
                 // C:\a\b\c\d\e this gives C:\a\run\Data\Settings\nDoApplication.xml.
