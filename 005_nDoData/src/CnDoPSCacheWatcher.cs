@@ -64,7 +64,7 @@ namespace nDo.Data
         {
             //Retrieve the oldest file, ignoring the default context.
             DateTime Oldest     = DateTime.Now;
-            int Counter         = -1;
+            int OldestIndex     = -1;
             string[] FilesToIgnore = { "nDoContext1.xml" };
             bool FilterIsValid  = false;
             for (int i = 0; i < Files.Length; i++)
@@ -84,13 +84,13 @@ namespace nDo.Data
                     if (Last < Oldest)
                     {
                         Oldest = Last;
-                        Counter = i;
+                        OldestIndex = i;
                     }
                 }
             }
-            if (Counter != -1 && Counter >= 0)
+            if (OldestIndex != -1 && OldestIndex >= 0)
             {
-                return Files[Counter];
+                return Files[OldestIndex];
             }
             return "";
         }

@@ -119,7 +119,7 @@ namespace nDo.Data
         private static bool UnloadTextureMapFromCache(string TextureMap)
         {
             string DefaultMapPrefix = "default_";
-            string[] DefaultMapTypes = { "_n.tga", "_a.tga", "_d.tga" ,"_h.tga", "_s.tga", "_g.tga" };
+            string[] CacheMapSuffixes = { "_n.tga", "_a.tga", "_d.tga" ,"_h.tga", "_s.tga", "_g.tga" };
             string LocalCacheAppendix = "data\\pscache";
 
             // The filters work on a lowercased copy so that case does not matter. The delete below
@@ -146,14 +146,14 @@ namespace nDo.Data
 
             // Counter ends at the matching index, for example 2 for "brick_d.tga". It equals the
             // array length when no suffix matched.
-            for (; Counter < DefaultMapTypes.Length; Counter++)
+            for (; Counter < CacheMapSuffixes.Length; Counter++)
             {
-                if (TextureName.Contains(DefaultMapTypes[Counter]))
+                if (TextureName.Contains(CacheMapSuffixes[Counter]))
                 {
                     break;
                 }
             }
-            if (Counter == DefaultMapTypes.Length)
+            if (Counter == CacheMapSuffixes.Length)
             {
                 //Filter out all other texture maps.
                 return true;
@@ -540,13 +540,13 @@ namespace nDo.Data
             if (PresetId >= 0 && PresetId < CnDoSettings.LightPresets.Count)
             {
                 m_Context.GetLightContext().Clear();
-                LightPresetData Data = CnDoSettings.LightPresets[PresetId];
-                for (int i = 0; i < Data.m_Lights.Count; i++)
+                LightPresetData Preset = CnDoSettings.LightPresets[PresetId];
+                for (int i = 0; i < Preset.m_Lights.Count; i++)
                 {
-                    LightData LData = Data.m_Lights[i];
-                    m_Context.GetLightContext().AddLight(   LData.Offset[0], LData.Offset[1], LData.Offset[2],
-                                                            LData.Color[0], LData.Color[1], LData.Color[2], 
-                                                            LData.Radius, LData.Intensity);
+                    LightData Light = Preset.m_Lights[i];
+                    m_Context.GetLightContext().AddLight(   Light.Offset[0], Light.Offset[1], Light.Offset[2],
+                                                            Light.Color[0], Light.Color[1], Light.Color[2], 
+                                                            Light.Radius, Light.Intensity);
                 }
                 m_Context.GetLightContext().ResetLightTransform();
                 m_Context.GetLightContext().ForceUpdate();
