@@ -21,27 +21,27 @@ namespace nDo
             string script = this.ApplyNormalPropertiesJS();
             // Tabs and line breaks become spaces because the script is embedded in a double-quoted
             // JavaScript string literal, and a raw line break would end that literal.
-            string s = "activeDocument.suspendHistory(\"Normal tweak\",\"" + System.Text.RegularExpressions.Regex.Replace(script, @"[\n\r\t]", " ") + "\");";
+            string undoableScript = "activeDocument.suspendHistory(\"Normal tweak\",\"" + System.Text.RegularExpressions.Regex.Replace(script, @"[\n\r\t]", " ") + "\");";
             // Only when the version does not start with "9" is the script wrapped in
             // suspendHistory, so it is recorded as one named history step.
             if (EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9"))
                App.DoJavaScript(script, null, null);
             else
-               App.DoJavaScript(s, null, null);
+               App.DoJavaScript(undoableScript, null, null);
          }
          else
          {
             // The 'Front', 4 bevel call runs ahead of the bevel script in both branches, so both
             // paths run the same steps.
             string legacyScript = "SetDirectionalBevel('Front', 4); " + SetDirectionalBevelJS();
-            string s = "activeDocument.suspendHistory(\"Sculpt normal tweak\",\"SetDirectionalBevel('Front', 4); "
+            string undoableScript = "activeDocument.suspendHistory(\"Sculpt normal tweak\",\"SetDirectionalBevel('Front', 4); "
                + System.Text.RegularExpressions.Regex.Replace(this.SetDirectionalBevelJS(), @"[\n\r\t]", " ") + "\");";
             if (EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9"))
             {
                App.DoJavaScript(legacyScript, null, null);
             }
             else
-               App.DoJavaScript(s, null, null);
+               App.DoJavaScript(undoableScript, null, null);
          }
       }
 
@@ -51,14 +51,14 @@ namespace nDo
       private void ApplyZNormalProperties()
       {
          string legacyScript = "SetDirectionalBevel('Front', 4); " + SetDirectionalBevelJS();
-         string s = "activeDocument.suspendHistory(\"Z tweak\",\"SetDirectionalBevel('Front', 4); "
+         string undoableScript = "activeDocument.suspendHistory(\"Z tweak\",\"SetDirectionalBevel('Front', 4); "
             + System.Text.RegularExpressions.Regex.Replace(this.SetDirectionalBevelJS(), @"[\n\r\t]", " ") + "\");";
          if (EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9"))
          {
             App.DoJavaScript(legacyScript, null, null);
          }
          else
-            App.DoJavaScript(s, null, null);
+            App.DoJavaScript(undoableScript, null, null);
       }
 
 

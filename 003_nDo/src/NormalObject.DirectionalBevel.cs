@@ -121,7 +121,7 @@ namespace nDo
                 m_Dsc4.putUnitDouble(charIDToTypeID('sdwO'), charIDToTypeID('#Prc'), " + m_Contrast.ToString(CultureInfo.InvariantCulture) + @");
                 m_Dsc4.putEnumerated(stringIDToTypeID('bevelTechnique'), stringIDToTypeID('bevelTechnique'), " + (int)m_Shape + @");
 
-                if (" + (int)m_Bevel + @" == " + 1231975238 + @" || " + (int)m_Bevel + @" == " + 1333097542 + @" || " + (int)m_Bevel + @" == " + 1131704902 + @")
+                if (" + (int)m_Bevel + @" == " + (int)EBevel.StrokeInner + @" || " + (int)m_Bevel + @" == " + (int)EBevel.StrokeOuter + @" || " + (int)m_Bevel + @" == " + (int)EBevel.StrokeEmboss + @")
                 {
                     m_Dsc4.putEnumerated(stringIDToTypeID('bevelStyle'), stringIDToTypeID('bevelEmbossStyle'), stringIDToTypeID('strokeEmboss'));
                 }

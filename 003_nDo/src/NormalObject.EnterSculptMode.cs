@@ -103,10 +103,10 @@ namespace nDo
                 SetDirectionalBevel('Front', 4);
             ";
 
-            String c = "activeDocument.suspendHistory(\"Enter Sculpt Mode\",\"" + Regex.Replace(jsCode, @"[\n\r\t]", " ") + "\");";
+            String undoableCode = "activeDocument.suspendHistory(\"Enter Sculpt Mode\",\"" + Regex.Replace(jsCode, @"[\n\r\t]", " ") + "\");";
             // Versions starting with "9" run the script unwrapped, so it is not one undo step.
             App.DoJavaScript(
-                EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : c,
+                EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : undoableCode,
                 null,
                 null
             );

@@ -16,10 +16,10 @@ namespace nDo
                 m_Normal = App.ActiveDocument.ActiveLayer;
             }
 
-            string[] ca;
+            string[] helperLayerNames;
             // Helper layer names are a digit 0–3 followed by the GUID.
-            ca = new string[4] { (0 + (string)m_GUID), (1 + (string)m_GUID), (2 + (string)m_GUID), (3 + (string)m_GUID) };
-            EllaLor.PhotoshopCustomFunctions.DeleteLayersByName(ca);
+            helperLayerNames = new string[4] { (0 + (string)m_GUID), (1 + (string)m_GUID), (2 + (string)m_GUID), (3 + (string)m_GUID) };
+            EllaLor.PhotoshopCustomFunctions.DeleteLayersByName(helperLayerNames);
 
 
             m_EditMode = nDo.EEditMode.Sculpt;

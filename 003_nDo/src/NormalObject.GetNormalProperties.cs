@@ -14,9 +14,9 @@ namespace nDo
 		void GetNormalProperties()
 		{	
 			#region Declarations
-			dynamic commandString;
+			dynamic layerReference;
 			// This holds the bevel style code; the bevel's depth comes from srgR below.
-			int depth;
+			int bevelStyle;
 			dynamic effectsDesc;
 			dynamic bevelDesc;
 			dynamic transferSpec;
@@ -41,13 +41,13 @@ namespace nDo
 
 			
 			// Get a reference to the Normal.
-			commandString = EvvezoPSWrapper.GetActionReference();
+			layerReference = EvvezoPSWrapper.GetActionReference();
 			// An int plus a string concatenates, so the layer name looked up is the digit 4
 			// followed by the GUID text.
-			commandString.PutName((int)App.StringIDToTypeID("layer"), 4 + (String)m_GUID);
+			layerReference.PutName((int)App.StringIDToTypeID("layer"), 4 + (String)m_GUID);
 
 			// Get the layer effects descriptor.
-			effectsDesc = App.ExecuteActionGet(commandString).GetObjectValue(
+			effectsDesc = App.ExecuteActionGet(layerReference).GetObjectValue(
 				(int)App.StringIDToTypeID("layerEffects"));
 			
 			// Get the bevel and emboss descriptor.
@@ -77,7 +77,7 @@ namespace nDo
 
 			// Get the blend mode, stored as a property of the element.
 			m_Blend = Enum.GetValues(typeof(EPsBlendMode))
-					.GetValue(Convert.ToInt32((int)m_Normal.BlendMode));
+					.GetValue((int)m_Normal.BlendMode);
 
 			// Get the opacity of the normal.
 			m_Opacity = Math.Round(m_Normal.Opacity);
@@ -90,12 +90,12 @@ namespace nDo
 					bevelDesc.GetEnumerationValue((int)App.StringIDToTypeID("bevelTechnique")));
 
 			// Get the style of the bevel.
-			depth = (Int32)bevelDesc.GetEnumerationValue((int)App.StringIDToTypeID("bevelStyle"));
+			bevelStyle = (Int32)bevelDesc.GetEnumerationValue((int)App.StringIDToTypeID("bevelStyle"));
 			
 			// The test is on the number of characters, not the value. 1234 has four and reads
 			// frameFX's style, while 12345 has five and uses bevelStyle as is. A negative like
 			// -123 also has four characters, so it reads frameFX.
-			if (depth.ToString().Length <= 4)
+			if (bevelStyle.ToString().Length <= 4)
 			{
 				// Enum.ToObject does not check that the integer is a defined EBevel member.
 				m_Bevel = (EBevel)Enum.ToObject(typeof(EBevel),
@@ -104,7 +104,7 @@ namespace nDo
 			else
 			{
 				m_Bevel = (EBevel)Enum.ToObject(typeof(EBevel),
-					depth);
+					bevelStyle);
 			}
 
 			// Get the depth of the bevel.
@@ -134,7 +134,7 @@ namespace nDo
 			m_bUseContour = bevelDesc.GetBoolean(
 				(int)App.StringIDToTypeID("useShape"));
 			        
-			// If the contour's name cannot be read, the curve list goes into crv and any failure
+			// If the contour's name cannot be read, the curve list goes into m_CurveList and any failure
 			// there is ignored. m_Curve becomes "Custom" either way.
 			try
             {
@@ -147,7 +147,7 @@ namespace nDo
             {
                 try
                 {
-					crv = mappingShape.GetList(
+					m_CurveList = mappingShape.GetList(
 						(int)App.StringIDToTypeID("curve"));
 				}
                 catch (System.Runtime.InteropServices.COMException)

@@ -293,7 +293,7 @@ function GroupSelectedExtra(name, opacity, blendmode)
                     // the order must match the parameter order of that generated function. The
                     // fixed 'Linear' and true values fill the curve-type and flag slots instead of
                     // reading them from the file.
-                    string curTruePreset =
+                    string bevelArguments =
                         "'Normal'," +
                         Double.Parse((string)xPresetElement.Element("Scale"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
                         Double.Parse((string)xPresetElement.Element("Contrast"), CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture) + "," +
@@ -322,15 +322,15 @@ function GroupSelectedExtra(name, opacity, blendmode)
                         newRootLayer.name = newRootLayerName;
 
                         AddLayerAndName(4 + newGUID);
-                        SetDirectionalBevel('Front', 4, newGUID, " + curTruePreset + @");
+                        SetDirectionalBevel('Front', 4, newGUID, " + bevelArguments + @");
                         HideLayerStyle();
                         activeDocument.activeLayer.fillOpacity = 100;
 
-                        SetDirectionalBevel('Front', 4, '" + m_GUID + "'," + curTruePreset + @"); 
-                        SetDirectionalBevel('Left', 3, '" + m_GUID + "'," + curTruePreset + @"); 
-                        SetDirectionalBevel('Right', 2, '" + m_GUID + "'," + curTruePreset + @");
-                        SetDirectionalBevel('Bottom', 1, '" + m_GUID + "'," + curTruePreset + @");
-                        SetDirectionalBevel('Top', 0, '" + m_GUID + "'," + curTruePreset + @"); 
+                        SetDirectionalBevel('Front', 4, '" + m_GUID + "'," + bevelArguments + @"); 
+                        SetDirectionalBevel('Left', 3, '" + m_GUID + "'," + bevelArguments + @"); 
+                        SetDirectionalBevel('Right', 2, '" + m_GUID + "'," + bevelArguments + @");
+                        SetDirectionalBevel('Bottom', 1, '" + m_GUID + "'," + bevelArguments + @");
+                        SetDirectionalBevel('Top', 0, '" + m_GUID + "'," + bevelArguments + @"); 
 
                         ApplyMerged();
                         SelectContinuous(newRootLayerName);
@@ -361,25 +361,25 @@ function GroupSelectedExtra(name, opacity, blendmode)
                 // carriage returns and tabs become spaces; a raw newline would end that literal.
                 // Once lines are joined, any // comment added to the script would swallow
                 // everything after it, and a bare double quote would end the wrapper string.
-                string jsBoilerplate = "activeDocument.suspendHistory(\"Apply preset\",\"" +
+                string jsWrapper = "activeDocument.suspendHistory(\"Apply preset\",\"" +
                     Regex.Replace(jsPreset, @"[\n\r\t]", " ") + "\");";
 
                 // When the version string starts with "9", the script runs without the
                 // suspendHistory wrapper, so its steps are not collapsed into the single "Apply
                 // preset" history state.
-                if (((dynamic)EvvezoPSWrapper.Version).ToString().StartsWith("9"))
+                if (EvvezoPSWrapper.Version.ToString().StartsWith("9"))
                 {
-                    ((dynamic)App).DoJavaScript(jsPreset, null, null);
+                    App.DoJavaScript(jsPreset, null, null);
                 }
                 else
                 {
-                    ((dynamic)App).DoJavaScript(jsBoilerplate, null, null);
+                    App.DoJavaScript(jsWrapper, null, null);
                 }
             }
             else
             {
                 if (jsPreset.Length > 0)
-                    ((dynamic)App).DoJavaScript(jsPreset + "CreateScaler();" + PhotoshopCustomFunctions.CreateScalerJS() + CWindowFunctions.SetNormalChannelsJS(false), null, null);
+                    App.DoJavaScript(jsPreset + "CreateScaler();" + PhotoshopCustomFunctions.CreateScalerJS() + CWindowFunctions.SetNormalChannelsJS(false), null, null);
                 SetNormalProperties(xPresetDoc);
                 ApplyNormalProperties();
             }

@@ -25,7 +25,7 @@ namespace nDo
         /// Initialize.
         /// </summary>
         public static MainWindow mainWindow;
-        private Object crv;
+        private Object m_CurveList;
         private dynamic m_Normal;
         private EllaLor.ERootType m_RootType;
         private dynamic m_RootLayer;
@@ -85,10 +85,10 @@ namespace nDo
             if (_initialize)
             {
                 
-                // DataContext must be a Layer, because "as" gives null otherwise and L.RootType
+                // DataContext must be a Layer, because "as" gives null otherwise and layer.RootType
                 // throws.
-                Layer L = CWindowFunctions.mainWindow.DataContext as Layer;
-                m_RootType = L.RootType;
+                Layer layer = CWindowFunctions.mainWindow.DataContext as Layer;
+                m_RootType = layer.RootType;
                 Initialize();
             }
             else //for use in Refresh mode
