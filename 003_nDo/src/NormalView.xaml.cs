@@ -43,8 +43,8 @@ namespace nDo
                 if (cBox.Name != "Blend")
                 {
                     // Render is bound at run time on whatever the data context is.
-                    dynamic gamma = cBox.DataContext;
-                    gamma.Render();
+                    dynamic normalObject = cBox.DataContext;
+                    normalObject.Render();
                 }
 
                 nDo.Data.PreviewerWindow.PropageateToPrevewier();

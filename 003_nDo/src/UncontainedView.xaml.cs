@@ -125,12 +125,12 @@ namespace nDo
             app.DoJavaScript(EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsString : func, null, null);
 
             //  Create the Nn oject normal
-            bool curUNormalCreate = Properties.Settings.Default.AutoCreateNormal;
+            bool savedAutoCreateNormal = Properties.Settings.Default.AutoCreateNormal;
             // Forces automatic creation while the NormalObject is built, then restores the user's
             // own setting.
             Properties.Settings.Default.AutoCreateNormal = true;
-            NormalObject uNm = new NormalObject(lRoot);
-            Properties.Settings.Default.AutoCreateNormal = curUNormalCreate;
+            new NormalObject(lRoot);
+            Properties.Settings.Default.AutoCreateNormal = savedAutoCreateNormal;
 
             // Each DoJavaScript call runs in its own scope, so LayerExists has to be defined again
             // here. This script must run after the NormalObject exists.
@@ -189,11 +189,11 @@ namespace nDo
 
             // Store layer root
             EllaLor.ERootType lRoot = data.RootType;
-            bool nScaler = EllaLor.PhotoshopCustomFunctions.LayerExists(" ");
+            bool scalerExists = EllaLor.PhotoshopCustomFunctions.LayerExists(" ");
             dynamic layerSet = null;
             dynamic aL;
 
-            if (nScaler)
+            if (scalerExists)
             {
                 aL = app.ActiveDocument.ActiveLayer;
                 if (aL.IsBackgroundLayer && lRoot != EllaLor.ERootType.Selection &&
@@ -211,7 +211,7 @@ namespace nDo
                 dynamic aD = app.ActiveDocument;
                 if ((int)aD.Mode == 1) aD.ChangeMode(2, null);
                 aL = aD.ActiveLayer;
-                if ((int)aL.LayerType == 1)
+                if ((int)aL.LayerType == (int)EllaLor.EPsLayerType.psArtLayer)
                 {
                     if (aL.IsBackgroundLayer && lRoot != EllaLor.ERootType.Selection &&
                         lRoot != EllaLor.ERootType.PathOpen && lRoot != EllaLor.ERootType.PathClosed)
@@ -228,14 +228,14 @@ namespace nDo
             }
 
             //  Create the Nn oject normal
-            bool curUNormalCreate = Properties.Settings.Default.AutoCreateNormal;
+            bool savedAutoCreateNormal = Properties.Settings.Default.AutoCreateNormal;
             Properties.Settings.Default.AutoCreateNormal = true;
-            NormalObject uNm = new NormalObject(lRoot);
-            Properties.Settings.Default.AutoCreateNormal = curUNormalCreate;
+            new NormalObject(lRoot);
+            Properties.Settings.Default.AutoCreateNormal = savedAutoCreateNormal;
 
             // The scaler is only built when none existed. The group made from a converted
             // background is selected first.
-            if (!nScaler)
+            if (!scalerExists)
             {
                 if (layerSet != null)
                 {

@@ -293,16 +293,16 @@ namespace nDo.Normal
 
         public static object Generate(ERootType _rootType, EEditMode _editMode, double _opacity, string _blendMode, ShortGuid _GUID, string _name, bool _bDuplicateAndClose)
         {
-            string safecode = GenerateJS(_rootType, _editMode, _opacity, _blendMode, _GUID, _name, _bDuplicateAndClose);
+            string jsCode = GenerateJS(_rootType, _editMode, _opacity, _blendMode, _GUID, _name, _bDuplicateAndClose);
             // The whole script is wrapped in suspendHistory so it becomes one undo step named
             // after the root type. Tabs and line breaks become spaces because the script must fit
             // in one double-quoted argument. Backslashes are doubled before quotes are escaped, so
             // the added backslashes are not doubled again.
-            string fallbackcode = "activeDocument.suspendHistory(\"New normal (from " + _rootType.ToString() + ")\",\"" + Regex.Replace(safecode, "[\n\r\t]", " ").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\");";
+            string jsWrapper = "activeDocument.suspendHistory(\"New normal (from " + _rootType.ToString() + ")\",\"" + Regex.Replace(jsCode, "[\n\r\t]", " ").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\");";
 
             // A version starting with "9" runs the raw script without the history wrapper. Every
             // other version uses the wrapped form.
-            App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? safecode : fallbackcode, null, null);
+            App.DoJavaScript(EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : jsWrapper, null, null);
 
             // The script ends by activating the group, so the active layer read here is the group.
             return App.ActiveDocument.ActiveLayer;
@@ -319,15 +319,15 @@ namespace nDo.Normal
             // The root is hidden before it is copied, so the copy starts at opacity 0 as well.
             // Only the brush and photo branch sets it back to 100.
             rootLayer.Opacity = 0;
-            string sblendMode = PhotoshopCustomFunctions.BlendModeEnumToStringID(_blendMode);
-            dynamic layerSet = PhotoshopCustomFunctions.GroupSelected(_name, _opacity, sblendMode);
+            string blendModeID = PhotoshopCustomFunctions.BlendModeEnumToStringID(_blendMode);
+            dynamic layerSet = PhotoshopCustomFunctions.GroupSelected(_name, _opacity, blendModeID);
             // Grouping leaves the group active, and Duplicate acts on the active layer, so the
             // root has to be reselected first.
             App.ActiveDocument.ActiveLayer = rootLayer;
 
             // The copy is named "4" followed by the GUID. DuplicateNormalElements later adds "3"
             // to "0" with the same GUID, so for a GUID g the names run 4g, 3g, 2g, 1g, 0g.
-            dynamic layerSetDuplicate = PhotoshopCustomFunctions.Duplicate(4 + (string)_GUID, 2);
+            dynamic frontLayer = PhotoshopCustomFunctions.Duplicate(4 + (string)_GUID, 2);
 
             switch (_rootType)
             {
@@ -336,7 +336,7 @@ namespace nDo.Normal
                     // rasterized, because rasterizing the entire layer discards that mask.
                     dynamic pathItem = PhotoshopCustomFunctions.ConvertVectorToPath("Temporary Path");
                     pathItem.Deselect();
-                    layerSetDuplicate.Rasterize(EPsRasterizeType.psEntireLayer);
+                    frontLayer.Rasterize(EPsRasterizeType.psEntireLayer);
                     // The copy's pixels are cleared so that only the brush stroke along the path
                     // remains. The temporary path is removed afterwards so it does not stay in the
                     // document.
@@ -356,7 +356,7 @@ namespace nDo.Normal
                     rootLayer.Rasterize(EPsRasterizeType.psEntireLayer);
                     PhotoshopCustomFunctions.DeleteLayerMask(false);
                     PhotoshopCustomFunctions.ClearAll();
-                    App.ActiveDocument.ActiveLayer = layerSetDuplicate;
+                    App.ActiveDocument.ActiveLayer = frontLayer;
                     break;
                 case ERootType.Brush:
                 case ERootType.EdgeBrush:
@@ -369,16 +369,16 @@ namespace nDo.Normal
                         App.ActiveDocument.ActiveLayer = rootLayer;
                         PhotoshopCustomFunctions.DeleteLayerMask(false);
                         PhotoshopCustomFunctions.ClearAll();
-                        App.ActiveDocument.ActiveLayer = layerSetDuplicate;
+                        App.ActiveDocument.ActiveLayer = frontLayer;
                     }
 
-                    layerSetDuplicate.Opacity = 100;
+                    frontLayer.Opacity = 100;
                     // Blend-if is applied to the gray channel of the copy. An empty layer is then
                     // added above and merged down, which bakes the blend-if result into pixels.
                     // The merged layer returned by Merge replaces the copy reference.
                     PhotoshopCustomFunctions.BlendIf("gray", 0, 255, 255, 255, 0, 0, 255, 255, 100d);
                     PhotoshopCustomFunctions.AddLayer();
-                    layerSetDuplicate = App.ActiveDocument.ActiveLayer.Merge();
+                    frontLayer = App.ActiveDocument.ActiveLayer.Merge();
                     break;
             }
 

@@ -23,7 +23,7 @@ namespace nDo.Normal
 
         public static dynamic GetNormal(ERootType _rootType, Layer _activeLayer)
         {
-            dynamic _layers = App.ActiveDocument.ActiveLayer;
+            dynamic psActiveLayer = App.ActiveDocument.ActiveLayer;
 
             bool IsNormalGroup = (_rootType == ERootType.normal ||
                 _rootType == ERootType.renderNormalDirectX || _rootType == ERootType.renderNormalOpenGL);
@@ -32,16 +32,16 @@ namespace nDo.Normal
             {
                 if (IsNormalGroup && nDo.Properties.Settings.Default.AutoCreateNormal)
                 {
-                    dynamic n = PhotoshopCustomFunctions.AddLayer();
+                    dynamic newLayer = PhotoshopCustomFunctions.AddLayer();
 
-                    if (n.Parent == _layers && _activeLayer.LastLayerName.Contains("rootType="))
+                    if (newLayer.Parent == psActiveLayer && _activeLayer.LastLayerName.Contains("rootType="))
                     {
                         // Moving the new layer out before closing the group keeps it selectable
                         // outside the collapsed group.
-                        n.MoveBefore(_layers);
-                        PhotoshopCustomFunctions.CloseGroup(_layers);
+                        newLayer.MoveBefore(psActiveLayer);
+                        PhotoshopCustomFunctions.CloseGroup(psActiveLayer);
 
-                        App.ActiveDocument.ActiveLayer = n;
+                        App.ActiveDocument.ActiveLayer = newLayer;
 
                     }
 
@@ -114,13 +114,13 @@ function SetLayerName(fromName, toName) {
                         App.DoJavaScript((EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9")) ? Script : Command, null, null);
                     }
 
-                    return _layers;
+                    return psActiveLayer;
                 }
                 else return null;
             }
             else
             {
-                dynamic _parent = _layers.Parent;
+                dynamic parent = psActiveLayer.Parent;
 
                 String name = _activeLayer.Name;
                 bool isSaveNormal = false;
@@ -129,7 +129,7 @@ function SetLayerName(fromName, toName) {
                 {
                     // Photoshop collections are 1-based, so index Count is the last child. Any
                     // COMException from this lookup leaves isSaveNormal false.
-                    if(_parent.Layers[_parent.Layers.Count].Name.Contains("rootType="))
+                    if(parent.Layers[parent.Layers.Count].Name.Contains("rootType="))
                     {
                         isSaveNormal = true;
                     }
@@ -143,7 +143,7 @@ function SetLayerName(fromName, toName) {
                 {
                     if (isSaveNormal)
                     { 
-                        PhotoshopCustomFunctions.CloseGroup(_parent);
+                        PhotoshopCustomFunctions.CloseGroup(parent);
                     }
 
                     if (App.ActiveDocument.ArtLayers.Count > 1)
@@ -155,17 +155,17 @@ function SetLayerName(fromName, toName) {
                     || name.Contains("rootType=")) //Save Normal folder has default name or allows for CMB name
                 {
                     if (isSaveNormal)
-                        return _parent;//traverse up the tree to get the normal group;
+                        return parent;//traverse up the tree to get the normal group;
                     return null;
                 }
 
 
                 if (isSaveNormal && nDo.Properties.Settings.Default.AutoCreateNormal)//save normal group does exist
                 {
-                    _layers.MoveBefore(_parent);
-                    PhotoshopCustomFunctions.CloseGroup(_parent);
+                    psActiveLayer.MoveBefore(parent);
+                    PhotoshopCustomFunctions.CloseGroup(parent);
 
-                    App.ActiveDocument.ActiveLayer = _layers;
+                    App.ActiveDocument.ActiveLayer = psActiveLayer;
                 }
                 return null;
             }

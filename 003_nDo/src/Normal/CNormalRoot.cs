@@ -405,22 +405,22 @@ namespace nDo.Normal
         {
             // Captured before any layer is added, so the Delete below removes the original
             // background layer and not the new one.
-            dynamic m_Active_Layer = App.ActiveDocument.ActiveLayer;
-            string m_JsCode;
+            dynamic activeLayer = App.ActiveDocument.ActiveLayer;
+            string jsCode;
 
             switch (_rootType)
             {
                 case EllaLor.ERootType.Selection:
                     {
-                        if (m_Active_Layer.LayerType == 2) EllaLor.PhotoshopCustomFunctions.AddLayer();
+                        if (activeLayer.LayerType == (int)EllaLor.EPsLayerType.psLayerSet) EllaLor.PhotoshopCustomFunctions.AddLayer();
                         else
                         {
-                            // A new layer replaces the background; m_Active_Layer still refers to
+                            // A new layer replaces the background; activeLayer still refers to
                             // the old background, which is then removed.
-                            if (m_Active_Layer.IsBackgroundLayer)
+                            if (activeLayer.IsBackgroundLayer)
                             {
                                 EllaLor.PhotoshopCustomFunctions.AddLayer();
-                                m_Active_Layer.Delete();
+                                activeLayer.Delete();
                             }
                         }
 
@@ -438,7 +438,7 @@ namespace nDo.Normal
                         // exists; the path is deleted only after that.
                         EllaLor.PhotoshopCustomFunctions.AddSolidColorLayer(128, 128, 128);
                         EllaLor.PhotoshopCustomFunctions.DeleteWorkPath();
-                        if (m_Active_Layer.IsBackgroundLayer) m_Active_Layer.Delete();
+                        if (activeLayer.IsBackgroundLayer) activeLayer.Delete();
 
                         break;
                     }
@@ -447,7 +447,7 @@ namespace nDo.Normal
                         // Holds only function definitions. A call is appended below only when
                         // NoEdgeBevel or IsTileable is set; with neither, the script still runs
                         // but changes nothing.
-                        m_JsCode =
+                        jsCode =
                         @"
                             function dilateLayer(radius) {
                                 var m_Offset_01 = (activeDocument.activeLayer = activeDocument.activeLayer.duplicate(activeDocument.activeLayer, ElementPlacement.PLACEBEFORE));
@@ -523,18 +523,18 @@ namespace nDo.Normal
                         // matching the script version.
                         if (Properties.Settings.Default.NoEdgeBevel)
                         {
-                            m_JsCode += "dilateLayer(" + radius + ");";
+                            jsCode += "dilateLayer(" + radius + ");";
                         }
                         else if (Properties.Settings.Default.IsTileable)
                         {
-                            m_JsCode += "tileLayer(" + radius + ");";
+                            jsCode += "tileLayer(" + radius + ");";
                         }
 
                         // Uses the same one-line wrapping rules as GenerateRootLayer; here the
                         // history entry is named "Dilate layer".
-                        string jsWrapper = "activeDocument.suspendHistory(\"Dilate layer\",\"" + Regex.Replace(m_JsCode, @"[\n\r\t]", " ") + "\");";
+                        string jsWrapper = "activeDocument.suspendHistory(\"Dilate layer\",\"" + Regex.Replace(jsCode, @"[\n\r\t]", " ") + "\");";
 
-                        App.DoJavaScript(EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? m_JsCode : jsWrapper, null, null);
+                        App.DoJavaScript(EllaLor.EvvezoPSWrapper.Version.ToString().StartsWith("9") ? jsCode : jsWrapper, null, null);
                         break;
                     }
                 // EdgeSelection changes nothing here. It, and any type without a case, gets only
@@ -546,14 +546,14 @@ namespace nDo.Normal
             }
 
             // Whatever layer is active after the steps above becomes the root layer.
-            dynamic m_Root_Layer = App.ActiveDocument.ActiveLayer;
+            dynamic rootLayer = App.ActiveDocument.ActiveLayer;
             // Uses the same "key=[value]; " format as the script version; Enum.GetName yields the
             // member name, which matches what the script writes. Both the Get and Change methods
             // depend on this layout.
-            m_Root_Layer.Name = "rootType=[" + Enum.GetName(typeof(EllaLor.ERootType), _rootType) +
+            rootLayer.Name = "rootType=[" + Enum.GetName(typeof(EllaLor.ERootType), _rootType) +
                                        "]; gUID=[" + (string)_gUID + "]; editMode=[" + _editMode + "]; ";
 
-            return m_Root_Layer;
+            return rootLayer;
         }
 
         /// <summary>
@@ -568,18 +568,18 @@ namespace nDo.Normal
             // from parsing the string propagate to the caller.
             try
             {
-                string m_Property = _rootLayer.Name;
-                string m_ParamCons = _param + "=[";
+                string property = _rootLayer.Name;
+                string keyStart = _param + "=[";
 
                 // The key is found by plain substring search, so the first occurrence wins, and a
                 // key that ends another key ("Mode" inside "editMode") matches that one. Example:
                 // for "rootType=[Photograph]; gUID=[abc]; editMode=[X]; " and "gUID", this leaves
                 // "abc]; editMode=[X]; ".
-                m_Property = m_Property.Substring(m_Property.IndexOf(m_ParamCons) + m_ParamCons.Length);
+                property = property.Substring(property.IndexOf(keyStart) + keyStart.Length);
                 // The value ends at the first "]", so a stored value must never contain "]".
                 // Continuing the example, the result is "abc".
-                m_Property = m_Property.Substring(0, m_Property.IndexOf("]"));
-                return m_Property;
+                property = property.Substring(0, property.IndexOf("]"));
+                return property;
             }
             catch (System.Runtime.InteropServices.COMException)
             {
@@ -597,12 +597,12 @@ namespace nDo.Normal
         {
             // String-only form of the overload above, with the same parsing rules and no exception
             // handling.
-            string m_Property = _rootLayerName;
-            string m_ParamCons = _param + "=[";
+            string property = _rootLayerName;
+            string keyStart = _param + "=[";
 
-            m_Property = m_Property.Substring(m_Property.IndexOf(m_ParamCons) + m_ParamCons.Length);
-            m_Property = m_Property.Substring(0, m_Property.IndexOf("]"));
-            return m_Property;
+            property = property.Substring(property.IndexOf(keyStart) + keyStart.Length);
+            property = property.Substring(0, property.IndexOf("]"));
+            return property;
         }
 
         /// <summary>
@@ -626,19 +626,19 @@ namespace nDo.Normal
         /// <returns>Итоговое имя параметра.</returns>
         public static string ChangeRootProperty(string _layerName, string _param, string _property)
         {
-            string m_ParamCons = "=[";
-            string m_Last_Qutes = "];";
+            string valueStart = "=[";
+            string valueEnd = "];";
             // The key must already be in the name. If it is missing, IndexOf returns -1 and
             // Substring throws ArgumentOutOfRangeException.
-            string m_Current_Param = _layerName.Substring(_layerName.IndexOf(_param + m_ParamCons));
+            string currentEntry = _layerName.Substring(_layerName.IndexOf(_param + valueStart));
             // The segment runs up to and including the first "];" after the key, e.g.
             // "editMode=[Normal];". Names written by GenerateRootLayer always close each value
             // with "]; ".
-            m_Current_Param = m_Current_Param.Substring(0, m_Current_Param.IndexOf(m_Last_Qutes)) + m_Last_Qutes;
-            string m_Expecting_Param = _param + m_ParamCons + _property + m_Last_Qutes;
+            currentEntry = currentEntry.Substring(0, currentEntry.IndexOf(valueEnd)) + valueEnd;
+            string newEntry = _param + valueStart + _property + valueEnd;
             // Replace swaps every occurrence of that exact segment. Example: key "editMode" with
             // value "Detail" turns "...editMode=[Normal]; " into "...editMode=[Detail]; ".
-            return _layerName.Replace(m_Current_Param, m_Expecting_Param);
+            return _layerName.Replace(currentEntry, newEntry);
         }
 
         static dynamic App

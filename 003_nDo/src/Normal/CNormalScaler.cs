@@ -33,12 +33,12 @@ namespace nDo.Normal
 
         public static void CreateScaler2() {
             string name = " ";
-            string colname = "  ";
+            string colorLayerName = "  ";
             // Skipped when this layer already exists, so repeat calls add nothing.
             if (!PhotoshopCustomFunctions.LayerExists(name)) {
                 var activeLayer = App.ActiveDocument.ActiveLayer;
                 // A background layer is made a normal layer before it is grouped and moved.
-                if ((int)activeLayer.LayerType == 1 && activeLayer.IsBackgroundLayer) {                    
+                if ((int)activeLayer.LayerType == (int)EPsLayerType.psArtLayer && activeLayer.IsBackgroundLayer) {                    
                     activeLayer.IsBackgroundLayer = false;
                 }
 
@@ -46,14 +46,14 @@ namespace nDo.Normal
                 // The group stays at opacity 0 until Show restores it.
                 Hide();
 
-                var colracks = PhotoshopCustomFunctions.AddSolidColorLayer(colname, 128, 128, 128);
+                var colorLayer = PhotoshopCustomFunctions.AddSolidColorLayer(colorLayerName, 128, 128, 128);
                 PhotoshopCustomFunctions.DeleteLayerMask();
                 PhotoshopCustomFunctions.AddChannelMixerLayer(name, 100, 100, 100, 50);
                 PhotoshopCustomFunctions.DeleteLayerMask();
 
                 //move it inside the group
                 App.ActiveDocument.ActiveLayer = activeLayer;
-                activeLayer.MoveBefore(colracks);
+                activeLayer.MoveBefore(colorLayer);
 
                 if (activeLayer.Name == "Creating normal") {                    
                     PhotoshopCustomFunctions.UngroupLayers();
