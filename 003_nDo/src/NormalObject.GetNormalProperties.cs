@@ -134,8 +134,8 @@ namespace nDo
 			m_bUseContour = bevelDesc.GetBoolean(
 				(int)App.StringIDToTypeID("useShape"));
 			        
-			// If the contour's name cannot be read, the curve list goes into m_CurveList and any failure
-			// there is ignored. m_Curve becomes "Custom" either way.
+			// If the contour's name cannot be read, the curve list goes into m_CurveList and any
+			// failure there is ignored. m_Curve becomes "Custom" either way.
 			try
             {
 				m_Curve = PhotoshopCustomFunctions.ConvertToSafeCurve(
